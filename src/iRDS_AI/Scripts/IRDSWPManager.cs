@@ -1,0 +1,828 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+[System.Serializable]
+public class IRDSWPManager : MonoBehaviour {
+
+    public static float GetPitMaxSpeed()
+    {
+        return pitMaxSpeedStatic;
+    }
+    public int GetNumsegments()
+    {
+        return numsegments;
+    }
+
+    public static float defaultSpeedLimit = 25;
+
+    public static List<Transform> GetWaypointsList()
+    {
+        return mainWaypoints;
+    }
+
+    public static List<Transform> GetWaypointsPitsList()
+    {
+        return pitWaypoints;
+    }
+    [HideInInspector]
+    public bool
+        drawSegmentLines = true,
+        hasPitLane = true;
+
+    [HideInInspector]
+    public int
+        numsegments = 1000,
+        segmentTotal = 1990,
+        maxSpeedLimit = 60,
+        minSpeedLimit = 25;
+
+    [HideInInspector]
+    public float
+        pitSpeedFactor = 1.5f,
+        pitMaxSpeed = 10;
+
+    [HideInInspector]
+    public int trackSegmentCount = 25;
+
+    public float[] SegmentDistanceFromStart1,
+        radius1,
+        radiusHill1,
+        radiusPit1;
+
+    public bool dataNotProcessed = true;
+
+    public float[] bankedAngle1;
+
+
+    [HideInInspector]
+    public List<Transform> waypointsSerialized = new List<Transform>();
+    [HideInInspector]
+    public List<Transform> waypointsRightSerialized = new List<Transform>();
+    [HideInInspector]
+    public List<Transform> waypointsLeftSerialized = new List<Transform>();
+    [HideInInspector]
+    public List<Transform> waypointsPitsSerialized = new List<Transform>();
+
+    public int[] currentWaypointLeft1,
+        currentWaypointRight1;
+
+    static public Vector3 defaultOffset,
+        cachedOffset;
+    public bool processAllData,
+        copModeActive = false;
+
+    public Transform[] additionalWaypointContainers;
+
+    public bool
+        hasCustomSegments,
+        drawAllSegments;
+    [HideInInspector]
+    public int mainTrackInitialWaypoint,
+        mainTrackEndWaypoint;
+    [HideInInspector]
+    public int mainTrackStartWaypoint,
+        mainTrackEndWaypointCount;
+
+    [HideInInspector]  public bool isMainTrack;
+    [HideInInspector]  public int myMainTrackInitial, myMainTrackEnd;
+
+
+    public static List<Transform> mainWaypoints,
+                                  trackLimitRightPoints,
+                                  trackLimitLeftPoints,
+                                  pitWaypoints;
+
+    private Vector3[] waypointPositions;
+
+    public static float[] segmentDistanceFromStart;
+    public static int[] segmentCounts;
+    public static bool[] segmentIsSet;
+    public static float[] segmentCurveDistances;
+    public static float[] trackRadiusStatic;
+    public static float[] trackRadius;
+    public static float[] hillRadius;
+    public static float[] pitRadius;
+    public static string[] segmentTypes;
+    public static float[] bankedAngles;
+
+    public static float[] segmentStraightDistance,
+                        hillDistanceAccumulator,
+                        hillSegmentDistance,
+                        trackRadiusCache;
+
+    public static int[] segmentCountsCache,
+                        currentWaypointLeftStatic,
+                        currentWaypointRightStatic;
+
+    public static int mainTrackStartStatic,
+                      mainTrackEndStatic;
+    public static float pitMaxSpeedStatic;
+    public static int trackSegmentCountStatic;
+    public static int segmentTotalStatic;
+    public static int maxSpeedLimitStatic;
+    public static int minSpeedLimitStatic;
+    public static float pitSpeedFactorStatic;
+
+    public Mesh pitMesh;
+    public Material pitMaterial;
+    public bool editModeActive;
+    public float gizmoSphereSize;
+
+    private bool previouseditMode;
+
+
+    public GameObject extraWaypointRoot,
+                        redWaypointRoot,
+                        greenWaypointRoot,
+                        centerLineRoot,
+                        outerLineRoot,
+                        blueWaypointRoot;
+
+    public GameObject
+                        trackCenter,
+                        racingLine,
+                        trackLimitRight,
+                        trackLimitLeft,
+                        pitLine;
+
+    public IRDSManager manager;
+
+    [SerializeField]
+    public List<IRDSCheckPoints> checkPoints = new List<IRDSCheckPoints>();
+
+    public GameObject checkPointsContainer;
+
+    public GameObject defaultCheckPointModel;
+    //added for dnfLayer feature
+    public bool dnfCarsOnOtherLayer = false;
+
+    public LayerMask dnfLayer = 0;
+    //end for dnfLayerFeature
+
+    void Awake()
+    {
+        if (dataNotProcessed)
+        {
+            Debug.LogError("Track Waypoints Data has not been pre-processed! Please go to the herarchy view and select the IRDSManager object on the scene, this would process all the track data");
+            Debug.Break();
+        }
+        segmentDistanceFromStart = SegmentDistanceFromStart1;
+        trackRadius = radius1;
+        hillRadius = radiusHill1;
+        pitRadius = radiusPit1;
+        currentWaypointLeftStatic = currentWaypointLeft1;
+        currentWaypointRightStatic = currentWaypointRight1;
+        bankedAngles = bankedAngle1;
+        mainTrackStartStatic = mainTrackStartWaypoint;
+        mainTrackEndStatic = mainTrackEndWaypointCount;
+        pitMaxSpeedStatic = pitMaxSpeed;
+        segmentTotalStatic = segmentTotal;
+        trackSegmentCountStatic = trackSegmentCount;
+        maxSpeedLimitStatic = maxSpeedLimit;
+        minSpeedLimitStatic = minSpeedLimit;
+        pitSpeedFactorStatic = pitSpeedFactor;
+        mainWaypoints = waypointsSerialized;
+
+        if (mainWaypoints == null || mainWaypoints.Count < 2)
+            GetWaypoinsInitial();
+
+        trackLimitLeftPoints = waypointsLeftSerialized;
+        trackLimitRightPoints = waypointsRightSerialized;
+
+        if (trackLimitLeftPoints == null || trackLimitRightPoints == null || trackLimitRightPoints.Count < 2 || trackLimitLeftPoints.Count < 2)
+            GetTrackLimitsInitial();
+
+        if (hasPitLane)
+        {
+            pitWaypoints = waypointsPitsSerialized;
+
+            if (pitWaypoints == null || pitWaypoints.Count < 2)
+                GetWaypoinsPitsInitial();
+
+            pitMaxSpeedStatic = pitMaxSpeed;
+            segmentTotalStatic = segmentTotal;
+            maxSpeedLimitStatic = maxSpeedLimit;
+            minSpeedLimitStatic = minSpeedLimit;
+            pitSpeedFactorStatic = pitSpeedFactor;
+        }
+    }
+
+    private void GetWaypoinsInitial()
+    {
+        Transform trackLineContainer = transform.parent.Find("RacingLine");
+        if (trackLineContainer == null)
+        {
+            Debug.LogError("No racing line found, please Add the racing line on IRDSManager Object");
+            Debug.Break();
+            return;
+        }
+        Transform[] allWaypoints = trackLineContainer.GetComponentsInChildren<Transform>();
+        
+        mainWaypoints = new List<Transform>();
+        for (int i = 1; i < allWaypoints.Length; i++)
+        {
+            mainWaypoints.Add(allWaypoints[i].transform);
+        }
+        waypointsSerialized = mainWaypoints;
+    }
+
+    private void GetWaypoinsPitsInitial()
+    {
+        Transform ptLineContainer = transform.parent.Find("PitLine_Track");
+        if (ptLineContainer == null)
+        {
+            Debug.LogError("No Pit line found, please Add the Pit line on IRDSManager Object");
+            Debug.Break();
+            return;
+        }
+        Transform[] allWaypoints = ptLineContainer.GetComponentsInChildren<Transform>();
+
+        pitWaypoints = new List<Transform>();
+        for (int i = 1; i < allWaypoints.Length; i++)
+        {
+            pitWaypoints.Add(allWaypoints[i].transform);
+        }
+        waypointsPitsSerialized = pitWaypoints;
+    }
+
+    private void GetTrackLimitsInitial()
+    {
+        Transform trackLimitR = transform.parent.Find("trackLimitRight");
+        if (trackLimitR == null)
+        {
+            Debug.LogError("No trackLimitRight line found, please Add the racing line on IRDSManager Object");
+            Debug.Break();
+            return;
+        }
+        trackLimitRight = trackLimitR.gameObject;
+
+        Transform trackLimitL = transform.parent.Find("trackLimitLeft");
+        if (trackLimitL == null)
+        {
+            Debug.LogError("No trackLimitLeft line found, please Add the racing line on IRDSManager Object");
+            Debug.Break();
+            return;
+        }
+        trackLimitLeft = trackLimitL.gameObject;
+
+        trackLimitRightPoints = new List<Transform>();
+        trackLimitLeftPoints = new List<Transform>();
+
+        Transform[] allTrackLimitRight = trackLimitRight.GetComponentsInChildren<Transform>();
+
+        for (int i = 1; i < allTrackLimitRight.Length; i++)
+        {
+            trackLimitRightPoints.Add(allTrackLimitRight[i]);
+        }
+
+        Transform[] allTrackLimitLeft = trackLimitLeft.GetComponentsInChildren<Transform>();
+
+        for (int i = 1; i < allTrackLimitLeft.Length; i++)
+        {
+            trackLimitLeftPoints.Add(allTrackLimitLeft[i]);
+        }
+        waypointsLeftSerialized = trackLimitLeftPoints;
+        waypointsRightSerialized = trackLimitRightPoints;
+    }
+
+    private int currIndx = 0;
+
+    void Start()
+    {
+    }
+
+    public void OnDrawGizmos()
+    {
+        if (manager == null)
+        {
+            manager = transform.root.GetComponent<IRDSManager>();
+        }
+
+        if (trackCenter && centerLineRoot && outerLineRoot)
+        {
+            int i = 0;
+
+            Gizmos.color = Color.red;
+
+            Transform[] allWaypoints = redWaypointRoot.GetComponentsInChildren<Transform>();
+            Transform[] allWaypointsSpeed = blueWaypointRoot.GetComponentsInChildren<Transform>();
+            Transform[] allWaypointsSpeed_v2 = greenWaypointRoot.GetComponentsInChildren<Transform>();
+            Transform[] allWaypointsHorizontal = centerLineRoot.GetComponentsInChildren<Transform>();
+            Transform[] allWaypointsVertical = outerLineRoot.GetComponentsInChildren<Transform>();
+
+            if (radiusHill1 == null || radiusHill1.Length != waypointsSerialized.Count)
+                radiusHill1 = new float[waypointsSerialized.Count];
+            if (radius1 == null || radius1.Length != waypointsSerialized.Count)
+                radius1 = new float[waypointsSerialized.Count];
+
+            int minim = waypointsSerialized.Count >= allWaypointsHorizontal.Length - 1 ? waypointsSerialized.Count : allWaypointsHorizontal.Length - 1;
+
+            bool isWaypointsNullorEmpty = waypointsSerialized != null && waypointsSerialized.Count > 1 && waypointsSerialized[0] != null ? false : true;
+            Transform[] waypointsPits = new Transform[0];
+            bool isPit = GameObject.Find("PitLine_Track") ? true : false;
+
+            if (hasPitLane)
+            {
+                if (isPit)
+                {
+                    if (pitLine == null)
+                        pitLine = GameObject.Find("PitLine_Track");
+                    waypointsPits = pitLine.GetComponentsInChildren<Transform>();
+                    minim = minim >= waypointsPits.Length - 1 ? minim : waypointsPits.Length - 1;
+                }
+            }
+
+            if (editModeActive)
+            {
+                for (i = 0; i < minim; i++)
+                {
+                    Vector3 pos2 = Vector3.zero,
+                    pos1 = Vector3.zero;
+
+                    if (i < allWaypointsHorizontal.Length)
+                        pos1 = allWaypointsHorizontal[i < allWaypointsHorizontal.Length ? i : 1].position;
+                    if (i < allWaypointsVertical.Length)
+                        pos2 = allWaypointsVertical[i < allWaypointsVertical.Length ? i : 1].position;
+
+                    Vector3 pos3 = Vector3.zero;
+                    if (hasPitLane)
+                    {
+                        if (isPit)
+                            pos3 = waypointsPits[i < waypointsPits.Length ? i : 0].position;
+                    }
+
+                    if (!isWaypointsNullorEmpty && i > 1 && i < minim)
+                    {
+                        Vector3 pos4 = isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[i < waypointsSerialized.Count ? i : 0].position;
+                        int waypIndex = i - 1 < waypointsSerialized.Count ? i - 1 : 0;
+                        IRDSSpeedLimits spl = waypointsSerialized[waypIndex].GetComponent<IRDSSpeedLimits>();
+                        radiusHill1[waypIndex] = spl.HillRadius;
+                        float h = ((radiusHill1[waypIndex] != float.MaxValue && radiusHill1[waypIndex] < float.MaxValue) ? radiusHill1[waypIndex] : radius1[waypIndex]) / 300;
+                        float w = 300f / ((radiusHill1[waypIndex] != float.MaxValue && radiusHill1[waypIndex] < float.MaxValue) ? radiusHill1[waypIndex] : radius1[waypIndex]);
+                        Gizmos.color = new Color(w, h, 0f, 1f);
+                        Vector3 pos5 = waypointsSerialized[waypIndex].position;
+                        Gizmos.DrawLine(pos5, pos4);
+                    }
+
+                    if (i > 1 && i < minim)
+                    {
+                        Vector3 prevPos2 = Vector3.zero, prevPos1 = Vector3.zero;
+
+                        Gizmos.color = Color.yellow;
+
+                        if (i < allWaypointsHorizontal.Length)
+                        {
+                            prevPos2 = allWaypointsHorizontal[i - 1 < allWaypointsHorizontal.Length ? i - 1 : 1].position;
+                            Gizmos.DrawLine(prevPos2, pos1);
+                        }
+
+                        if (i < allWaypointsVertical.Length)
+                        {
+                            prevPos1 = allWaypointsVertical[i - 1 < allWaypointsVertical.Length ? i - 1 : 1].position;
+                            Gizmos.DrawLine(prevPos1, pos2);
+                        }
+
+                        if (hasPitLane)
+                        {
+                            if (isPit)
+                            {
+                                if (i < waypointsPits.Length)
+                                {
+                                    Vector3 prevPos = waypointsPits[i - 1 < waypointsPits.Length ? i - 1 : 0].position;
+                                    Gizmos.color = Color.green;
+                                    Gizmos.DrawLine(prevPos, pos3);
+                                }
+                            }
+                        }
+                    }
+                }
+
+                currIndx++;
+
+                if (drawSegmentLines)
+                {
+                    if (waypointsSerialized.Count > 1)
+                    {
+                        Gizmos.color = Color.red;
+                        Gizmos.DrawLine(isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[waypointsSerialized.Count - 1].position, isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[1].position);
+                    }
+
+                    if (allWaypointsHorizontal.Length > 1)
+                    {
+                        Gizmos.color = Color.yellow;
+                        Gizmos.DrawLine(allWaypointsHorizontal[allWaypointsHorizontal.Length - 1].position, allWaypointsHorizontal[1].position);
+                    }
+
+                    if (allWaypointsVertical.Length > 1)
+                    {
+                        Gizmos.DrawLine(allWaypointsVertical[allWaypointsVertical.Length - 1].position, allWaypointsVertical[1].position);
+                    }
+                }
+            }
+
+            Gizmos.color = Color.red;
+            activateMeshWaypoints(allWaypoints, editModeActive, true);
+            Gizmos.color = Color.green;
+            activateMeshWaypoints(allWaypointsSpeed_v2, editModeActive, true);
+            Gizmos.color = Color.blue;
+            activateMeshWaypoints(allWaypointsSpeed, editModeActive, true);
+            Gizmos.color = Color.yellow;
+            activateMeshWaypoints(extraWaypointRoot.GetComponentsInChildren<Transform>(), editModeActive, true);
+            Gizmos.color = Color.magenta;
+
+            if (additionalWaypointContainers.Length != 0)
+            {
+                foreach (Transform t in additionalWaypointContainers)
+                {
+                    Transform[] allWaypointsAdjustObject = t.GetComponentsInChildren<Transform>();
+                    activateMeshWaypoints(allWaypointsAdjustObject, editModeActive, true);
+                }
+            }
+        }
+
+
+        if (manager.mainManager.Count > 0)
+        {
+            foreach (IRDSManager.IRDSSubTrackData item in manager.mainManager)
+            {
+                if (item.trackCenter)
+                {
+                    int i = 0;
+
+                    Gizmos.color = Color.red;
+
+                    Transform[] allWaypoints = item.waypointContainer.GetComponentsInChildren<Transform>();                    
+                    Transform[] allWaypointsVertical = item.racingLine.GetComponentsInChildren<Transform>();
+                    Transform[] allWaypointsHorizontal = item.trackRightContainer.GetComponentsInChildren<Transform>();
+                    Transform[] allWaypointsHorAdjust = item.trackLeftContainer.GetComponentsInChildren<Transform>();
+
+                    int minim = allWaypointsVertical.Length >= allWaypointsHorizontal.Length ? allWaypointsVertical.Length : allWaypointsHorizontal.Length;
+
+                    bool isWaypointsVertical = allWaypointsVertical.Length > 1 && allWaypointsVertical != null && allWaypointsVertical[0] != null ? false : true;
+                    bool isWaypointsHorizontal = allWaypointsHorizontal.Length > 1 && allWaypointsHorizontal != null && allWaypointsHorizontal[0] != null && allWaypointsHorAdjust.Length > 1 && allWaypointsHorAdjust != null && allWaypointsHorAdjust[0] != null ? false : true;
+
+                    if (editModeActive)
+                    {
+                        
+                        for (i = 0; i < minim; i++)
+                        {
+                            if (i > 1 && i < minim)
+                            {
+                                if (!isWaypointsVertical)
+                                {
+                                    Gizmos.color = item.redLineColor;
+                                    Vector3 pos3 = allWaypointsVertical[i < allWaypointsVertical.Length ? i : 0].position;
+                                    Vector3 prevPos = allWaypointsVertical[i - 1 < allWaypointsVertical.Length ? i - 1 : 0].position;
+                                    Gizmos.DrawLine(prevPos, pos3);
+                                }
+                                if (!isWaypointsHorizontal)
+                                {
+                                    Vector3 prevPos1 = allWaypointsHorAdjust[i < allWaypointsHorAdjust.Length ? i : 0].position;
+                                    Vector3 pos1 = allWaypointsHorizontal[i < allWaypointsHorizontal.Length ? i : 0].position;
+                                    Vector3 prevPos = allWaypointsHorizontal[i - 1 < allWaypointsHorizontal.Length ? i - 1 : 0].position;
+                                    Vector3 pos2 = allWaypointsHorAdjust[i - 1 < allWaypointsHorAdjust.Length ? i - 1 : 0].position;
+                                    Gizmos.color = item.trackLimitsColor;
+                                    Gizmos.DrawLine(prevPos, pos1);
+                                    Gizmos.DrawLine(pos2, prevPos1);
+                                }
+                            }
+                        }
+
+                        currIndx++;
+                    }
+
+
+                    Gizmos.color = item.redLineColor;
+                    activateMeshWaypoints(allWaypoints, editModeActive, true);
+                    Gizmos.color = item.trackLimitsColor;
+                    activateMeshWaypoints(item.trackCenterContainer.GetComponentsInChildren<Transform>(), editModeActive, true);
+
+                    if (item.myMainTrackInitial == 0)
+                    {
+                        Gizmos.DrawCube(manager.WaypointManager.waypointsSerialized[item.mainTrackInitialWaypoint].transform.position, Vector3.one * 2.5f);
+                        Gizmos.DrawCube(manager.WaypointManager.waypointsSerialized[item.mainTrackEndWaypoint].transform.position, Vector3.one * 2.5f);
+                    }
+                    else
+                    {
+                        Gizmos.DrawCube(manager.mainManager[item.myMainTrackInitial-1].waypointsSerialized[item.mainTrackInitialWaypoint].transform.position, Vector3.one * 2.5f);
+                        Gizmos.DrawCube(manager.mainManager[item.myMainTrackEnd-1].waypointsSerialized[item.mainTrackEndWaypoint].transform.position, Vector3.one * 2.5f);
+                    }
+                }
+            }
+        }
+        previouseditMode = editModeActive;
+    }
+
+    private void activateMeshWaypoints(Transform[] waypointsToActivate, bool activate, bool fromDrawGizmos)
+    {
+        foreach (Transform item in waypointsToActivate)
+        {
+            if (!item.gameObject.GetComponent<MeshFilter>())
+            {
+                item.gameObject.AddComponent<MeshFilter>();
+            }
+
+            if (!item.gameObject.GetComponent<MeshRenderer>())
+            {
+                item.gameObject.AddComponent<MeshRenderer>();
+            }
+
+            if (activate)
+            {
+                if (previouseditMode != editModeActive)
+                {
+                    item.gameObject.GetComponent<MeshFilter>().mesh = pitMesh;
+                    item.gameObject.GetComponent<MeshRenderer>().material = pitMaterial;
+                    item.gameObject.GetComponent<MeshRenderer>().enabled = true;
+                }
+                if (fromDrawGizmos)
+                    Gizmos.DrawSphere(item.position, 0.5f);
+            }
+            else
+            {
+                if (previouseditMode != editModeActive)
+                {
+                    item.gameObject.GetComponent<MeshRenderer>().enabled = false;
+                }
+
+            }
+        }
+    }
+
+    public static int GetNearWaytpointTrackLimit(Transform waypoint, List<Transform> waypointTrackLimit, bool checkIfAreParallel)
+    {
+        float minDistMag = float.MaxValue;
+        float minDist = 0;
+        int currIndex = 0;
+
+        for (int i = 0; i < waypointTrackLimit.Count - 1; i++)
+        {
+            Vector3 relativePoint = waypoint.InverseTransformPoint(waypointTrackLimit[i].position);
+            float angle = Vector3.Dot(waypoint.forward, waypointTrackLimit[i].forward);
+            if (!checkIfAreParallel)
+                angle = 1;
+
+            minDist = relativePoint.magnitude;
+            if (minDist < minDistMag && angle > 0.9f)
+            {
+                minDistMag = minDist;
+                currIndex = i;
+            }
+        }
+        return currIndex;
+
+    }
+
+    public static int GetNearWaytpointTrackLimit(Transform waypoint, List<IRDSMarker> waypointTrackLimit)
+    {
+        float minDistMag = float.MaxValue;
+        float minDist = 0;
+        int currIndex = 0;
+
+
+        for (int i = 0; i < waypointTrackLimit.Count - 1; i++)
+        {
+            Vector3 relativePoint = waypoint.InverseTransformPoint(waypointTrackLimit[i].transform.position);
+            minDist = relativePoint.magnitude;
+            if (minDist < minDistMag)
+            {
+                minDistMag = minDist;
+                currIndex = i;
+            }
+        }
+
+        return currIndex;
+    }
+
+    private void GetDistanceOfSegments(int i, List<Transform> Waypoints, ref float[] SegmentDistance)
+
+    {
+        int j1 = i;
+        int j2 = i;
+
+        int j = i + 1;
+
+        if (j >= Waypoints.Count)
+            j = 0;
+
+        if (i >= Waypoints.Count)
+        {
+            i = 0;
+            j1 = i;
+        }
+
+        if (j2 >= Waypoints.Count)
+        {
+            j2 = 0;
+        }
+
+        for (int k = 0; k < 5; k++)
+        {
+            SegmentDistance[j1] += Vector2.Distance(new Vector2(Waypoints[i].transform.position.x, Waypoints[i].transform.position.z),
+                                                                                    new Vector2(Waypoints[j].transform.position.x, Waypoints[j].transform.position.z));
+            j2 = j;
+            i++;
+            j++;
+
+            if (j >= Waypoints.Count)
+                j = 0;
+
+
+            if (i >= Waypoints.Count)
+                i = 0;
+        }
+
+        if (j1 < segmentIsSet.Length)
+        {
+            segmentIsSet[j1] = true;
+            segmentStraightDistance[j1] = Vector2.Distance(new Vector2(Waypoints[j1].transform.position.x, Waypoints[j1].transform.position.z), new Vector2(Waypoints[j2].transform.position.x, Waypoints[j2].transform.position.z));
+            if (SegmentDistance[j1] <= segmentStraightDistance[j1])
+                segmentStraightDistance[j1] = SegmentDistance[j1] - 0.0001f;
+        }
+
+    }
+
+    private void GetDistanceOfSegmentsHill(int i)
+
+    {
+        int j1 = i;
+        int j2 = i;
+
+        int j = i + 1;
+
+        if (j >= mainWaypoints.Count)
+            j = 0;
+
+        if (i >= mainWaypoints.Count)
+            i = 0;
+
+        if (j2 >= mainWaypoints.Count)
+        {
+            j2 = 0;
+        }
+        int oldRect = 0;
+
+        if (segmentTypes[j2] == "DOWN")
+        {
+            while (segmentTypes[i] != "STR")
+            {
+                hillDistanceAccumulator[j1] += Vector2.Distance(new Vector2(mainWaypoints[i].transform.position.z, mainWaypoints[i].transform.position.y),
+                                                     new Vector2(mainWaypoints[j].transform.position.z, mainWaypoints[j].transform.position.y)) + Vector2.Distance(
+                                                                                                     new Vector2(mainWaypoints[i].transform.position.x, mainWaypoints[i].transform.position.y),
+                                                                                                     new Vector2(mainWaypoints[j].transform.position.x, mainWaypoints[j].transform.position.y));
+                j2 = j;
+                i++;
+                j++;
+
+                if (j >= mainWaypoints.Count)
+                    j = 0;
+
+                if (i >= mainWaypoints.Count)
+                    i = 0;
+                oldRect++;
+            }
+
+            hillSegmentDistance[j1] = Vector2.Distance(new Vector2(mainWaypoints[j1].transform.position.z, mainWaypoints[j1].transform.position.y),
+                                new Vector2(mainWaypoints[j2].transform.position.z, mainWaypoints[j2].transform.position.y)) + Vector2.Distance(
+                                    new Vector2(mainWaypoints[j1].transform.position.x, mainWaypoints[j1].transform.position.y),
+                                    new Vector2(mainWaypoints[j2].transform.position.x, mainWaypoints[j2].transform.position.y));
+
+        }
+        if (hillDistanceAccumulator[j1] - hillSegmentDistance[j1] <= 0)
+            hillSegmentDistance[j1] = hillDistanceAccumulator[j1] - 0.0001f;
+
+    }
+
+    private void GetSegmentIsCurve(int i, ref List<Transform> waypointsSerialized, ref bool[] segmentsIsCurve)
+    {
+        if (waypointsSerialized[i].tag == "LFT" || waypointsSerialized[i].tag == "RGT")
+        {
+            segmentsIsCurve[i] = true;
+        }
+        else
+        {
+            segmentsIsCurve[i] = false;
+        }
+    }
+
+    private float[] GetRadius(List<Transform> Waypoints, int numsegment, float[] segmentDistance, float[] segmentDistanceC)
+    {
+        float[] radius1 = new float[numsegment];
+
+        for (int e = 0; e < Waypoints.Count; e++)
+        {
+            float dist = segmentDistance[e];
+            float d = segmentDistanceC[e] / dist;
+            float theta = 0;
+
+            float[] theta2 = new float[7];
+            theta2[0] = Mathf.Sqrt(6 - 6 * d);
+            float[] coseno = new float[7];
+
+            coseno[0] = Mathf.Cos(theta2[0]);
+
+            for (int i2 = 1; i2 < 7; i2++)
+            {
+                theta2[i2] = theta2[i2 - 1] - (Mathf.Sin(theta2[i2 - 1]) - d * theta2[i2 - 1]) / (coseno[i2 - 1] - d);
+
+                coseno[i2] = Mathf.Cos(theta2[i2]);
+            }
+
+            theta = 2 * theta2[6];
+
+            float r1 = dist / theta;
+
+            if (float.IsNaN(r1) && e > 0)
+            {
+                radius1[e] = radius1[e - 1];
+            }
+            else
+            {
+                radius1[e] = dist / theta;
+            }
+        }
+        radius1[0] = radius1[1];  //initialize value because code generate an error for 0
+
+        for (int e = 0; e < Waypoints.Count; e++)  //and now smoothen extreme values and we have the correct radius and quantazation segments for left and right
+        {
+
+            if (Waypoints[e].tag == "RGT" || Waypoints[e].tag == "LFT")
+            {
+
+                int p = e;
+                int ctd = 0;
+                int j2 = 0;
+                int j3 = 0;
+                float smallValue = float.MaxValue;
+                while ((Waypoints[e].tag == Waypoints[p].tag) && ctd < numsegment)
+                {
+                    ctd++;
+                    if (radius1[p] < smallValue)   //if a value is smaller than the last, mark it
+                    {
+                        smallValue = radius1[p];
+                        j3 = p;
+                        j2++;
+                    }
+
+                    p++;                                    // p (next segment) index has to be smaller than the amount of segment
+
+                    if (p >= Waypoints.Count)  //if is equal or bigger, set up initial value to reset and star counting from zero again
+                    {
+                        p = 0;
+                    }
+                }
+
+                if (j3 < e)
+                {
+                    int j4 = 0;
+                    for (int j = e; j < Waypoints.Count; j++)
+                    {
+                        radius1[j] -= (radius1[j] - radius1[j3]) * 0.5f;
+                        j4++;
+                    }
+                    for (int j = 0; j < j3; j++)
+                    {
+                        radius1[j] -= (radius1[j] - radius1[j3]) * 0.5f;
+                        j4++;
+                    }
+                }
+
+                else
+                {
+                    int j4 = 0;
+                    for (int j = e; j < j3; j++)
+                    {
+                        radius1[j] -= (radius1[j] - radius1[j3]) * 0.5f;
+                        j4++;
+                    }
+                }
+                e += ctd;
+            }
+
+        }
+
+        return radius1;
+    }
+
+    private void GetRadiusHill(ref float[] radiusHill1, List<Transform> waypoints)
+    {
+        radiusHill1 = new float[waypoints.Count];
+        int e = 0;
+        foreach (var item in waypoints)
+        {
+            radiusHill1[e] = item.GetComponent<IRDSSpeedLimits>().HillRadius;
+            e++;
+        }
+        radiusHill1[0] = radiusHill1[1];  //initialize value because code generate an error for 0
+    }
+
+    private float GetForwardAngle(Transform waypointFirst, Transform waypointSecond)
+
+    {
+        Vector3 localTarget = waypointFirst.InverseTransformPoint(waypointSecond.position);
+        float openingAngle = Mathf.Atan2(localTarget.x, localTarget.y) * Mathf.Rad2Deg - 90;
+
+        return openingAngle;
+    }
+
+}
