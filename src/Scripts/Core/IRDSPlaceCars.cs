@@ -491,7 +491,7 @@ public class IRDSPlaceCars : MonoBehaviour
                             //variables for the drivetrain of the car
                             tempObj.GetComponent<IRDSCarDamage>().disableDamage = myLevelLoadVariables.disableDamage;
 
-                            tempInputs.GetDrivetrain().automaticGearShifting = myLevelLoadVariables.automaticGearShifting;
+                            tempInputs.GetDrivetrain().Automatic = myLevelLoadVariables.automaticGearShifting;
                             tempInputs.GetDrivetrain().automaticClucth = myLevelLoadVariables.automaticClutch;
                         }
 
@@ -587,7 +587,7 @@ public class IRDSPlaceCars : MonoBehaviour
                             //variables for the drivetrain of the car or engine parts
                             tempObj.GetComponent<IRDSCarDamage>().disableDamage = myLevelLoadVariables.disableDamage;
 
-                            tempInputs.GetDrivetrain().automaticGearShifting = myLevelLoadVariables.otherPlayers[playerCounts - 1].automaticGearShifting;
+                            tempInputs.GetDrivetrain().Automatic = myLevelLoadVariables.otherPlayers[playerCounts - 1].automaticGearShifting;
                             tempInputs.GetDrivetrain().automaticClucth = myLevelLoadVariables.otherPlayers[playerCounts - 1].automaticClutch;
                         }
 
@@ -1344,7 +1344,7 @@ public class IRDSPlaceCars : MonoBehaviour
             //variables for the drivetrain of the car or engine parts
             tempPlayer.GetComponent<IRDSCarDamage>().disableDamage = myLevelLoadVariables.disableDamage;
 
-            tempPlayerInput.GetDrivetrain().automaticGearShifting = controls.automaticGearShifting;
+            tempPlayerInput.GetDrivetrain().Automatic = controls.automaticGearShifting;
             tempPlayerInput.GetDrivetrain().automaticClucth = controls.automaticClutch;
         }
 
@@ -1515,7 +1515,7 @@ public class IRDSPlaceCars : MonoBehaviour
             //variables for the drivetrain of the car or engine parts
             player.GetComponent<IRDSCarDamage>().disableDamage = myLevelLoadVariables.disableDamage;
 
-            tempPlayerInput.GetDrivetrain().automaticGearShifting = controls.automaticGearShifting;
+            tempPlayerInput.GetDrivetrain().Automatic = controls.automaticGearShifting;
             tempPlayerInput.GetDrivetrain().automaticClucth = controls.automaticClutch;
         }
 

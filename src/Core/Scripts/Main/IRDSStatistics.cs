@@ -318,7 +318,7 @@ public class IRDSStatistics : MonoBehaviour
         foreach (IRDSCarControllerAI i in this.manager.OpponentsVar)
         {
             if ((i.GetCarInputs().GetDrivetrain() || i.isExternalCarPhysics)
-                && (this.dontAddCops == false || (this.dontAddCops == true && i.copMode == false || i.GetCarInputs().aB == true)))
+                && (this.dontAddCops == false || (this.dontAddCops == true && i.copMode == false || i.GetCarInputs().carPilot == true)))
             {
                 if (!this.drivers.Contains(i))
                 {
@@ -866,7 +866,7 @@ public class IRDSStatistics : MonoBehaviour
                         driverObjects[j].GetComponent<GUITexture>().texture = drivers[j].myIcon;
                     }
                 }
-                else if (!drivers[j].GetCarInputs().aB)
+                else if (!drivers[j].GetCarInputs().carPilot)
                 {
                     if (driverObjects[j].GetComponent<GUITexture>().texture != DefaultIconTexture)
                     {
@@ -1033,7 +1033,7 @@ public class IRDSStatistics : MonoBehaviour
     {
         if (showDriverName)
         {
-            displayedText.Append(enemy.al);
+            displayedText.Append(enemy.driverName);
 
         }
 

@@ -835,7 +835,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 		
 		if(controllerAI.GetEndRace() == false)
 		{
-			controllerAI.SetPosition(controllerAI.BA - ((controllerAI.GetLap()-1) * 1.5f) * iRDSManager.WaypointManager.SegmentDistanceFromStart1[iRDSManager.WaypointManager.GV-1] - controllerAI.GetCarDepth()/2);
+			controllerAI.SetPosition(controllerAI.BA - ((controllerAI.GetLap()-1) * 1.5f) * iRDSManager.WaypointManager.SegmentDistanceFromStart1[iRDSManager.WaypointManager.numsegments-1] - controllerAI.GetCarDepth()/2);
 		}
 		
 		

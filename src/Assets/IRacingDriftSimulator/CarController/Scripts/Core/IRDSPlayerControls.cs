@@ -667,7 +667,7 @@ public class IRDSPlayerControls : MonoBehaviour
 
 	public void ClearCurrentMobileInput()
 	{
-		if (controlType != ControlType.Mobile || !(carInput.carPilot != null) || mobileControls.Count <= 0)
+		if (controlType != ControlType.Mobile || !carInput.carPilot || mobileControls.Count <= 0)
 		{
 			return;
 		}
@@ -730,7 +730,7 @@ public class IRDSPlayerControls : MonoBehaviour
 
 	public void InitializeInputs()
 	{
-		if (controlType == ControlType.Mobile && carInput.carPilot != null)
+		if (controlType == ControlType.Mobile && carInput.carPilot)
 		{
 			Input.multiTouchEnabled = true;
 			if (mobileControls.Count > 0)
@@ -1009,7 +1009,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		}
 		else
 		{
-			if (!(carInput.carPilot != null))
+			if (!carInput.carPilot)
 			{
 				return;
 			}
@@ -1265,11 +1265,11 @@ public class IRDSPlayerControls : MonoBehaviour
 		}
 		if (!carInput.auto1)
 		{
-			carInput.set_brake(InputState.Brake());
+			carInput.brake = InputState.Brake();
 		}
 		if (!carInput.auto3)
 		{
-			carInput.set_inputTorque(InputState.Throttle());
+			carInput.inputTorque = InputState.Throttle();
 		}
 		carInput.handBrakeInput = InputState.Handbrake();
 		float value = 0f;
@@ -1431,11 +1431,11 @@ public class IRDSPlayerControls : MonoBehaviour
 		}
 		if (!carInput.auto1)
 		{
-			carInput.set_brake(InputState.Brake());
+			carInput.brake = InputState.Brake();
 		}
 		if (!carInput.auto3)
 		{
-			carInput.set_inputTorque(InputState.Throttle());
+			carInput.inputTorque = InputState.Throttle();
 		}
 		carInput.handBrakeInput = InputState.Handbrake();
 		carInput.inputClutch = clutchInput;
@@ -1784,11 +1784,11 @@ public class IRDSPlayerControls : MonoBehaviour
 		}
 		if (!carInput.auto1)
 		{
-			carInput.set_brake(InputState.Brake());
+			carInput.brake = InputState.Brake();
 		}
 		if (!carInput.auto3)
 		{
-			carInput.set_inputTorque(InputState.Throttle());
+			carInput.inputTorque = InputState.Throttle();
 		}
 		carInput.handBrakeInput = InputState.Handbrake();
 		carInput.inputClutch = clutchInput;
@@ -1839,7 +1839,7 @@ public class IRDSPlayerControls : MonoBehaviour
 
 	public void OnGUI()
 	{
-		if (mobileControlSelected >= mobileControls.Count || !(carInput.carPilot != null) || controlType != ControlType.Mobile)
+		if (mobileControlSelected >= mobileControls.Count || !carInput.carPilot || controlType != ControlType.Mobile)
 		{
 			return;
 		}

@@ -37,6 +37,8 @@ public class IRDSDrivetrain : MonoBehaviour
 	public float peakRpm = 0f;
 	public float wheelTorqueSum = 0f;
 	public bool Automatic = true;
+	public enum DriveLine { DIRECT, TRANSMISSION }
+	public DriveLine driveLine = DriveLine.DIRECT;
 	public int currentGear = 2;
 	private float engineAngularVelocity;
 	private float originalMinRpm;

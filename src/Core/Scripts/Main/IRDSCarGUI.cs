@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class IRDSCarGUI : MonoBehaviour
+{
+	public enum DigitalOdometerType { KPH, MPH }
+}
