@@ -285,6 +285,83 @@ public class IRDSWPManager : MonoBehaviour {
         waypointsRightSerialized = trackLimitRightPoints;
     }
 
+    //the editor's step (selecting the IRDSManager object on the scene): process all the track data that Awake, Nav and Place read
+    public void ProcessTrackData()
+    {
+        manager = transform.root.GetComponent<IRDSManager>();
+        GetWaypoinsInitial();
+        GetTrackLimitsInitial();
+        ProcessTrackWaypoints(waypointsSerialized, waypointsRightSerialized, waypointsLeftSerialized, out SegmentDistanceFromStart1, out radius1, out radiusHill1, out bankedAngle1, out currentWaypointLeft1, out currentWaypointRight1);
+        numsegments = waypointsSerialized.Count;
+        segmentTypes = new string[numsegments];
+        for (int i = 0; i < numsegments; i++)
+            segmentTypes[i] = waypointsSerialized[i].tag;
+
+        //pit lane: the racing line waypoints where it leaves and rejoins, its number of waypoints and its radius
+        if (hasPitLane)
+            GetWaypoinsPitsInitial();
+        if (hasPitLane && waypointsPitsSerialized.Count > 1)
+        {
+            radiusPit1 = GetRadiusOfLine(waypointsPitsSerialized);
+            segmentTotal = GetNearWaytpointTrackLimit(waypointsPitsSerialized[0], waypointsSerialized, false);
+            maxSpeedLimit = GetNearWaytpointTrackLimit(waypointsPitsSerialized[waypointsPitsSerialized.Count - 1], waypointsSerialized, false);
+            minSpeedLimit = waypointsPitsSerialized.Count;
+        }
+
+        //the open sub tracks, each from its own containers
+        foreach (IRDSManager.IRDSSubTrackData item in manager.mainManager)
+        {
+            if (!item.isOpen || !item.racingLine || !item.trackRightContainer || !item.trackLeftContainer)
+                continue;
+            item.waypointsSerialized = new List<Transform>(item.racingLine.GetComponentsInChildren<Transform>());
+            item.waypointsRightSerialized = new List<Transform>(item.trackRightContainer.GetComponentsInChildren<Transform>());
+            item.waypointsLeftSerialized = new List<Transform>(item.trackLeftContainer.GetComponentsInChildren<Transform>());
+            item.waypointsSerialized.RemoveAt(0);
+            item.waypointsRightSerialized.RemoveAt(0);
+            item.waypointsLeftSerialized.RemoveAt(0);
+            ProcessTrackWaypoints(item.waypointsSerialized, item.waypointsRightSerialized, item.waypointsLeftSerialized, out item.SegmentDistanceFromStart1, out item.radius1, out item.radiusHill1, out item.bankedAngle1, out item.currentWaypointLeft1, out item.currentWaypointRight1);
+            item.numSegments = item.waypointsSerialized.Count;
+            item.dataNotProcessed = false;
+        }
+        dataNotProcessed = false;
+    }
+
+    private void ProcessTrackWaypoints(List<Transform> waypoints, List<Transform> waypointsRight, List<Transform> waypointsLeft, out float[] distanceFromStart, out float[] radius, out float[] radiusHill, out float[] bankedAngle, out int[] waypointLeft, out int[] waypointRight)
+    {
+        int n = waypoints.Count;
+        distanceFromStart = new float[n];
+        bankedAngle = new float[n];
+        waypointLeft = new int[n];
+        waypointRight = new int[n];
+        radiusHill = null;
+
+        for (int i = 0; i < n; i++)
+        {
+            //the way the line turns here: the next waypoint seen from the previous one, 0 is straight on
+            float angle = GetForwardAngle(waypoints[i > 0 ? i - 1 : n - 1], waypoints[i < n - 1 ? i + 1 : 0]) + 90;
+            waypoints[i].tag = angle > 1 ? "RGT" : angle < -1 ? "LFT" : "STR";
+            if (i > 0)
+                distanceFromStart[i] = distanceFromStart[i - 1] + Vector3.Distance(waypoints[i - 1].position, waypoints[i].position);
+            float roll = waypoints[i].eulerAngles.z;
+            bankedAngle[i] = roll > 180 ? roll - 360 : roll;
+            waypointLeft[i] = GetNearWaytpointTrackLimit(waypoints[i], waypointsLeft, false);
+            waypointRight[i] = GetNearWaytpointTrackLimit(waypoints[i], waypointsRight, false);
+        }
+        radius = GetRadiusOfLine(waypoints);
+        GetRadiusHill(ref radiusHill, waypoints);
+    }
+
+    //radius of each waypoint from the distance along its next 5 segments against their chord
+    private float[] GetRadiusOfLine(List<Transform> waypoints)
+    {
+        segmentCurveDistances = new float[waypoints.Count];
+        segmentStraightDistance = new float[waypoints.Count];
+        segmentIsSet = new bool[waypoints.Count];
+        for (int i = 0; i < waypoints.Count; i++)
+            GetDistanceOfSegments(i, waypoints, ref segmentCurveDistances);
+        return GetRadius(waypoints, waypoints.Count, segmentCurveDistances, segmentStraightDistance);
+    }
+
     private int currIndx = 0;
 
     void Start()
@@ -820,7 +897,7 @@ public class IRDSWPManager : MonoBehaviour {
 
     {
         Vector3 localTarget = waypointFirst.InverseTransformPoint(waypointSecond.position);
-        float openingAngle = Mathf.Atan2(localTarget.x, localTarget.y) * Mathf.Rad2Deg - 90;
+        float openingAngle = Mathf.Atan2(localTarget.x, localTarget.z) * Mathf.Rad2Deg - 90;
 
         return openingAngle;
     }
