@@ -19,7 +19,7 @@ namespace UnityEngine {
     public static void DontDestroyOnLoad(Object target) { }
     public static Object[] FindObjectsOfType(Type type) {
       if (type == typeof(GameObject) || type == typeof(Object)) return Host.scene.Where(g => g.activeInHierarchy && !g.m_destroyed).ToArray();
-      return Host.scene.Where(g => g.activeInHierarchy && !g.m_destroyed).SelectMany(g => g.components).Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray();
+      Component[] found = Host.scene.Where(g => g.activeInHierarchy && !g.m_destroyed).SelectMany(g => g.components).Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray(); Object[] typed = (Object[])Array.CreateInstance(type, found.Length); Array.Copy(found, typed, found.Length); return typed;
     }
     public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
     public static void Destroy(Object obj) {
@@ -388,7 +388,7 @@ namespace UnityEngine {
       if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
       return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
         || t.Assembly == typeof(Object).Assembly && (t.IsValueType || t == typeof(AnimationCurve) || t == typeof(Events.UnityEvent))
-        || t.IsSerializable && !t.IsGenericType && t.Assembly != typeof(object).Assembly;
+        || t.IsSerializable && !t.IsGenericType && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t);
     }
     static void CopyFields(object from, object to, Dictionary<Object, Object> map, bool all, int depth) {
       foreach (FieldInfo f in Fields(from.GetType(), all)) f.SetValue(to, CopyValue(f.GetValue(from), map, all, depth));

@@ -22,7 +22,8 @@ namespace UnityEngine {
 
     // Nearest hit along a unit direction on enabled box-like colliders (wheel colliders excluded). Colliders of
     // the body 'skip' are passed over. A ray starting inside a box misses it, as in Unity, unless fromInside
-    // (the wheels' cast), where it hits at distance 0 with the normal of the face it came in through.
+    // (the wheels' cast) and the box is static (no body): then it hits at distance 0 with the normal of the face
+    // it came in through, so a wheel sunk into the ground still pushes up rather than letting the body fall through.
     internal static bool Cast(Vector3 origin, Vector3 dir, float maxDistance, Rigidbody skip, bool fromInside, out RaycastHit hitInfo) {
       hitInfo = default(RaycastHit);
       bool found = false;
@@ -35,7 +36,7 @@ namespace UnityEngine {
           Vector3 center, size, point, normal;
           float dist;
           if (!c.LocalBox(out center, out size)) continue;
-          if (!CastBox(c.transform, center, size, origin, dir, fromInside, out dist, out normal)) continue;
+          if (!CastBox(c.transform, center, size, origin, dir, fromInside && c.attachedRigidbody == null, out dist, out normal)) continue;
           if (dist > best || (found && dist == best)) continue;
           point = origin + dir * dist;
           best = dist; found = true;
@@ -200,6 +201,27 @@ namespace UnityEngine {
       return false;
     }
 
+    static Vector3 Mul(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+    static Vector3 Div(Vector3 a, Vector3 b) { return new Vector3(b.x > 1e-9f ? a.x / b.x : 0f, b.y > 1e-9f ? a.y / b.y : 0f, b.z > 1e-9f ? a.z / b.z : 0f); }
+
+    // One Newton step of implicit Euler on the gyroscopic term, in the body's frame (w, I local): stable, and
+    // without it a tilted or tumbling body picks up spin from nothing.
+    static Vector3 Gyroscopic(Vector3 w, Vector3 I, float dt) {
+      if (I.x <= 1e-9f || I.y <= 1e-9f || I.z <= 1e-9f) return w;
+      Vector3 Iw = Mul(I, w), f = Vector3.Cross(w, Iw) * dt;
+      float a = I.x, b = dt * (Iw.z - w.z * I.y), c = dt * (w.y * I.z - Iw.y);
+      float d = dt * (w.z * I.x - Iw.z), e = I.y, g = dt * (Iw.x - w.x * I.z);
+      float h = dt * (Iw.y - w.y * I.x), k = dt * (w.x * I.y - Iw.x), m = I.z;
+      float det = a * (e * m - g * k) - b * (d * m - g * h) + c * (d * k - e * h);
+      if (Math.Abs(det) < 1e-12f) return w;
+      float dx = (f.x * (e * m - g * k) - b * (f.y * m - g * f.z) + c * (f.y * k - e * f.z)) / det;
+      float dy = (a * (f.y * m - g * f.z) - f.x * (d * m - g * h) + c * (d * f.z - f.y * h)) / det;
+      float dz = (a * (e * f.z - f.y * k) - b * (d * f.z - f.y * h) + f.x * (d * k - e * h)) / det;
+      return new Vector3(w.x - dx, w.y - dy, w.z - dz);
+    }
+
+    // Semi-implicit Euler: velocities from this step's forces and torques (through the inertia tensor in the
+    // body's frame), drag, then position and rotation from the new velocities.
     internal void Step(float dt) {
       Vector3 force = m_Force, torque = m_Torque;
       m_Force = Vector3.zero; m_Torque = Vector3.zero;
@@ -208,17 +230,20 @@ namespace UnityEngine {
       Vector3 acc = force / m_Mass;
       if (m_UseGravity) acc += Physics.gravity;
       m_Velocity += acc * dt;
-      Vector3 inertia = inertiaTensor;
-      Vector3 lt = t.InverseTransformDirection(torque);
-      lt = new Vector3(inertia.x > 1e-9f ? lt.x / inertia.x : 0f, inertia.y > 1e-9f ? lt.y / inertia.y : 0f, inertia.z > 1e-9f ? lt.z / inertia.z : 0f);
-      m_AngularVelocity += t.TransformDirection(lt) * dt;
-      m_AngularVelocity = m_AngularVelocity * (1f / (1f + dt * m_AngularDrag));
       m_Velocity = m_Velocity * (1f / (1f + dt * m_Drag));
+      Vector3 inertia = inertiaTensor;
+      Vector3 lw = t.InverseTransformDirection(m_AngularVelocity) + Div(t.InverseTransformDirection(torque), inertia) * dt;
+      m_AngularVelocity = t.TransformDirection(Gyroscopic(lw, inertia, dt));
+      m_AngularVelocity = m_AngularVelocity * (1f / (1f + dt * m_AngularDrag));
       float w = m_AngularVelocity.magnitude;
       if (w > m_MaxAngularVelocity) { m_AngularVelocity = m_AngularVelocity * (m_MaxAngularVelocity / w); w = m_MaxAngularVelocity; }
       Vector3 com = t.position + t.rotation * m_CenterOfMass + m_Velocity * dt;
       Quaternion rot = t.rotation;
-      if (w * dt > 1e-9f) rot = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, m_AngularVelocity / w) * rot;
+      if (w * dt > 1e-9f) {
+        rot = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, m_AngularVelocity / w) * rot;
+        float n = (float)Math.Sqrt(rot.x * rot.x + rot.y * rot.y + rot.z * rot.z + rot.w * rot.w);
+        if (n > 1e-9f) rot = new Quaternion(rot.x / n, rot.y / n, rot.z / n, rot.w / n);
+      }
       t.rotation = rot;
       t.position = com - rot * m_CenterOfMass;
     }

@@ -421,7 +421,7 @@ public class IRDSCarVisuals : MonoBehaviour
                         float skidIntensity = Mathf.Abs(this.wheels[i].SlipVelocity) * 0.07f - this.skidEffectsThreshold;
                         if (skidIntensity > 0f)
                         {
-                            if (elapsed > Time.fixedDeltaTime)
+                            if (this.lastSkidMarkIndex[i] == -1 || elapsed > Time.fixedDeltaTime)
                             {
                                 float directionFactor = Mathf.Clamp(Mathf.Abs(Vector3.Dot(this.wheels[i].WheelVelocity.normalized, this.wheels[i].GetIRDSWheelTransform().forward)), 0.35f, 1f);
                                 this.lastSkidMarkIndex[i] = this.skidmarks.AddSkidMark(hitPoint + skidOffset + this.wheels[i].transform.right * this.wheelOffsets[i],normal, skidIntensity - this.skidMarkThreshold, this.lastSkidMarkIndex[i], tireWidth * directionFactor);
