@@ -20,12 +20,13 @@ public static class Program
         IRDSStatistics stats = RaceScene.Statistics;
         GUIText hint = RaceScene.Camera.HintText;
         Console.WriteLine("{0} race, {1} laps, {2} cars", RaceScene.Manager.raceModes, stats.DefaultTotalLaps, RaceScene.Manager.OpponentsVar.Count);
-        Console.WriteLine("{0,5}  {1,-8} {2,-9} {3,-6} {4}", "time", "hint", "position", "lap", "lap time");
+        Console.WriteLine("{0,5}  {1,-8} {2,-12} {3,-9} {4,-6} {5}", "time", "hint", "car", "position", "lap", "lap time");
         int framesPerSecond = Mathf.RoundToInt(1 / Time.fixedDeltaTime);
         for (int second = 1; second <= MaxSeconds; second++)
         {
             Host.RunFrames(framesPerSecond);
-            Console.WriteLine("{0,4}s  {1,-8} {2,-9} {3,-6} {4}", second, Shown(hint), Shown(stats.PositionValueText), Shown(stats.LapValueText), Shown(stats.LapTimeText));
+            IRDSCarControllerAI current = IRDSStatistics.GetCurrentCar();
+            Console.WriteLine("{0,4}s  {1,-8} {2,-12} {3,-9} {4,-6} {5}", second, Shown(hint), current != null ? current.driverName : "-", Shown(stats.PositionValueText), Shown(stats.LapValueText), Shown(stats.LapTimeText));
             if (AllFinished())
                 break;
         }

@@ -126,6 +126,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 	private Rigidbody body;
 	private IRDSManager manager;
 	private float overtakeOffset;//offset from the racing line, metres to the right
+	private float speedCap;//the most the rules, the pits and the cars ahead let the car carry this step
 	private float lastJumpTime = -100;
 	private int lastSubTrackChecked = -1;
 	private List<IRDSobstaclesInRange> obstacles = new List<IRDSobstaclesInRange>();
@@ -198,8 +199,10 @@ public class IRDSCarControllerAI : MonoBehaviour
 
 	void FixedUpdate()
 	{
+		RaceRules();
 		if (hitObject || isNetworkCar || carInputs == null || navigateTWaypoints == null || navigateTWaypoints.waypoints == null)
 			return;
+		speedCap = float.MaxValue;
 		float speed = carInputs.GetCarSpeed();
 		lookAheadDistance = LookAheadConst + speed * lookAheadFactor;
 		//a player's car: the AI drives only what the assists hand it, and all of it in the pits with the autopilot
@@ -216,9 +219,12 @@ public class IRDSCarControllerAI : MonoBehaviour
 		if (enableDAC)
 			DynamicAI();
 		ChooseSubTrack();
+		Respawn();
+		Pits();
+		Opponents();
 
 		float steer = Steering(speed);
-		float allowedSpeed = AllowedSpeed(speed);
+		float allowedSpeed = Mathf.Min(AllowedSpeed(speed), speedCap);
 		float throttle = 1, brake = 0;
 		if (speed > allowedSpeed)
 		{
@@ -352,6 +358,26 @@ public class IRDSCarControllerAI : MonoBehaviour
 			if (take)
 				navigateTWaypoints.nextTrack = i + 1;
 		}
+	}
+
+	//race modes and cops (shared rules of IRDSManager's race modes)
+	void RaceRules()
+	{
+	}
+
+	//stuck, upside-down and off-track cars are put back on the track
+	void Respawn()
+	{
+	}
+
+	//asks for the pits, keeps the pit-lane speed, stops at its box and is served
+	void Pits()
+	{
+	}
+
+	//other cars: avoiding and overtaking, through the offset from the racing line
+	void Opponents()
+	{
 	}
 
 	//rebuilds what the AI keeps of each opponent, after opponentCars changed
