@@ -1,5 +1,6 @@
 // Stands in for the Unity engine: plain physics: rigid bodies, colliders, wheel colliders and ray casts.
 using System;
+using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -28,10 +29,13 @@ namespace UnityEngine {
       hitInfo = default(RaycastHit);
       bool found = false;
       float best = maxDistance;
-      foreach (Type type in s_CastTypes) {
-        foreach (Object o in Object.FindObjectsOfType(type)) {
-          Collider c = o as Collider;
-          if (c == null || !c.enabled) continue;
+      if (s_CollidersFrame != Host.frameCount || !Application.isPlaying) {
+        s_Colliders = s_CastTypes.SelectMany(type => Object.FindObjectsOfType(type)).Cast<Collider>().ToArray();
+        s_CollidersFrame = Host.frameCount;
+      }
+      {
+        foreach (Collider c in s_Colliders) {
+          if (c == null || !c.enabled || !c.gameObject.activeInHierarchy) continue;
           if (skip != null && c.attachedRigidbody == skip) continue;
           Vector3 center, size, point, normal;
           float dist;
@@ -45,6 +49,8 @@ namespace UnityEngine {
       }
       return found;
     }
+    static Collider[] s_Colliders;
+    static int s_CollidersFrame = -1;
     static readonly Type[] s_CastTypes = { typeof(BoxCollider), typeof(MeshCollider), typeof(CapsuleCollider) };
 
     static bool CastBox(Transform t, Vector3 center, Vector3 size, Vector3 origin, Vector3 dir, bool fromInside, out float dist, out Vector3 normal) {
