@@ -161,8 +161,14 @@ namespace UnityEngine {
       m_active = value;
       if (Application.isPlaying && was != activeInHierarchy) Host.Activate(this, !was);
     }
-    public T GetComponent<T>() { return components.Where(c => !c.m_destroyed).OfType<T>().FirstOrDefault(); }
-    public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c)); }
+    public T GetComponent<T>() {
+      foreach (Component c in components) if (!c.m_destroyed && c is T t) return t;
+      return default(T);
+    }
+    public Component GetComponent(Type type) {
+      foreach (Component c in components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
+      return null;
+    }
     public T[] GetComponentsInChildren<T>() {
       List<T> list = new List<T>();
       Collect(transform, list);

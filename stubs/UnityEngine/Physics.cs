@@ -30,26 +30,40 @@ namespace UnityEngine {
       bool found = false;
       float best = maxDistance;
       if (s_CollidersFrame != Host.frameCount || !Application.isPlaying) {
-        s_Colliders = s_CastTypes.SelectMany(type => Object.FindObjectsOfType(type)).Cast<Collider>().ToArray();
+        s_Colliders = s_CastTypes.SelectMany(type => Object.FindObjectsOfType(type)).Cast<Collider>()
+          .Where(c => c.enabled).Select(c => new CastEntry { collider = c, body = c.attachedRigidbody, bounds = c.bounds }).ToArray();
         s_CollidersFrame = Host.frameCount;
       }
-      {
-        foreach (Collider c in s_Colliders) {
-          if (c == null || !c.enabled || !c.gameObject.activeInHierarchy) continue;
-          if (skip != null && c.attachedRigidbody == skip) continue;
-          Vector3 center, size, point, normal;
-          float dist;
-          if (!c.LocalBox(out center, out size)) continue;
-          if (!CastBox(c.transform, center, size, origin, dir, fromInside && c.attachedRigidbody == null, out dist, out normal)) continue;
-          if (dist > best || (found && dist == best)) continue;
-          point = origin + dir * dist;
-          best = dist; found = true;
-          hitInfo = new RaycastHit(c, point, normal, dist);
-        }
+      foreach (CastEntry e in s_Colliders) {
+        Collider c = e.collider;
+        if (c == null || !c.enabled || !c.gameObject.activeInHierarchy) continue;
+        if (skip != null && e.body == skip) continue;
+        if (!Near(e.bounds, origin, dir, best)) continue;
+        Vector3 center, size, point, normal;
+        float dist;
+        if (!c.LocalBox(out center, out size)) continue;
+        if (!CastBox(c.transform, center, size, origin, dir, fromInside && e.body == null, out dist, out normal)) continue;
+        if (dist > best || (found && dist == best)) continue;
+        point = origin + dir * dist;
+        best = dist; found = true;
+        hitInfo = new RaycastHit(c, point, normal, dist);
       }
       return found;
     }
-    static Collider[] s_Colliders;
+    struct CastEntry { public Collider collider; public Rigidbody body; public Bounds bounds; }
+    // Whether the ray passes within a metre of the collider's world bounds of this frame.
+    static bool Near(Bounds b, Vector3 origin, Vector3 dir, float maxDistance) {
+      Vector3 min = b.min - Vector3.one, max = b.max + Vector3.one;
+      float[] o = { origin.x, origin.y, origin.z }, d = { dir.x, dir.y, dir.z }, lo = { min.x, min.y, min.z }, hi = { max.x, max.y, max.z };
+      float enter = 0, exit = maxDistance;
+      for (int i = 0; i < 3; i++) {
+        if (Math.Abs(d[i]) < 1e-9f) { if (o[i] < lo[i] || o[i] > hi[i]) return false; continue; }
+        float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
+        enter = Math.Max(enter, Math.Min(t1, t2)); exit = Math.Min(exit, Math.Max(t1, t2));
+      }
+      return enter <= exit;
+    }
+    static CastEntry[] s_Colliders;
     static int s_CollidersFrame = -1;
     static readonly Type[] s_CastTypes = { typeof(BoxCollider), typeof(MeshCollider), typeof(CapsuleCollider) };
 

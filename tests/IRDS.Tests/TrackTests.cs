@@ -1,0 +1,70 @@
+using UnityEngine;
+using Xunit;
+
+// Jobs 3 and 4: the track data processed as the editor does it, and a car following the waypoints.
+public class TrackTests
+{
+    [Fact]
+    public void ProcessingGivesDistancesRadiiAndNearestTrackLimits()
+    {
+        RaceScene.Build(new RaceScene.Options { aiCars = 0 });
+        IRDSWPManager track = RaceScene.WaypointManager;
+        float[] distance = track.SegmentDistanceFromStart1;
+        float a = Mathf.Asin((RaceScene.WideRadius - RaceScene.TightRadius) / RaceScene.CentreDistance);
+        float length = 2 * RaceScene.CentreDistance * Mathf.Cos(a) + RaceScene.WideRadius * (Mathf.PI + 2 * a) + RaceScene.TightRadius * (Mathf.PI - 2 * a);
+
+        Assert.False(track.dataNotProcessed);
+        Assert.Equal(60, track.numsegments);
+        for (int i = 1; i < distance.Length; i++)
+            Assert.True(distance[i] > distance[i - 1]);
+        Assert.InRange(distance[59] + Vector3.Distance(track.waypointsSerialized[59].position, track.waypointsSerialized[0].position), 0.97f * length, length);
+        float straight = track.radius1[3], wide = track.radius1[21], tight = track.radius1[51];
+        Assert.InRange(tight, 20, 30);
+        Assert.True(tight < wide && wide < straight);
+        for (int i = 0; i < 59; i++)
+        {
+            Assert.Equal(i, track.currentWaypointLeft1[i]);
+            Assert.Equal(i, track.currentWaypointRight1[i]);
+        }
+    }
+
+    static void MoveTo(Transform car, Transform waypoint, float ahead, int frames)
+    {
+        car.position = waypoint.position + waypoint.forward * ahead + Vector3.up * 0.5f;
+        car.rotation = waypoint.rotation;
+        Host.RunFrames(frames);
+    }
+
+    [Fact]
+    public void ACarMovedAlongTheLineCountsLapsGoesBackAndSeesTheWrongWay()
+    {
+        RaceScene.Build(new RaceScene.Options { aiCars = 0, aiDemo = false, laps = 5 });
+        Host.Play();
+        while (!IRDSStatistics.GetCanRace())
+            Host.Frame();
+        IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar[0];
+        IRDSNavigateTWaypoints navigation = car.GetNavigateTWaypoints();
+        car.GetComponent<Rigidbody>().isKinematic = true;
+        System.Collections.Generic.List<Transform> line = RaceScene.WaypointManager.waypointsSerialized;
+
+        for (int lap = 0; lap < 2; lap++)
+            for (int i = 0; i < line.Count; i++)
+                MoveTo(car.transform, line[i], 1, 3);
+        MoveTo(car.transform, line[0], 1, 3);
+
+        Assert.Equal(3, car.GetLap());
+        Assert.True(car.fastestLapTime > 0);
+        Assert.InRange(car.GetTotalTime(), 2 * 60 * 3 * Time.fixedDeltaTime - 0.1f, Time.time - IRDSStatistics.raceStartTime);
+
+        MoveTo(car.transform, line[10], 1, 20);
+        int next = navigation.NextWaypoint;
+        for (int i = 9; i >= 5; i--)
+            MoveTo(car.transform, line[i], 1, 10);
+        Assert.True(navigation.NextWaypoint < next);
+        Assert.False(car.wrongWay);
+
+        car.transform.rotation = line[5].rotation * Quaternion.Euler(0, 180, 0);
+        Host.Frame();
+        Assert.True(car.wrongWay);
+    }
+}
