@@ -664,7 +664,7 @@ public class IRDSPlaceCars : MonoBehaviour
                     if (!myLevelLoadVariables.spawnCopsAtRandomPos)//if the cops are placed on the grid normaly
                     {
                         //force used position
-                        usedGridPosition[randomGridList[playerCounts + aiCarsPlaced]] = true;
+                        usedGridPosition[randomGridList[playerCounts + myIndexNumber + 1]] = true;
                     }
 
                     GameObject tempObj = null;//temp car
@@ -819,7 +819,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
                     tempAI2.enabled = true;//enable the IA and the damage stats
                     tempAI2.myPitNumber = pitNumber;//according to the class, set the pit number on all the other cars
-                    tempAI2.myGridPosition = randomGridList[(playerCounts + aiCarsPlaced - 1 < 0) ? 0 : playerCounts + aiCarsPlaced - 1];//the next grid position
+                    tempAI2.myGridPosition = randomGridList[(playerCounts + myIndexNumber + 1 < 0) ? 0 : playerCounts + myIndexNumber + 1];//the next grid position
                     tempAI2.threeWideStyle = myLevelLoadVariables.threeWideStyle;
                     tempAI2.captureTheFlagHitStrength = myLevelLoadVariables.captureTheFlagHitStrength;
 
@@ -2075,7 +2075,7 @@ public class IRDSPlaceCars : MonoBehaviour
         {
             if (car.GetInstanceID() != data.GetInstanceID())
             {
-                hasCarAtTaht = data.opponentCars.Remove(car);
+                hasCarAtTaht |= data.opponentCars.Remove(car);
                 data.UpdateOppQuantity();//update the racing line for the cars, so they know about the removed neighbors
             }
         }
@@ -2123,7 +2123,7 @@ public class IRDSPlaceCars : MonoBehaviour
         {
             if (car.GetInstanceID() != data.GetInstanceID())
             {
-                hasCarAtTaht = data.opponentCars.Remove(car);
+                hasCarAtTaht |= data.opponentCars.Remove(car);
                 data.UpdateOppQuantity();//update the racing line for the cars, so they know about the removed neighbors
             }
         }
