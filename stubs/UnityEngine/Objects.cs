@@ -258,6 +258,7 @@ namespace UnityEngine {
       scene.Clear(); toDestroy.Clear(); awoken.Clear(); started.Clear(); Resources.assets.Clear();
       Application.isPlaying = false;
       Time.m_time = Time.m_levelLoad = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f; frameCount = 0;
+      Physics.gravity = new Vector3(0, -9.81f, 0);
     }
 
     // Enters play mode: Awake and OnEnable for every active object of the scene.
