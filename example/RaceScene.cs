@@ -215,7 +215,8 @@ public static class RaceScene
         paths.folderName = "Cars";
         paths.preloadedCarsPath = carPaths;
         LevelLoad.preloadedCarsPath.Add(paths);
-        List<DriversSettings> settings = new List<DriversSettings> { new DriversSettings() };
+        //corner speeds within what the example car's tyres hold (about 1.1 g)
+        List<DriversSettings> settings = new List<DriversSettings> { new DriversSettings { CorneringSpeedFactorMin = 0.9f, CorneringSpeedFactorMax = 1 } };
         settings.AddRange(options.extraDriversSettings);
         LevelLoad.driverSettings = settings.ToArray();
         LevelLoad.automaticGearShifting = true;

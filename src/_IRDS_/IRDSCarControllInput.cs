@@ -571,7 +571,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 					float exceeding = Mathf.Abs (Wheels [i].CurrentSlipRatio / Wheels [i].MaxSlipRatio)*(1-absSlip);
 					if (exceeding > 1 && carSpeed>6 && brake>0) {
 						absTriggered = true;
-						brake = 0;
+						actualBrake = 0;
 					}
 				}
 			}

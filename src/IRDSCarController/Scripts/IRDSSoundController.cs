@@ -416,7 +416,7 @@ public class IRDSSoundController : MonoBehaviour
                     {
                         StartEngineSound();
                     }
-                    startedEngine = true;
+                    startedEngine = startingEngine = true;
 
                 }else if(!drivetrain.startEngine)
                 {

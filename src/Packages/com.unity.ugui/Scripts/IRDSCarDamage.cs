@@ -494,7 +494,7 @@ public class IRDSCarDamage : MonoBehaviour {
 		Matrix4x4 invertedTransform = thisTransform.worldToLocalMatrix;
 
 		Vector3 origPos = invertedTransform.MultiplyPoint3x4(originPos);
-		Vector3 localForce = invertedTransform.MultiplyPoint3x4(force);
+		Vector3 localForce = invertedTransform.MultiplyVector(force);
 		
 		Vector3 noise = Random.onUnitSphere * maxNoiseDeform;
 		

@@ -521,7 +521,7 @@ public class IRDSDrivetrain : MonoBehaviour
                 {
                     engineAngularVelocity = (revLimiterRPM / 9.549296f) * 0.95f;//9.549296 -> constant for converting rad/s to rpm
                 }
-                engineAngularVelocity += engineAcceleration * Time.deltaTime;
+                engineAngularVelocity = Mathf.Max(0, engineAngularVelocity + engineAcceleration * Time.deltaTime);
                 for (int j = 0; j < Wheels.Length; j++)
                 {
                     Wheels[j].ExtraInertia = 0f;

@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Job 17: the sound of the example's car (IRDSSoundController), its prefab given clips.
+public class SoundTests
+{
+    // The car with every clip of the sound controller, extra clips played by the given events, and a turbo.
+    static IRDSSoundController PlaceCar(params IRDSSoundController.IRDSAudioEvents[] extraEvents)
+    {
+        IRDSCarControllInput car = CarControlTests.PlaceCar(prefab =>
+        {
+            IRDSSoundController sound = prefab.GetComponent<IRDSSoundController>();
+            sound.engineClip = new AudioClip(1);
+            sound.skidClip = new AudioClip(1);
+            sound.turboClip = new AudioClip(1);
+            sound.blowOffValveClip = new AudioClip(0.5f);
+            sound.gearsClip = new AudioClip(0.3f);
+            sound.gravelClip = new AudioClip(1);
+            sound.crashClip = new AudioClip(0.2f);
+            sound.crashHardClip = new AudioClip(0.2f);
+            sound.backFireClip = new AudioClip(0.3f);
+            sound.startEngine = new AudioClip(0.8f);
+            sound.wind = new AudioClip(1);
+            sound.breakSound = new AudioClip(1);
+            sound.grass = new AudioClip(1);
+            sound.scratch = new AudioClip(1);
+            sound.policeSiren = new AudioClip(1);
+            foreach (IRDSSoundController.IRDSAudioEvents e in extraEvents)
+                sound.extraAudioClips.Add(new IRDSSoundController.IRDSAudioClips { audio = new AudioClip(0.5f), audioName = e.ToString(), events = new List<IRDSSoundController.IRDSAudioEvents> { e } });
+            prefab.GetComponent<IRDSDrivetrain>().TurboPsi = 10;
+        });
+        return car.GetComponent<IRDSSoundController>();
+    }
+
+    static int PlayedByEvent(IRDSSoundController sound, IRDSSoundController.IRDSAudioEvents e)
+    {
+        return sound.extraAudioClips.Find(clip => clip.events.Contains(e)).source.oneShots.Count;
+    }
+
+    [Fact]
+    public void EngineSoundsFollowRpmAndThrottleAndPlayOnStartBackfireBlowOffAndShifting()
+    {
+        IRDSSoundController sound = PlaceCar(IRDSSoundController.IRDSAudioEvents.StartEngine, IRDSSoundController.IRDSAudioEvents.Backfire, IRDSSoundController.IRDSAudioEvents.Shifting);
+        IRDSCarControllInput car = sound.GetComponent<IRDSCarControllInput>();
+        IRDSDrivetrain drivetrain = car.GetDrivetrain();
+        AudioSource engine = sound.GetEngineSource(), turbo = sound.GetTurboSource();
+        Host.RunFrames(60);
+        Assert.Equal(new[] { sound.startEngine }, sound.GetStartEngineSource().oneShots);
+        Assert.Equal(1, PlayedByEvent(sound, IRDSSoundController.IRDSAudioEvents.StartEngine));
+        Assert.Equal(sound.engineMinPitch + sound.engineMaxPitch * drivetrain.Rpm / drivetrain.MaxRpm, engine.pitch, 4);
+        float idlePitch = engine.pitch, idleVolume = engine.volume;
+
+        //full throttle in first gear at speed: revs, pitch and volume rise and the turbo spools; lifting off backfires and blows off
+        drivetrain.currentGear = drivetrain.gearWanted = 2;
+        CarControlTests.Launch(car, 17);
+        car.inputTorque = 1;
+        Host.RunFrames(14);
+        Assert.True(engine.pitch > idlePitch + 0.5f);
+        Assert.True(engine.volume > idleVolume);
+        Assert.True(turbo.volume > 0.5f);
+        car.inputTorque = 0;
+        Host.RunFrames(15);
+        Assert.True(turbo.volume < 0.5f);
+        Assert.Contains(sound.backFireClip, sound.GetBackFireSource().oneShots);
+        Assert.True(PlayedByEvent(sound, IRDSSoundController.IRDSAudioEvents.Backfire) > 0);
+        Assert.Contains(sound.blowOffValveClip, sound.GetBlowOffValveSource().oneShots);
+
+        Assert.Empty(sound.GetGearsSource().oneShots);
+        car.shiftUp();
+        Host.RunFrames(10);
+        Assert.Contains(sound.gearsClip, sound.GetGearsSource().oneShots);
+        Assert.True(PlayedByEvent(sound, IRDSSoundController.IRDSAudioEvents.Shifting) > 0);
+
+        car.activatePoliceSiren = true;
+        Host.Frame();
+        Assert.Equal(sound.policeSirenVolume, sound.policeSirenSource.volume);
+    }
+
+    [Fact]
+    public void BrakesSkidWindAndGrassSoundWithTheCarAndTheBrakingEventPlaysItsClip()
+    {
+        IRDSSoundController sound = PlaceCar(IRDSSoundController.IRDSAudioEvents.Braking);
+        IRDSCarControllInput car = sound.GetComponent<IRDSCarControllInput>();
+        Host.RunFrames(20);
+
+        //braking hard on the track without ABS: brakes, skidding tyres and the wind
+        car.absEnable = false;
+        CarControlTests.Launch(car, 20);
+        car.brake = 1;
+        Host.RunFrames(10);
+        Assert.True(sound.breakSoundSource.volume > 0.2f);
+        Assert.True(sound.GetSkidSource().volume > 0.2f);
+        Assert.True(sound.windSource.volume > 0);
+        Assert.True(PlayedByEvent(sound, IRDSSoundController.IRDSAudioEvents.Braking) > 0);
+        Assert.Equal(0, sound.grassSource.volume);
+
+        //rolling on the grass beside the track
+        car.brake = 0;
+        car.transform.position += car.transform.right * 20;
+        CarControlTests.Launch(car, 20);
+        float grass = 0;
+        for (int i = 0; i < 10; i++)
+        {
+            Host.Frame();
+            grass = Mathf.Max(grass, sound.grassSource.volume);
+        }
+        Assert.True(grass > 0.5f);
+        Assert.Equal(0, sound.GetSkidSource().volume);
+    }
+}
