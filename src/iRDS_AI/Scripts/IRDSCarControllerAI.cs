@@ -126,6 +126,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 	private Rigidbody body;
 	private IRDSManager manager;
 	private float overtakeOffset;//offset from the racing line, metres to the right
+	private float wheelBase;//from the front to the rear wheels
 	private float speedCap;//the most the rules, the pits and the cars ahead let the car carry this step
 	private float lastJumpTime = -100;
 	private int lastSubTrackChecked = -1;
@@ -193,16 +194,28 @@ public class IRDSCarControllerAI : MonoBehaviour
 					opponentCars.Add(car);
 		}
 		UpdateOppQuantity();
+		float front = 0, rear = 0;
+		foreach (IRDSWheel wheel in GetComponentsInChildren<IRDSWheel>())
+		{
+			front = Mathf.Max(front, transform.InverseTransformPoint(wheel.transform.position).z);
+			rear = Mathf.Min(rear, transform.InverseTransformPoint(wheel.transform.position).z);
+		}
+		wheelBase = front > rear ? front - rear : BY / 2;
 		for (int i = 0; i < BB.Length && navigateTWaypoints != null && i < navigateTWaypoints.waypoints.Count; i++)
 			BB[i] = GetMaxSpeed(i, navigateTWaypoints.radius[i], ref navigateTWaypoints.waypoints, ref navigateTWaypoints.bankedAngle);
+		//the fuel and tyres a pit stop serves the car back to
+		startFuel = drivetrain != null && drivetrain.fuelTankBody != null ? drivetrain.fuelTankBody.mass : 0;
+		startGrip = new Vector2[carInputs != null && carInputs.GetIRDSWheels() != null ? carInputs.GetIRDSWheels().Length : 0];
+		for (int i = 0; i < startGrip.Length; i++)
+			startGrip[i] = new Vector2(carInputs.GetIRDSWheels()[i].TireBCoefficients[2], carInputs.GetIRDSWheels()[i].TireACoefficients[2]);
 	}
 
 	void FixedUpdate()
 	{
+		speedCap = float.MaxValue;
 		RaceRules();
 		if (hitObject || isNetworkCar || carInputs == null || navigateTWaypoints == null || navigateTWaypoints.waypoints == null)
 			return;
-		speedCap = float.MaxValue;
 		float speed = carInputs.GetCarSpeed();
 		lookAheadDistance = LookAheadConst + speed * lookAheadFactor;
 		//a player's car: the AI drives only what the assists hand it, and all of it in the pits with the autopilot
@@ -256,7 +269,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		if (carInputs.auto1)
 		{
 			carInputs.setBrakeInput(brake);
-			carInputs.setHandBrakeInput(0);
+			carInputs.setHandBrakeInput(inPitLane && pitStopTime >= 0 ? 1 : 0);
 		}
 		if (!overrideNitroInput && carInputs.auto3)
 			carInputs.activateNitro = throttle >= 1 && allowedSpeed >= carInputs.GetTopSpeed() / 3.6f;
@@ -267,18 +280,32 @@ public class IRDSCarControllerAI : MonoBehaviour
 	//steering for Nav's look-ahead waypoint, plus the overtaking offset
 	float Steering(float speed)
 	{
-		Transform waypoint = navigateTWaypoints.waypoints[navigateTWaypoints.CurrentWaypoint];
-		Vector3 target = transform.InverseTransformPoint(waypoint.position + waypoint.right * overtakeOffset);
-		float angle = Mathf.Atan2(target.x, target.z) * Mathf.Rad2Deg;
-		float steer = angle / Mathf.Max(carInputs.maxSteerAngle, 1) * speedSteeringFactor;
+		//in the pit lane Nav holds CurrentWaypoint where the lane leaves and leads by PitWaypoint
+		Transform waypoint = inPitLane ? IRDSWPManager.pitWaypoints[navigateTWaypoints.PitWaypoint] : LookAheadWaypoint();
+		Vector3 target = transform.InverseTransformPoint(copTarget != null ? copTarget.transform.position : waypoint.position + waypoint.right * (inPitLane ? 0 : overtakeOffset));
+		//pursuit: the wheel angle that puts the car on an arc through the target, sharpened by speedSteeringFactor
+		float wheelAngle = Mathf.Atan(speedSteeringFactor * wheelBase * Mathf.Sin(Mathf.Atan2(target.x, target.z)) / Mathf.Max(target.magnitude, 1)) * Mathf.Rad2Deg;
+		float steer = wheelAngle / Mathf.Max(carInputs.maxSteerAngle, 1);
 		if (humanError != 0)
 			steer += UnityEngine.Random.Range(-humanError, humanError);
 		return Mathf.Clamp(steer, -1, 1);
 	}
 
+	//Nav's CurrentWaypoint, or, where a bend turns it past the car's side, the first waypoint before it lookAheadDistance away
+	Transform LookAheadWaypoint()
+	{
+		List<Transform> waypoints = navigateTWaypoints.waypoints;
+		for (int i = navigateTWaypoints.NextWaypoint; i != navigateTWaypoints.CurrentWaypoint; i = (i + 1) % waypoints.Count)
+			if (Vector3.Distance(waypoints[i].position, transform.position) >= lookAheadDistance)
+				return waypoints[i];
+		return waypoints[navigateTWaypoints.CurrentWaypoint];
+	}
+
 	//the speed the car may carry now, to be able to brake for every waypoint ahead
 	float AllowedSpeed(float speed)
 	{
+		if (inPitLane)
+			return float.MaxValue;//Nav's NextWaypoint counts pit-lane waypoints there; the pits cap the speed
 		List<Transform> waypoints = navigateTWaypoints.waypoints;
 		float deceleration = Mathf.Max(aggressivenessOnBrake, 0.1f) * -Physics.gravity.y;
 		float brakingDistance = speed * speed / (2 * deceleration) + lookAheadDistance;
@@ -293,7 +320,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			if (index < BB.Length && BB[index] > 0)
 				allowed = Mathf.Min(allowed, Mathf.Sqrt(BB[index] * BB[index] + 2 * deceleration * Mathf.Max(distance - BY, 0)));
 		}
-		return allowed;
+		return copTarget != null ? allowed * copAgressivenessMultiplier : allowed;
 	}
 
 	public float GetMaxSpeed(int index, float radius, ref List<Transform> waypoints, ref float[] bankedAngle)
@@ -361,24 +388,285 @@ public class IRDSCarControllerAI : MonoBehaviour
 	}
 
 	//race modes and cops (shared rules of IRDSManager's race modes)
+	private IRDSCarControllerAI copTarget;//the car a cop chases
+	private bool atCheckPoint;//passing the next checkpoint or speed trap
 	void RaceRules()
 	{
+		IRDSStatistics stats = IRDSStatistics.mainInstance;
+		if (manager == null || stats == null || !IRDSStatistics.GetCanRace())
+		{
+			//what each car has at the start
+			checkPointTimeLeft = manager != null ? manager.checkPointStartTime : 0;
+			lastManStandingTimeLeft = manager != null ? manager.lastManStandingCounterTime : 0;
+			return;
+		}
+		float raceTime = Time.time - IRDSStatistics.raceStartTime;
+		List<IRDSCarControllerAI> drivers = stats.GetAllDriversList();
+		if (hitObject && manager.raceModes == IRDSManager.RaceModes.CaptureTheFlag)
+		{
+			//the flag: the first car whose centre comes within its length takes it, and the flag rides on the holder
+			IRDSCarControllerAI holder = opponentCars.Find(car => car != null && car.haveTheFlag);
+			if (holder == null)
+				holder = opponentCars.Find(car => car != null && !car.hitObject && Vector3.Distance(car.GetCenter().position, transform.position) < car.GetCarDepth());
+			if (holder != null)
+			{
+				holder.haveTheFlag = true;
+				transform.position = holder.GetCenter().position + Vector3.up * holder.GetCarInputs().carSize.size.y;
+			}
+		}
+		if (hitObject || endRace)
+		{
+			copTarget = null;//a finished car drives on
+			return;
+		}
+		if (manager.raceModes == IRDSManager.RaceModes.LastManStanding && drivers.Contains(this))
+		{
+			//each lap of the leader, or each lastManStandingCounterTime seconds, the last car still racing is out and keeps its place; the last car in wins
+			List<IRDSCarControllerAI> racing = drivers.FindAll(car => !car.GetEndRace());
+			int outCount = drivers.FindAll(car => car.GetEndRace() && car.GetLap() <= IRDSStatistics.TotalLaps).Count, due = 0;
+			foreach (IRDSCarControllerAI car in drivers)
+				due = Mathf.Max(due, car.GetLap() - 1);
+			if (manager.lastManStandingIsByTime)
+			{
+				lastManStandingTimeLeft = manager.lastManStandingCounterTime - raceTime % manager.lastManStandingCounterTime;
+				due = Mathf.FloorToInt(raceTime / manager.lastManStandingCounterTime);
+			}
+			racing.Sort((a, b) => a.GetPosition().CompareTo(b.GetPosition()));
+			if ((outCount < due && racing[racing.Count - 1] == this) || outCount == drivers.Count - 1)
+			{
+				racePosition = drivers.Count - outCount;
+				endRace = true;
+			}
+		}
+		List<IRDSCheckPoints> checkPoints = manager.WaypointManager != null ? manager.WaypointManager.checkPoints : null;
+		bool checkPointsMode = manager.raceModes == IRDSManager.RaceModes.CheckPoints;
+		if ((checkPointsMode || manager.raceModes == IRDSManager.RaceModes.SpeedTrap) && checkPoints != null && checkPoints.Count > 0 && drivers.Contains(this) && navigateTWaypoints != null)
+		{
+			//passing the next checkpoint (inside its collider, or past its waypoint) adds its extra time, a speed trap the car's speed; then the following one is next
+			IRDSCheckPoints checkPoint = checkPoints[currentCheckPoint % checkPoints.Count];
+			bool passing = (checkPoint.thisCollider != null && checkPoint.thisCollider.bounds.Contains(GetCenter().position)) || GetCurrentWaypointS() == (checkPoint.myCheckPointWaypoint + 1) % navigateTWaypoints.waypoints.Count;
+			if (passing && !atCheckPoint)
+			{
+				if (checkPointsMode)
+					checkPointTimeLeft += checkPoint.checkPointExtraTime;
+				else
+					speedTrapPoints += carInputs.GetCarSpeed();
+				currentCheckPoint = (currentCheckPoint + 1) % checkPoints.Count;
+			}
+			atCheckPoint = passing;
+			//the checkpoint time counts down; at 0 the car is out
+			if (checkPointsMode && (checkPointTimeLeft = Mathf.Max(checkPointTimeLeft - Time.deltaTime, 0)) == 0)
+				endRace = true;
+		}
+		if (!copMode)
+			return;
+		//cops: the flag holder, or a racer within copLockOnDistance, is the target; it is dropped further than copLockOnDistance + copBrakeRange (never the flag holder), or finished
+		if (copTarget != null && (copTarget.GetEndRace() || (!copTarget.haveTheFlag && (copTarget.copMode || Vector3.Distance(copTarget.transform.position, transform.position) > copLockOnDistance + copBrakeRange))))
+			copTarget = null;
+		foreach (IRDSCarControllerAI car in opponentCars)
+			if (car != null && !car.hitObject && car.GetCarInputs() != null && !car.GetEndRace() && (car.haveTheFlag || (copTarget == null && !car.copMode && Vector3.Distance(car.transform.position, transform.position) < copLockOnDistance)))
+				copTarget = car;
+		if (copTarget == null)
+		{
+			speedCap = copPatrolSpeed;//patrols the racing line
+			return;
+		}
+		//it steers for the target (Steering) at up to copAgressivenessMultiplier times its usual speed (AllowedSpeed), braking when faster than it inside copBrakeRange
+		Vector3 toTarget = copTarget.GetCenter().position - GetCenter().position;
+		float targetSpeed = copTarget.GetCarInputs().GetCarSpeed();
+		if (toTarget.magnitude < copBrakeRange && carInputs.GetCarSpeed() > targetSpeed)
+			speedCap = targetSpeed;
+		//a cop that hits the flag holder ahead of it at a closing speed above captureTheFlagHitStrength takes the flag
+		if (copTarget.haveTheFlag && toTarget.magnitude < GetCarDepth() && Vector3.Dot(transform.forward, toTarget) > 0
+			&& Vector3.Dot(body.velocity - copTarget.body.velocity, toTarget.normalized) > captureTheFlagHitStrength)
+		{
+			copTarget.haveTheFlag = false;
+			haveTheFlag = true;
+		}
 	}
 
 	//stuck, upside-down and off-track cars are put back on the track
+	private float stuckTime, offTrackTime;//how long the car has been stuck, and off the track or upside down
+	private Vector3 lastOnTrackPosition;
 	void Respawn()
 	{
+		bool off = !carInputs.GetOnTrack() || transform.up.y < 0;
+		if (!off)
+			lastOnTrackPosition = transform.position;
+		//not in the pits, where a car stops at its box; stuck only counts once the race has started
+		stuckTime = carInputs.GetCarSpeed() < 1 && IRDSStatistics.GetCanRace() && !navigateTWaypoints.onPits ? stuckTime + Time.deltaTime : 0;
+		offTrackTime = off && !navigateTWaypoints.onPits ? offTrackTime + Time.deltaTime : 0;
+		if (!respawn || (carInputs.carPilot && !alwaysRespawn) || (stuckTime < unstuckTime && offTrackTime < respawnTimer))
+			return;
+		//at its waypoint or where it left the track, above it, facing along the racing line
+		Transform waypoint = navigateTWaypoints.waypoints[GetCurrentWaypointS()];
+		transform.rotation = waypoint.rotation;
+		transform.position = (respawnAtWP ? waypoint.position : lastOnTrackPosition) + Vector3.up * respawnHeight;
+		if (body != null)
+		{
+			body.velocity = transform.forward * respawnSpeed;
+			body.angularVelocity = Vector3.zero;
+		}
+		stuckTime = offTrackTime = 0;
+		ResetOvertakeOffsets();
 	}
 
 	//asks for the pits, keeps the pit-lane speed, stops at its box and is served
+	private float startFuel, pitStopTime = -1, pitServiceTime = 3;//the fuel tank's mass at the start; since when the car is held at its box
+	private Vector2[] startGrip;//each wheel's longitudinal and lateral stiffness at the start
+	private bool inPitLane;//Nav drives the pit lane: it leads by PitWaypoint
 	void Pits()
 	{
+		IRDSWheel[] wheels = carInputs.GetIRDSWheels();
+		Rigidbody tank = drivetrain != null ? drivetrain.fuelTankBody : null;
+		//an AI car asks for the pits when a worn tyre's grip or its fuel left falls under its setting
+		bool low = tank != null && startFuel > 0 && tank.mass / startFuel < fuelLoadPercentage;
+		for (int i = 0; wheels != null && i < wheels.Length; i++)
+			low |= wheels[i].WearEnabled && wheels[i].TireBCoefficients[2] / wheels[i].InitialBStiffness < tyreChangePercentage;
+		if (low && !alreadyPit && !carInputs.carPilot && manager != null && manager.WaypointManager != null && manager.WaypointManager.hasPitLane)
+			carInputs.SetGoPits(true);
+		//Nav's pit branch: it holds CurrentWaypoint where the lane leaves, and is in the lane once onPits
+		bool pitBranch = carInputs.GetGoPits() && carInputs.GetDrivetrain() != null && navigateTWaypoints.currentTrack == 0 && navigateTWaypoints.CurrentWaypoint == IRDSWPManager.segmentTotalStatic;
+		inPitLane = pitBranch && navigateTWaypoints.onPits;
+		if (!pitBranch)
+			return;
+		//a little under the pit-lane limit (the throttle answers late), braking for it before the lane (Nav's lane starts past the waypoint before segmentTotal)
+		float deceleration = Mathf.Max(aggressivenessOnBrake, 0.1f) * -Physics.gravity.y / 2, pitSpeed = 0.95f * IRDSWPManager.GetPitMaxSpeed();
+		List<Transform> line = navigateTWaypoints.waypoints;
+		float toLane = inPitLane ? 0 : -line[(IRDSWPManager.segmentTotalStatic + line.Count - 1) % line.Count].InverseTransformPoint(GetCenter().position).z;
+		speedCap = Mathf.Min(speedCap, Mathf.Sqrt(pitSpeed * pitSpeed + 2 * deceleration * Mathf.Max(toLane, 0)));
+		if (!inPitLane || driveThroughPits || alreadyPit)
+			return;
+		//stops at its box, held there by the handbrake while it is served, and drives on
+		//(under 1 m/s the automatic gearbox takes the brake for reverse: there the brake is left off)
+		float toBox = -IRDSWPManager.pitWaypoints[Mathf.Clamp(GetMyPit(), 0, IRDSWPManager.pitWaypoints.Count - 1)].InverseTransformPoint(GetCenter().position).z;
+		speedCap = Mathf.Min(speedCap, Mathf.Max(Mathf.Sqrt(2 * deceleration * Mathf.Max(toBox, 0)), carInputs.GetCarSpeed() < 1 ? carInputs.GetCarSpeed() : 0));
+		bool atBox = toBox <= 1 && carInputs.GetCarSpeed() < 1;
+		pitStopTime = atBox ? (pitStopTime < 0 ? Time.time : pitStopTime) : -1;
+		if (!atBox || Time.time - pitStopTime < pitServiceTime)
+			return;
+		if (tank != null)
+			tank.mass = startFuel;
+		for (int i = 0; wheels != null && i < wheels.Length && i < startGrip.Length; i++)
+		{
+			wheels[i].TireBCoefficients[2] = startGrip[i].x;
+			wheels[i].TireACoefficients[2] = startGrip[i].y;
+		}
+		alreadyPit = true;
+		pitStopTime = -1;
 	}
 
 	//other cars: avoiding and overtaking, through the offset from the racing line
+	//(lateral positions in metres right of the racing line; the increments are fractions of the track's half-width per physics step)
 	void Opponents()
 	{
+		IRDSNavigateTWaypoints nav = navigateTWaypoints;
+		int n = obstacles.Count, last = nav.waypoints.Count - 1, target = -1;
+		if (nav.onPits || nav.SegmentDistanceFromStart == null || last < 1)
+			return;
+		float trackLength = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
+		float myLat = nav.RelativeWaypointPositionPrevious.x, mySpeed = carInputs.GetCarSpeed(), width = CarWidth(this);
+		float deceleration = Mathf.Max(aggressivenessOnBrake, 0.1f) * -Physics.gravity.y;
+		//the room inside the track limits, and what the cars beside leave of it
+		float lo = -nav.clampOffsetL + width / 2 + sideMarginLimit, hi = nav.clampOffsetR - width / 2 - sideMarginLimit;
+		if (lo > hi)
+			lo = hi = (lo + hi) / 2;
+		float sideLo = lo, sideHi = hi, sideRate = 0;
+		float[] along = new float[n], lat = new float[n], need = new float[n];
+		for (int i = 0; i < n; i++)
+		{
+			IRDSobstaclesInRange o = obstacles[i];
+			IRDSCarControllerAI car = o.vars;
+			IRDSNavigateTWaypoints other = car != null ? car.navigateTWaypoints : null;
+			o.obstacleToLeftIndex = o.obstacleToRightIndex = -1;
+			o.distanceWeight = o.sideWeight = 0;
+			o.freeSpaceOnLeft = o.freeSpaceOnRight = false;
+			along[i] = float.NaN;
+			if (other != null && !car.hitObject && car.gameObject.activeInHierarchy && !other.onPits && other.currentTrack == nav.currentTrack && Mathf.Abs(car.transform.position.y - transform.position.y) <= heightMargin)
+			{
+				//how far ahead of me along the track (behind when negative), how far right of the line, the clearance I need from it
+				float d = Mathf.Repeat(Progress(other) - Progress(nav) + trackLength / 2, trackLength) - trackLength / 2;
+				if (d <= frontCollisionDistance && d >= -backCollisionDistance)
+				{
+					along[i] = d;
+					lat[i] = other.RelativeWaypointPositionPrevious.x;
+					need[i] = (width + CarWidth(car)) / 2 + sideMargin;
+					o.distanceWeight = 1 - Mathf.Abs(d) / (d > 0 ? frontCollisionDistance : backCollisionDistance);
+					o.sideWeight = (lat[i] - myLat) / need[i];
+				}
+			}
+			obstacles[i] = o;
+		}
+		for (int i = 0; i < n; i++)
+		{
+			if (float.IsNaN(along[i]))
+				continue;
+			IRDSobstaclesInRange o = obstacles[i];
+			float beside = (BY + o.vars.BY) / 2 + lengthMargin, speed = o.vars.carInputs.GetCarSpeed();
+			//its nearest neighbours left and right in its row, and whether I fit beside it
+			for (int j = 0; j < n; j++)
+				if (j != i && !float.IsNaN(along[j]) && Mathf.Abs(along[j] - along[i]) < beside)
+				{
+					if (lat[j] < lat[i] && (o.obstacleToLeftIndex < 0 || lat[j] > lat[o.obstacleToLeftIndex]))
+						o.obstacleToLeftIndex = j;
+					if (lat[j] >= lat[i] && (o.obstacleToRightIndex < 0 || lat[j] < lat[o.obstacleToRightIndex]))
+						o.obstacleToRightIndex = j;
+				}
+			o.freeSpaceOnLeft = lat[i] - need[i] >= (o.obstacleToLeftIndex < 0 ? lo : lat[o.obstacleToLeftIndex] + need[o.obstacleToLeftIndex]);
+			o.freeSpaceOnRight = lat[i] + need[i] <= (o.obstacleToRightIndex < 0 ? hi : lat[o.obstacleToRightIndex] - need[o.obstacleToRightIndex]);
+			obstacles[i] = o;
+			if (Mathf.Abs(along[i]) < beside || (along[i] < 0 && along[i] + speed - mySpeed > -beside))
+			{
+				//beside me, or within a second of it: keep off its side, harder when already touching
+				if (lat[i] < myLat)
+					sideLo = Mathf.Max(sideLo, lat[i] + need[i]);
+				else
+					sideHi = Mathf.Min(sideHi, lat[i] - need[i]);
+				sideRate = Mathf.Max(sideRate, overtakeOffsetIncrementMax * sideAvoidingFactor * (Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin ? collisionSideFactor : 1));
+			}
+			else if (along[i] > 0)
+			{
+				//ahead and in my lane: no faster than lets me settle behind it (boxed in, that is about its speed)
+				bool inMyLane = Mathf.Abs(lat[i] - myLat) < need[i];
+				if (inMyLane)
+					speedCap = Mathf.Min(speedCap, Mathf.Sqrt(speed * speed + 2 * deceleration * (along[i] - beside)));
+				//the car to pass: the nearest slower one on the line or in my way
+				if ((target < 0 || along[i] < along[target]) && mySpeed - speed > overtakeSpeedDifference && (inMyLane || Mathf.Abs(lat[i]) < need[i] || Mathf.Abs(lat[i] - overtakeOffset) < need[i]))
+					target = i;
+			}
+		}
+		float goal = 0, rate = backToLineIncrement;
+		if (target >= 0)
+		{
+			//pass it through the gap of its row with the most room, nearest where I am heading (between two cars only three-wide)
+			List<int> row = new List<int>();
+			for (int j = 0; j < n; j++)
+				if (along[j] > 0 && Mathf.Abs(along[j] - along[target]) < (obstacles[j].vars.BY + obstacles[target].vars.BY) / 2 + lengthMargin)
+					row.Add(j);
+			row.Sort((a, b) => lat[a].CompareTo(lat[b]));
+			float best = float.MinValue;
+			goal = overtakeOffset;
+			for (int k = 0; k <= row.Count; k++)
+			{
+				float from = k > 0 ? lat[row[k - 1]] + need[row[k - 1]] : Mathf.Max(lo, sideLo), to = k < row.Count ? lat[row[k]] - need[row[k]] : Mathf.Min(hi, sideHi);
+				float room = to - from, x = Mathf.Clamp(overtakeOffset, from + Mathf.Min(room, width) / 2, to - Mathf.Min(room, width) / 2);
+				if (room >= 0 && (threeWideStyle || k == 0 || k == row.Count) && room - Mathf.Abs(x - overtakeOffset) > best)
+				{
+					best = room - Mathf.Abs(x - overtakeOffset);
+					goal = x;
+				}
+			}
+			rate = Mathf.Lerp(overtakeOffsetIncrementMin, overtakeOffsetIncrementMax, obstacles[target].distanceWeight) * overtakeFactor;
+		}
+		goal = Mathf.Clamp(goal, Mathf.Min(sideLo, sideHi), Mathf.Max(sideLo, sideHi));
+		float halfTrack = (nav.clampOffsetL + nav.clampOffsetR) / 2;
+		overtakeOffset += Mathf.Clamp(goal - overtakeOffset, -rate * halfTrack, rate * halfTrack);
+		//keep off the cars beside (between two, in the middle), and inside the track limits
+		float keep = sideLo <= sideHi ? Mathf.Clamp(overtakeOffset, sideLo, sideHi) : (sideLo + sideHi) / 2;
+		overtakeOffset = Mathf.Clamp(overtakeOffset + Mathf.Clamp(keep - overtakeOffset, -sideRate * halfTrack, sideRate * halfTrack), lo, hi);
 	}
+	float Progress(IRDSNavigateTWaypoints nav){return nav.SegmentDistanceFromStart[nav.PreviousNextWaypoint] + nav.RelativeWaypointPositionPrevious.z;}
+	float CarWidth(IRDSCarControllerAI car){return car.carInputs != null && car.carInputs.carSize.size.x > 0 ? car.carInputs.carSize.size.x : 2;}
 
 	//rebuilds what the AI keeps of each opponent, after opponentCars changed
 	public void UpdateOppQuantity()

@@ -317,7 +317,7 @@ public class IRDSStatistics : MonoBehaviour
         statsY = Screen.height - StatsEndHeight * screenScale;
         foreach (IRDSCarControllerAI i in this.manager.OpponentsVar)
         {
-            if ((i.GetCarInputs().GetDrivetrain() || i.isExternalCarPhysics)
+            if (!i.hitObject && (i.GetCarInputs().GetDrivetrain() || i.isExternalCarPhysics)
                 && (this.dontAddCops == false || (this.dontAddCops == true && i.copMode == false || i.GetCarInputs().carPilot == true)))
             {
                 if (!this.drivers.Contains(i))
@@ -788,7 +788,7 @@ public class IRDSStatistics : MonoBehaviour
                 {
                     return 1;
                 }
-                return x.GetPosition().CompareTo(y.GetPosition());
+                break;
         }
 
         if (x.GetEndRace() && y.GetEndRace())
@@ -1177,11 +1177,11 @@ public class IRDSStatistics : MonoBehaviour
         }
         if (this.timeHours == 0)
         {
-            timeCounter = String.Format("{0:00}:{1:00}:{2:00}", this.timeMinutes, this.timeSeconds, this.timeMilliseconds);
+            timeCounter = String.Format("{0:00}:{1:00}:{2:000}", this.timeMinutes, this.timeSeconds, this.timeMilliseconds);
         }
         else
         {
-            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:00}:{4:00}", this.timeDays, this.timeHours, this.timeMinutes, this.timeSeconds, this.timeMilliseconds);
+            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:00}:{4:000}", this.timeDays, this.timeHours, this.timeMinutes, this.timeSeconds, this.timeMilliseconds);
         }
     }
 

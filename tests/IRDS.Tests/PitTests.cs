@@ -1,0 +1,62 @@
+using UnityEngine;
+using Xunit;
+
+// Job 8: a pit stop in the example's race, the car driven by its AI.
+public class PitTests
+{
+    [Fact]
+    public void ACarLowOnFuelStopsAtItsBoxAndRejoinsTheRacingLine()
+    {
+        RaceScene.Build(new RaceScene.Options { aiCars = 0 });
+        Host.Play();
+        Host.Frame();
+        IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar[0];
+        IRDSNavigateTWaypoints nav = car.GetNavigateTWaypoints();
+        IRDSCarControllInput input = car.GetCarInputs();
+        Rigidbody tank = car.GetComponent<IRDSDrivetrain>().fuelTankBody;
+        Transform box = IRDSWPManager.pitWaypoints[car.GetMyPit()];
+        float fullTank = tank.mass;
+        tank.mass = fullTank * car.fuelLoadPercentage * 0.5f;
+        Assert.Equal(new[] { 57, 8, 12 }, new[] { RaceScene.WaypointManager.segmentTotal, RaceScene.WaypointManager.maxSpeedLimit, RaceScene.WaypointManager.minSpeedLimit });
+
+        bool asked = false;
+        int entry = -1, rejoin = -1, lapAtEntry = 0;
+        float laneTopSpeed = 0, stopFromBox = float.NaN, stopTime = 0, fuelOnLeaving = 0;
+        for (int frame = 0; frame < 90 * 50 && rejoin < 0; frame++)
+        {
+            bool wasOnPits = nav.onPits, wasServed = car.alreadyPit;
+            Host.Frame();
+            asked |= input.GetGoPits();
+            if (!wasOnPits && nav.onPits)
+            {
+                entry = nav.CurrentWaypoint;
+                lapAtEntry = car.GetLap();
+            }
+            if (nav.onPits)
+                laneTopSpeed = Mathf.Max(laneTopSpeed, input.GetCarSpeed());
+            if (nav.onPits && input.GetCarSpeed() < 0.05f)
+            {
+                stopFromBox = box.InverseTransformPoint(car.GetCenter().position).z;
+                stopTime += Time.fixedDeltaTime;
+            }
+            if (!wasServed && car.alreadyPit)
+                fuelOnLeaving = tank.mass;
+            if (wasOnPits && !nav.onPits)
+                rejoin = nav.CurrentWaypoint;
+        }
+        Assert.True(asked);
+        Assert.Equal(RaceScene.WaypointManager.segmentTotal, entry);
+        Assert.True(laneTopSpeed <= IRDSWPManager.GetPitMaxSpeed(), "lane top speed " + laneTopSpeed);
+        Assert.True(Mathf.Abs(stopFromBox) < 1.5f && stopTime >= 2, "stopped " + stopFromBox + " m from the box for " + stopTime + " s");
+        Assert.Equal(fullTank, fuelOnLeaving);
+        Assert.Equal(RaceScene.WaypointManager.maxSpeedLimit, rejoin);
+        Assert.False(input.GetGoPits());
+
+        //on the racing line again, and the lap crossed in the pit lane counted once
+        Host.RunSeconds(1);
+        Assert.True(input.GetOnTrack() && Mathf.Abs(nav.RelativeWaypointPositionPrevious.x) < RaceScene.HalfWidth, "off the line by " + nav.RelativeWaypointPositionPrevious.x);
+        Host.RunSeconds(5);
+        Assert.True(nav.NextWaypoint > rejoin + 2);
+        Assert.Equal(lapAtEntry + 1, car.GetLap());
+    }
+}
