@@ -615,6 +615,9 @@ public class IRDSCarControllerAI : MonoBehaviour
 			o.freeSpaceOnLeft = lat[i] - need[i] >= (o.obstacleToLeftIndex < 0 ? lo : lat[o.obstacleToLeftIndex] + need[o.obstacleToLeftIndex]);
 			o.freeSpaceOnRight = lat[i] + need[i] <= (o.obstacleToRightIndex < 0 ? hi : lat[o.obstacleToRightIndex] - need[o.obstacleToRightIndex]);
 			obstacles[i] = o;
+			//ahead and not clear of it sideways: no faster than lets me settle a quarter second behind it (boxed in, that is about its speed)
+			if (along[i] > 0 && Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin)
+				speedCap = Mathf.Min(speedCap, Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (along[i] - beside - mySpeed / 4), 0)));
 			if (Mathf.Abs(along[i]) < beside || (along[i] < 0 && along[i] + speed - mySpeed > -beside))
 			{
 				//beside me, or within a second of it: keep off its side, harder when already touching
@@ -624,21 +627,14 @@ public class IRDSCarControllerAI : MonoBehaviour
 					sideHi = Mathf.Min(sideHi, lat[i] - need[i]);
 				sideRate = Mathf.Max(sideRate, overtakeOffsetIncrementMax * sideAvoidingFactor * (Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin ? collisionSideFactor : 1));
 			}
-			else if (along[i] > 0)
-			{
-				//ahead and in my lane: no faster than lets me settle behind it (boxed in, that is about its speed)
-				bool inMyLane = Mathf.Abs(lat[i] - myLat) < need[i];
-				if (inMyLane)
-					speedCap = Mathf.Min(speedCap, Mathf.Sqrt(speed * speed + 2 * deceleration * (along[i] - beside)));
-				//the car to pass: the nearest slower one on the line or in my way
-				if ((target < 0 || along[i] < along[target]) && mySpeed - speed > overtakeSpeedDifference && (inMyLane || Mathf.Abs(lat[i]) < need[i] || Mathf.Abs(lat[i] - overtakeOffset) < need[i]))
-					target = i;
-			}
+			else if (along[i] > 0 && (target < 0 || along[i] < along[target]) && mySpeed - speed > overtakeSpeedDifference)
+				target = i;//the car to pass: the nearest slower one ahead
 		}
 		float goal = 0, rate = backToLineIncrement;
 		if (target >= 0)
 		{
-			//pass it through the gap of its row with the most room, nearest where I am heading (between two cars only three-wide)
+			//pass it through the gap of its row with the most room nearest where I am heading, as near the line as that gap lets me
+			//(between two cars only three-wide); where the line is clear of it, that is the line
 			List<int> row = new List<int>();
 			for (int j = 0; j < n; j++)
 				if (along[j] > 0 && Mathf.Abs(along[j] - along[target]) < (obstacles[j].vars.BY + obstacles[target].vars.BY) / 2 + lengthMargin)
@@ -649,14 +645,15 @@ public class IRDSCarControllerAI : MonoBehaviour
 			for (int k = 0; k <= row.Count; k++)
 			{
 				float from = k > 0 ? lat[row[k - 1]] + need[row[k - 1]] : Mathf.Max(lo, sideLo), to = k < row.Count ? lat[row[k]] - need[row[k]] : Mathf.Min(hi, sideHi);
-				float room = to - from, x = Mathf.Clamp(overtakeOffset, from + Mathf.Min(room, width) / 2, to - Mathf.Min(room, width) / 2);
+				float room = to - from, x = Mathf.Clamp(0, from + Mathf.Min(room, width) / 2, to - Mathf.Min(room, width) / 2);
 				if (room >= 0 && (threeWideStyle || k == 0 || k == row.Count) && room - Mathf.Abs(x - overtakeOffset) > best)
 				{
 					best = room - Mathf.Abs(x - overtakeOffset);
 					goal = x;
 				}
 			}
-			rate = Mathf.Lerp(overtakeOffsetIncrementMin, overtakeOffsetIncrementMax, obstacles[target].distanceWeight) * overtakeFactor;
+			if (goal != 0)
+				rate = Mathf.Lerp(overtakeOffsetIncrementMin, overtakeOffsetIncrementMax, obstacles[target].distanceWeight) * overtakeFactor;
 		}
 		goal = Mathf.Clamp(goal, Mathf.Min(sideLo, sideHi), Mathf.Max(sideLo, sideHi));
 		float halfTrack = (nav.clampOffsetL + nav.clampOffsetR) / 2;
