@@ -216,7 +216,7 @@ public static class RaceScene
         paths.preloadedCarsPath = carPaths;
         LevelLoad.preloadedCarsPath.Add(paths);
         //corner speeds within what the example car's tyres hold (about 1.1 g)
-        List<DriversSettings> settings = new List<DriversSettings> { new DriversSettings { CorneringSpeedFactorMin = 0.9f, CorneringSpeedFactorMax = 1 } };
+        List<DriversSettings> settings = new List<DriversSettings> { new DriversSettings { CorneringSpeedFactorMin = 0.9f, CorneringSpeedFactorMax = 1, speedSteeringFactorMin = 3, speedSteeringFactorMax = 3.5f } };
         settings.AddRange(options.extraDriversSettings);
         LevelLoad.driverSettings = settings.ToArray();
         LevelLoad.automaticGearShifting = true;
@@ -366,6 +366,7 @@ public static class RaceScene
         wheel.MaxSteeringAngle = front ? 30 : 0;
         wheel.BrakeFrictionTorque = front ? 2500 : 1500;
         wheel.HandBrakeFrictionTorque = front ? 0 : 2500;
+        wheel.Grip = 1.4f;
         wheel.TireModel = Child("Tyre" + position, g.transform);
         wheel.CaliperModel = Child("Caliper" + position, g.transform);
         return wheel;

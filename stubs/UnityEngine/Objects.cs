@@ -154,7 +154,9 @@ namespace UnityEngine {
     public Transform transform { get { return (Transform)components[0]; } }
     public string tag { get { return m_tag; } set { m_tag = value; } }
     public bool activeSelf { get { return m_active; } }
-    public bool activeInHierarchy { get { return m_active && !m_asset && (transform.m_parent == null || transform.m_parent.gameObject.activeInHierarchy); } }
+    public bool activeInHierarchy { get { return ActiveIn(false); } }
+    // Active with its parents; a prefab asset counts as active among its own objects, never in the scene.
+    internal bool ActiveIn(bool asset) { return m_active && (asset || !m_asset) && (transform.m_parent == null || transform.m_parent.gameObject.ActiveIn(asset)); }
     public void SetActive(bool value) {
       if (m_active == value) return;
       bool was = activeInHierarchy;
@@ -171,13 +173,13 @@ namespace UnityEngine {
     }
     public T[] GetComponentsInChildren<T>() {
       List<T> list = new List<T>();
-      Collect(transform, list);
+      Collect(transform, list, transform.root.gameObject.m_asset);
       return list.ToArray();
     }
-    static void Collect<T>(Transform t, List<T> list) {
-      if (!t.gameObject.activeInHierarchy || t.m_destroyed) return;
+    static void Collect<T>(Transform t, List<T> list, bool asset) {
+      if (!t.gameObject.ActiveIn(asset) || t.m_destroyed) return;
       list.AddRange(t.gameObject.components.Where(c => !c.m_destroyed).OfType<T>());
-      foreach (Transform c in t.m_children) Collect(c, list);
+      foreach (Transform c in t.m_children) Collect(c, list, asset);
     }
     public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
     public Component AddComponent(Type componentType) {
@@ -259,6 +261,7 @@ namespace UnityEngine {
       Application.isPlaying = false;
       Time.m_time = Time.m_levelLoad = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f; frameCount = 0;
       Physics.gravity = new Vector3(0, -9.81f, 0);
+      Random.InitState(0);
     }
 
     // Enters play mode: Awake and OnEnable for every active object of the scene.

@@ -11,8 +11,11 @@ public class CarControlTests
     internal static IRDSCarControllInput PlaceCar(Action<GameObject> beforePlay = null)
     {
         RaceScene.Build(new RaceScene.Options { aiCars = 0 });
+        GameObject prefab = (GameObject)Resources.Load("Cars/Coupe");
+        foreach (IRDSWheel wheel in prefab.GetComponentsInChildren<IRDSWheel>())
+            wheel.Grip = 1;//standard tyres: they spin and lock within these tests' few frames
         if (beforePlay != null)
-            beforePlay((GameObject)Resources.Load("Cars/Coupe"));
+            beforePlay(prefab);
         UnityEngine.Random.InitState(1);
         Host.Play();
         Host.Frame();

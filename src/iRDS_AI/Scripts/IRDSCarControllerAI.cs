@@ -247,12 +247,12 @@ public class IRDSCarControllerAI : MonoBehaviour
 		else if (speed > allowedSpeed - fullAccelMargin)
 			throttle = Mathf.Clamp01((allowedSpeed - speed) / Mathf.Max(fullAccelMargin, 0.01f));
 
-		//drift: counter-steer and ease the throttle
+		//drift: counter-steer by the angle past maxDriftAngle and ease the throttle
 		Vector3 localVelocity = transform.InverseTransformDirection(body != null ? body.velocity : Vector3.zero);
 		float slipAngle = Mathf.Atan2(localVelocity.x, Mathf.Abs(localVelocity.z)) * Mathf.Rad2Deg;
 		if (speed > 5 && Mathf.Abs(slipAngle) > maxDriftAngle)
 		{
-			steer += Mathf.Sign(slipAngle) * steeringDriftFactor;
+			steer += Mathf.Sign(slipAngle) * steeringDriftFactor * (Mathf.Abs(slipAngle) - maxDriftAngle) / Mathf.Max(carInputs.maxSteerAngle, 1);
 			throttle *= driftingThrottleFactor;
 		}
 		if (!carInputs.GetOnTrack())
@@ -286,6 +286,11 @@ public class IRDSCarControllerAI : MonoBehaviour
 		//pursuit: the wheel angle that puts the car on an arc through the target, sharpened by speedSteeringFactor
 		float wheelAngle = Mathf.Atan(speedSteeringFactor * wheelBase * Mathf.Sin(Mathf.Atan2(target.x, target.z)) / Mathf.Max(target.magnitude, 1)) * Mathf.Rad2Deg;
 		float steer = wheelAngle / Mathf.Max(carInputs.maxSteerAngle, 1);
+		//no further towards a track limit the car is at
+		float lateral = navigateTWaypoints.RelativeWaypointPositionPrevious.x;
+		float room = steer < 0 ? navigateTWaypoints.clampOffsetL + lateral : navigateTWaypoints.clampOffsetR - lateral;
+		if (!inPitLane && copTarget == null)
+			steer *= Mathf.Clamp01((room - carInputs.carSize.size.x / 2 - sideMarginLimit) / Mathf.Max(BY / 2, 0.1f));
 		if (humanError != 0)
 			steer += UnityEngine.Random.Range(-humanError, humanError);
 		return Mathf.Clamp(steer, -1, 1);
@@ -312,7 +317,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float allowed = float.MaxValue;
 		float distance = 0;
 		Vector3 last = transform.position;
-		int index = navigateTWaypoints.NextWaypoint;
+		int index = navigateTWaypoints.PreviousNextWaypoint;//the waypoint just passed too: the car is still in its bend
 		for (int i = 0; i < waypoints.Count && distance < brakingDistance; i++, index = (index + 1) % waypoints.Count)
 		{
 			distance += Vector3.Distance(last, waypoints[index].position);
