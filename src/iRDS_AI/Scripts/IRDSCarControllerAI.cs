@@ -290,7 +290,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float lateral = navigateTWaypoints.RelativeWaypointPositionPrevious.x;
 		float room = steer < 0 ? navigateTWaypoints.clampOffsetL + lateral : navigateTWaypoints.clampOffsetR - lateral;
 		if (!inPitLane && copTarget == null)
-			steer *= Mathf.Clamp01((room - carInputs.carSize.size.x / 2 - sideMarginLimit) / Mathf.Max(BY / 2, 0.1f));
+			steer *= Mathf.Clamp01(room - carInputs.carSize.size.x / 2 - sideMarginLimit);//over the last metre
 		if (humanError != 0)
 			steer += UnityEngine.Random.Range(-humanError, humanError);
 		return Mathf.Clamp(steer, -1, 1);
