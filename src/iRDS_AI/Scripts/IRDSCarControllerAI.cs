@@ -126,6 +126,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 	private Rigidbody body;
 	private IRDSManager manager;
 	private float overtakeOffset;//offset from the racing line, metres to the right
+	private float cut;//how far right of its offset the car runs (the inside of a bend), smoothed
 	private float wheelBase;//from the front to the rear wheels
 	private float speedCap;//the most the rules, the pits and the cars ahead let the car carry this step
 	private float lastJumpTime = -100;
@@ -571,6 +572,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			return;
 		float trackLength = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
 		float myLat = nav.RelativeWaypointPositionPrevious.x, mySpeed = carInputs.GetCarSpeed(), width = CarWidth(this);
+		cut += (myLat - overtakeOffset - cut) * 0.02f;
 		float deceleration = Mathf.Max(aggressivenessOnBrake, 0.1f) * -Physics.gravity.y;
 		//the room inside the track limits, and what the cars beside leave of it
 		float lo = -nav.clampOffsetL + width / 2 + sideMarginLimit, hi = nav.clampOffsetR - width / 2 - sideMarginLimit;
@@ -638,7 +640,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float goal = 0, rate = backToLineIncrement;
 		if (target >= 0)
 		{
-			//pass it through the gap of its row with the most room nearest where I am heading, as near the line as that gap lets me
+			//pass it through the gap of its row with the most room nearest where I am and where the line takes me (cut), as near that as the gap lets me
 			//(between two cars only three-wide); where the line is clear of it, that is the line
 			List<int> row = new List<int>();
 			for (int j = 0; j < n; j++)
@@ -650,22 +652,22 @@ public class IRDSCarControllerAI : MonoBehaviour
 			for (int k = 0; k <= row.Count; k++)
 			{
 				float from = k > 0 ? lat[row[k - 1]] + need[row[k - 1]] : Mathf.Max(lo, sideLo), to = k < row.Count ? lat[row[k]] - need[row[k]] : Mathf.Min(hi, sideHi);
-				float room = to - from, x = Mathf.Clamp(0, from + Mathf.Min(room, width) / 2, to - Mathf.Min(room, width) / 2);
-				if (room >= 0 && (threeWideStyle || k == 0 || k == row.Count) && room - Mathf.Abs(x - overtakeOffset) > best)
+				float room = to - from, x = Mathf.Clamp(cut, from + Mathf.Min(room, width) / 2, to - Mathf.Min(room, width) / 2);
+				if (room >= 0 && (threeWideStyle || k == 0 || k == row.Count) && room - Mathf.Abs(x - myLat) - Mathf.Abs(x - cut) > best)
 				{
-					best = room - Mathf.Abs(x - overtakeOffset);
-					goal = x;
+					best = room - Mathf.Abs(x - myLat) - Mathf.Abs(x - cut);
+					goal = x - cut;
 				}
 			}
 			if (goal != 0)
 				rate = Mathf.Lerp(overtakeOffsetIncrementMin, overtakeOffsetIncrementMax, obstacles[target].distanceWeight) * overtakeFactor;
 		}
-		goal = Mathf.Clamp(goal, Mathf.Min(sideLo, sideHi), Mathf.Max(sideLo, sideHi));
+		goal = Mathf.Clamp(goal, Mathf.Min(sideLo, sideHi) - cut, Mathf.Max(sideLo, sideHi) - cut);
 		float halfTrack = (nav.clampOffsetL + nav.clampOffsetR) / 2;
 		overtakeOffset += Mathf.Clamp(goal - overtakeOffset, -rate * halfTrack, rate * halfTrack);
 		//keep off the cars beside (between two, in the middle), and inside the track limits
-		float keep = sideLo <= sideHi ? Mathf.Clamp(overtakeOffset, sideLo, sideHi) : (sideLo + sideHi) / 2;
-		overtakeOffset = Mathf.Clamp(overtakeOffset + Mathf.Clamp(keep - overtakeOffset, -sideRate * halfTrack, sideRate * halfTrack), lo, hi);
+		float keep = sideLo <= sideHi ? Mathf.Clamp(overtakeOffset, sideLo - cut, sideHi - cut) : (sideLo + sideHi) / 2 - cut;
+		overtakeOffset = Mathf.Clamp(overtakeOffset + Mathf.Clamp(keep - overtakeOffset, -sideRate * halfTrack, sideRate * halfTrack), Mathf.Max(lo, lo - cut), Mathf.Min(hi, hi - cut));
 	}
 	float Progress(IRDSNavigateTWaypoints nav){return nav.SegmentDistanceFromStart[nav.PreviousNextWaypoint] + nav.RelativeWaypointPositionPrevious.z;}
 	float CarWidth(IRDSCarControllerAI car){return car.carInputs != null && car.carInputs.carSize.size.x > 0 ? car.carInputs.carSize.size.x : 2;}
