@@ -307,13 +307,16 @@ public class IRDSCarControllerAI : MonoBehaviour
 		return waypoints[navigateTWaypoints.CurrentWaypoint];
 	}
 
+	//how hard the driver brakes: aggressivenessOnBrake times gravity
+	float Deceleration(){return Mathf.Max(aggressivenessOnBrake, 0.1f) * -Physics.gravity.y;}
+
 	//the speed the car may carry now, to be able to brake for every waypoint ahead
 	float AllowedSpeed(float speed)
 	{
 		if (inPitLane)
 			return float.MaxValue;//Nav's NextWaypoint counts pit-lane waypoints there; the pits cap the speed
 		List<Transform> waypoints = navigateTWaypoints.waypoints;
-		float deceleration = Mathf.Max(aggressivenessOnBrake, 0.1f) * -Physics.gravity.y;
+		float deceleration = Deceleration();
 		float brakingDistance = speed * speed / (2 * deceleration) + lookAheadDistance;
 		float allowed = float.MaxValue;
 		float distance = 0;
@@ -537,7 +540,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		if (!pitBranch)
 			return;
 		//a little under the pit-lane limit (the throttle answers late), braking for it before the lane (Nav's lane starts past the waypoint before segmentTotal)
-		float deceleration = Mathf.Max(aggressivenessOnBrake, 0.1f) * -Physics.gravity.y / 2, pitSpeed = 0.95f * IRDSWPManager.GetPitMaxSpeed();
+		float deceleration = Deceleration() / 2, pitSpeed = 0.95f * IRDSWPManager.GetPitMaxSpeed();
 		List<Transform> line = navigateTWaypoints.waypoints;
 		float toLane = inPitLane ? 0 : -line[(IRDSWPManager.segmentTotalStatic + line.Count - 1) % line.Count].InverseTransformPoint(GetCenter().position).z;
 		speedCap = Mathf.Min(speedCap, Mathf.Sqrt(pitSpeed * pitSpeed + 2 * deceleration * Mathf.Max(toLane, 0)));
@@ -573,7 +576,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float trackLength = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
 		float myLat = nav.RelativeWaypointPositionPrevious.x, mySpeed = carInputs.GetCarSpeed(), width = CarWidth(this);
 		cut += (myLat - overtakeOffset - cut) * 0.02f;
-		float deceleration = Mathf.Max(aggressivenessOnBrake, 0.1f) * -Physics.gravity.y;
+		float deceleration = Deceleration();
 		//the room inside the track limits, and what the cars beside leave of it
 		float lo = -nav.clampOffsetL + width / 2 + sideMarginLimit, hi = nav.clampOffsetR - width / 2 - sideMarginLimit;
 		if (lo > hi)
