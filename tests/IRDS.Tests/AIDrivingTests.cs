@@ -70,6 +70,19 @@ public class AIDrivingTests
     }
 
     [Fact]
+    public void OnTheRaceLapTheCarHasBrakedToItsCornerSpeedWhenItReachesTheTightBend()
+    {
+        IRDSCarControllerAI car = StartRace(true);
+        int bend = 40;
+        while (RaceScene.WaypointManager.radius1[bend] > RaceScene.TightRadius + 1)
+            bend++;
+        while (car.GetNavigateTWaypoints().PreviousNextWaypoint != bend)
+            Host.Frame();
+
+        Assert.True(car.GetCarInputs().GetCarSpeed() < car.BB[bend] + 2 * car.fullAccelMargin);//it brakes over that band
+    }
+
+    [Fact]
     public void WithAutoSteeringOnlyThePlayersCarSteersByTheAIAndTakesThrottleFromTheKeys()
     {
         IRDSCarControllerAI car = StartRace(false);

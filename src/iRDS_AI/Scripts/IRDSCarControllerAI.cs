@@ -324,8 +324,11 @@ public class IRDSCarControllerAI : MonoBehaviour
 		int index = navigateTWaypoints.PreviousNextWaypoint;//the waypoint just passed too: the car is still in its bend
 		for (int i = 0; i < waypoints.Count && distance < brakingDistance; i++, index = (index + 1) % waypoints.Count)
 		{
-			distance += Vector3.Distance(last, waypoints[index].position);
-			last = waypoints[index].position;
+			if (i > 0)//the one just passed counts at the car, the ones ahead from the car on
+			{
+				distance += Vector3.Distance(last, waypoints[index].position);
+				last = waypoints[index].position;
+			}
 			if (index < BB.Length && BB[index] > 0)
 				allowed = Mathf.Min(allowed, Mathf.Sqrt(BB[index] * BB[index] + 2 * deceleration * Mathf.Max(distance - BY, 0)));
 		}
@@ -575,6 +578,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			return;
 		float trackLength = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
 		float myLat = nav.RelativeWaypointPositionPrevious.x, mySpeed = carInputs.GetCarSpeed(), width = CarWidth(this);
+		float freeSpeed = Mathf.Max(mySpeed, Mathf.Min(AllowedSpeed(mySpeed), carInputs.GetTopSpeed() / 3.6f));//what I would drive, held up by no one
 		cut += (myLat - overtakeOffset - cut) * 0.02f;
 		float deceleration = Deceleration();
 		//the room inside the track limits, and what the cars beside leave of it
@@ -637,7 +641,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 					sideHi = Mathf.Min(sideHi, lat[i] - need[i]);
 				sideRate = Mathf.Max(sideRate, overtakeOffsetIncrementMax * sideAvoidingFactor * (Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin ? collisionSideFactor : 1));
 			}
-			else if (along[i] > 0 && (target < 0 || along[i] < along[target]) && mySpeed - speed > overtakeSpeedDifference)
+			else if (along[i] > 0 && (target < 0 || along[i] < along[target]) && freeSpeed - speed > overtakeSpeedDifference)
 				target = i;//the car to pass: the nearest slower one ahead
 		}
 		float goal = 0, rate = backToLineIncrement;
@@ -652,11 +656,13 @@ public class IRDSCarControllerAI : MonoBehaviour
 			row.Sort((a, b) => lat[a].CompareTo(lat[b]));
 			float best = float.MinValue;
 			goal = overtakeOffset;
+			//pulled out of its wake already: that side only
+			int t = row.IndexOf(target), side = Mathf.Abs(myLat - lat[target]) >= need[target] - sideMargin ? (int)Mathf.Sign(myLat - lat[target]) : 0;
 			for (int k = 0; k <= row.Count; k++)
 			{
 				float from = k > 0 ? lat[row[k - 1]] + need[row[k - 1]] : Mathf.Max(lo, sideLo), to = k < row.Count ? lat[row[k]] - need[row[k]] : Mathf.Min(hi, sideHi);
 				float room = to - from, x = Mathf.Clamp(cut, from + Mathf.Min(room, width) / 2, to - Mathf.Min(room, width) / 2);
-				if (room >= 0 && (threeWideStyle || k == 0 || k == row.Count) && room - Mathf.Abs(x - myLat) - Mathf.Abs(x - cut) > best)
+				if (room >= 0 && (threeWideStyle || k == 0 || k == row.Count) && side * (k - t - 0.5f) >= 0 && room - Mathf.Abs(x - myLat) - Mathf.Abs(x - cut) > best)
 				{
 					best = room - Mathf.Abs(x - myLat) - Mathf.Abs(x - cut);
 					goal = x - cut;
