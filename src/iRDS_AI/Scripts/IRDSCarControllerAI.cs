@@ -128,6 +128,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 	private float overtakeOffset;//offset from the racing line, metres to the right
 	private float cut;//how far right of its offset the car runs (the inside of a bend), smoothed
 	private float wheelBase;//from the front to the rear wheels
+	private float rearAxle;//where the rear wheels are, along the car
 	private float speedCap;//the most the rules, the pits and the cars ahead let the car carry this step
 	private float lastJumpTime = -100;
 	private int lastSubTrackChecked = -1;
@@ -202,6 +203,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			rear = Mathf.Min(rear, transform.InverseTransformPoint(wheel.transform.position).z);
 		}
 		wheelBase = front > rear ? front - rear : BY / 2;
+		rearAxle = rear;
 		for (int i = 0; i < BB.Length && navigateTWaypoints != null && i < navigateTWaypoints.waypoints.Count; i++)
 			BB[i] = GetMaxSpeed(i, navigateTWaypoints.radius[i], ref navigateTWaypoints.waypoints, ref navigateTWaypoints.bankedAngle);
 		//the fuel and tyres a pit stop serves the car back to
@@ -248,8 +250,8 @@ public class IRDSCarControllerAI : MonoBehaviour
 		else if (speed > allowedSpeed - fullAccelMargin)
 			throttle = Mathf.Clamp01((allowedSpeed - speed) / Mathf.Max(fullAccelMargin, 0.01f));
 
-		//drift: counter-steer by the angle past maxDriftAngle and ease the throttle
-		Vector3 localVelocity = transform.InverseTransformDirection(body != null ? body.velocity : Vector3.zero);
+		//drift: counter-steer by the angle past maxDriftAngle and ease the throttle (the rear axle's slip: in a bend the car's centre runs a little inside its heading without any drift)
+		Vector3 localVelocity = transform.InverseTransformDirection(body != null ? body.GetPointVelocity(transform.TransformPoint(Vector3.forward * rearAxle)) : Vector3.zero);
 		float slipAngle = Mathf.Atan2(localVelocity.x, Mathf.Abs(localVelocity.z)) * Mathf.Rad2Deg;
 		if (speed > 5 && Mathf.Abs(slipAngle) > maxDriftAngle)
 		{
@@ -578,7 +580,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			return;
 		float trackLength = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
 		float myLat = nav.RelativeWaypointPositionPrevious.x, mySpeed = carInputs.GetCarSpeed(), width = CarWidth(this);
-		float freeSpeed = Mathf.Max(mySpeed, Mathf.Min(AllowedSpeed(mySpeed), carInputs.GetTopSpeed() / 3.6f));//what I would drive, held up by no one
+		float allowed = AllowedSpeed(mySpeed);//what I may drive here, held up by no one
 		cut += (myLat - overtakeOffset - cut) * 0.02f;
 		float deceleration = Deceleration();
 		//the room inside the track limits, and what the cars beside leave of it
@@ -630,8 +632,9 @@ public class IRDSCarControllerAI : MonoBehaviour
 			o.freeSpaceOnRight = lat[i] + need[i] <= (o.obstacleToRightIndex < 0 ? hi : lat[o.obstacleToRightIndex] - need[o.obstacleToRightIndex]);
 			obstacles[i] = o;
 			//ahead and not clear of it sideways: no faster than lets me settle a quarter second behind it (boxed in, that is about its speed)
+			float held = float.MaxValue;
 			if (along[i] > 0 && Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin)
-				speedCap = Mathf.Min(speedCap, Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (along[i] - beside - mySpeed / 4), 0)));
+				speedCap = Mathf.Min(speedCap, held = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (along[i] - beside - mySpeed / 4), 0)));
 			if (Mathf.Abs(along[i]) < beside || (along[i] < 0 && along[i] + speed - mySpeed > -beside))
 			{
 				//beside me, or within a second of it: keep off its side, harder when already touching
@@ -641,8 +644,8 @@ public class IRDSCarControllerAI : MonoBehaviour
 					sideHi = Mathf.Min(sideHi, lat[i] - need[i]);
 				sideRate = Mathf.Max(sideRate, overtakeOffsetIncrementMax * sideAvoidingFactor * (Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin ? collisionSideFactor : 1));
 			}
-			else if (along[i] > 0 && (target < 0 || along[i] < along[target]) && freeSpeed - speed > overtakeSpeedDifference)
-				target = i;//the car to pass: the nearest slower one ahead
+			else if (along[i] > 0 && (target < 0 || along[i] < along[target]) && (mySpeed - speed > overtakeSpeedDifference || held < allowed))
+				target = i;//the car to pass: the nearest one ahead that is slower or holds me under what I may drive
 		}
 		float goal = 0, rate = backToLineIncrement;
 		if (target >= 0)
