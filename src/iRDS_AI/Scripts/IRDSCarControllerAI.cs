@@ -634,7 +634,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			//ahead and not clear of it sideways: no faster than lets me settle a quarter second behind it (boxed in, that is about its speed)
 			float held = float.MaxValue;
 			if (along[i] > 0 && Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin)
-				speedCap = Mathf.Min(speedCap, held = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (along[i] - beside - mySpeed / 4), 0)));
+				speedCap = Mathf.Min(speedCap, held = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (along[i] - beside - mySpeed * 0.15f), 0)));
 			if (Mathf.Abs(along[i]) < beside || (along[i] < 0 && along[i] + speed - mySpeed > -beside))
 			{
 				//beside me, or within a second of it: keep off its side, harder when already touching
@@ -659,8 +659,9 @@ public class IRDSCarControllerAI : MonoBehaviour
 			row.Sort((a, b) => lat[a].CompareTo(lat[b]));
 			float best = float.MinValue;
 			goal = overtakeOffset;
-			//pulled out of its wake already: that side only
+			//pulled out of its wake already: that side, while it has room
 			int t = row.IndexOf(target), side = Mathf.Abs(myLat - lat[target]) >= need[target] - sideMargin ? (int)Mathf.Sign(myLat - lat[target]) : 0;
+			for (int pass = 0; pass < 2 && best == float.MinValue; pass++, side = 0)
 			for (int k = 0; k <= row.Count; k++)
 			{
 				float from = k > 0 ? lat[row[k - 1]] + need[row[k - 1]] : Mathf.Max(lo, sideLo), to = k < row.Count ? lat[row[k]] - need[row[k]] : Mathf.Min(hi, sideHi);
@@ -678,8 +679,8 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float halfTrack = (nav.clampOffsetL + nav.clampOffsetR) / 2;
 		overtakeOffset += Mathf.Clamp(goal - overtakeOffset, -rate * halfTrack, rate * halfTrack);
 		//keep off the cars beside (between two, in the middle), and inside the track limits
-		float keep = sideLo <= sideHi ? Mathf.Clamp(overtakeOffset, sideLo - cut, sideHi - cut) : (sideLo + sideHi) / 2 - cut;
-		overtakeOffset = Mathf.Clamp(overtakeOffset + Mathf.Clamp(keep - overtakeOffset, -sideRate * halfTrack, sideRate * halfTrack), Mathf.Max(lo, lo - cut), Mathf.Min(hi, hi - cut));
+		float keep = overtakeOffset + (sideLo <= sideHi ? Mathf.Clamp(0, sideLo - myLat, sideHi - myLat) : (sideLo + sideHi) / 2 - myLat);//from where the car is
+		overtakeOffset = Mathf.Clamp(overtakeOffset + Mathf.Clamp(keep - overtakeOffset, -sideRate * halfTrack, sideRate * halfTrack), Mathf.Max(lo, lo - cut) + Mathf.Max(lo - myLat, 0), Mathf.Min(hi, hi - cut) - Mathf.Max(myLat - hi, 0));
 	}
 	float Progress(IRDSNavigateTWaypoints nav){return nav.SegmentDistanceFromStart[nav.PreviousNextWaypoint] + nav.RelativeWaypointPositionPrevious.z;}
 	float CarWidth(IRDSCarControllerAI car){return car.carInputs != null && car.carInputs.carSize.size.x > 0 ? car.carInputs.carSize.size.x : 2;}
