@@ -64,6 +64,24 @@ public class RacingTests
     }
 
     [Fact]
+    public void ACarHeldUnderWhatItMayDriveByOneAtItsOwnSpeedPullsOutToPassIt()
+    {
+        List<IRDSCarControllerAI> cars = StartRace(new RaceScene.Options { aiCars = 1 });
+        IRDSCarControllerAI ahead = cars[0], held = cars[1];
+        ahead.GetCarInputs().isTopSpeedLimited = true;
+        ahead.GetCarInputs().topSpeedLimit = 25;
+        held.overtakeSpeedDifference = 5;//it is not slower by that
+        ahead.opponentCars.Clear();//it holds its line
+        ahead.UpdateOppQuantity();
+        Place(ahead, 59, 0, 0, 25);
+        Place(held, 59, -9, 0, 25);
+        Host.RunSeconds(3);
+
+        Assert.True(Along(ahead) < Line[0].InverseTransformPoint(Line[9].position).z, "still on the straight");
+        Assert.True(Mathf.Abs(Right(held) - Right(ahead)) > held.GetCarInputs().carSize.size.x, "pulled out of its wake to pass");
+    }
+
+    [Fact]
     public void ResetOvertakeOffsetsAimsAtTheLineAndARemovedCarIsNoLongerSeen()
     {
         List<IRDSCarControllerAI> cars = SlowAheadFastBehind(0);
