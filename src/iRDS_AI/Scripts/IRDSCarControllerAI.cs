@@ -250,9 +250,10 @@ public class IRDSCarControllerAI : MonoBehaviour
 		else if (speed > allowedSpeed - fullAccelMargin)
 			throttle = Mathf.Clamp01((allowedSpeed - speed) / Mathf.Max(fullAccelMargin, 0.01f));
 
-		//drift: counter-steer by the angle past maxDriftAngle and ease the throttle (the rear axle's slip: in a bend the car's centre runs a little inside its heading without any drift)
-		Vector3 localVelocity = transform.InverseTransformDirection(body != null ? body.GetPointVelocity(transform.TransformPoint(Vector3.forward * rearAxle)) : Vector3.zero);
-		float slipAngle = Mathf.Atan2(localVelocity.x, Mathf.Abs(localVelocity.z)) * Mathf.Rad2Deg;
+		//drift: counter-steer by the angle past maxDriftAngle and ease the throttle
+		//(the slip the whole body shares, at its centre and at the rear axle: in a bend the centre alone runs a little inside its heading without any drift)
+		float slipAngle = Slip(body != null ? body.velocity : Vector3.zero), rearSlip = Slip(body != null ? body.GetPointVelocity(transform.TransformPoint(Vector3.forward * rearAxle)) : Vector3.zero);
+		slipAngle = slipAngle * rearSlip <= 0 ? 0 : Mathf.Abs(slipAngle) < Mathf.Abs(rearSlip) ? slipAngle : rearSlip;
 		if (speed > 5 && Mathf.Abs(slipAngle) > maxDriftAngle)
 		{
 			steer += Mathf.Sign(slipAngle) * steeringDriftFactor * (Mathf.Abs(slipAngle) - maxDriftAngle) / Mathf.Max(carInputs.maxSteerAngle, 1);
@@ -278,6 +279,12 @@ public class IRDSCarControllerAI : MonoBehaviour
 			carInputs.activateNitro = throttle >= 1 && allowedSpeed >= carInputs.GetTopSpeed() / 3.6f;
 		if (drivetrain != null && !drivetrain.Automatic && carInputs.auto3)
 			ShiftGears();
+	}
+
+	float Slip(Vector3 velocity)
+	{
+		Vector3 localVelocity = transform.InverseTransformDirection(velocity);
+		return Mathf.Atan2(localVelocity.x, Mathf.Abs(localVelocity.z)) * Mathf.Rad2Deg;
 	}
 
 	//steering for Nav's look-ahead waypoint, plus the overtaking offset
