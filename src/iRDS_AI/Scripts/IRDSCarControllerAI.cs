@@ -296,11 +296,11 @@ public class IRDSCarControllerAI : MonoBehaviour
 		//pursuit: the wheel angle that puts the car on an arc through the target, sharpened by speedSteeringFactor
 		float wheelAngle = Mathf.Atan(speedSteeringFactor * wheelBase * Mathf.Sin(Mathf.Atan2(target.x, target.z)) / Mathf.Max(target.magnitude, 1)) * Mathf.Rad2Deg;
 		float steer = wheelAngle / Mathf.Max(carInputs.maxSteerAngle, 1);
-		//no further towards a track limit the car is at
+		//no further towards a track limit the car is at, and back from past it
 		float lateral = navigateTWaypoints.RelativeWaypointPositionPrevious.x;
-		float room = steer < 0 ? navigateTWaypoints.clampOffsetL + lateral : navigateTWaypoints.clampOffsetR - lateral;
+		float room = (steer < 0 ? navigateTWaypoints.clampOffsetL + lateral : navigateTWaypoints.clampOffsetR - lateral) - carInputs.carSize.size.x / 2 - sideMarginLimit;
 		if (!inPitLane && copTarget == null)
-			steer *= Mathf.Clamp01(room - carInputs.carSize.size.x / 2 - sideMarginLimit);//over the last metre
+			steer = room >= 0 ? steer * Mathf.Clamp01(room) : -Mathf.Sign(steer) * Mathf.Clamp01(-room) * 0.2f;//over the last metre
 		if (humanError != 0)
 			steer += UnityEngine.Random.Range(-humanError, humanError);
 		return Mathf.Clamp(steer, -1, 1);
