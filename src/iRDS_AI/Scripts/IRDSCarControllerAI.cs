@@ -237,10 +237,11 @@ public class IRDSCarControllerAI : MonoBehaviour
 		ChooseSubTrack();
 		Respawn();
 		Pits();
-		Opponents();
+		float allowedSpeed = AllowedSpeed(speed);
+		Opponents(allowedSpeed);
 
 		float steer = Steering(speed);
-		float allowedSpeed = Mathf.Min(AllowedSpeed(speed), speedCap);
+		allowedSpeed = Mathf.Min(allowedSpeed, speedCap);
 		float throttle = 1, brake = 0;
 		if (speed > allowedSpeed)
 		{
@@ -579,7 +580,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 
 	//other cars: avoiding and overtaking, through the offset from the racing line
 	//(lateral positions in metres right of the racing line; the increments are fractions of the track's half-width per physics step)
-	void Opponents()
+	void Opponents(float allowed)//allowed: what I may drive here, held up by no one
 	{
 		IRDSNavigateTWaypoints nav = navigateTWaypoints;
 		int n = obstacles.Count, last = nav.waypoints.Count - 1, target = -1;
@@ -587,7 +588,6 @@ public class IRDSCarControllerAI : MonoBehaviour
 			return;
 		float trackLength = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
 		float myLat = nav.RelativeWaypointPositionPrevious.x, mySpeed = carInputs.GetCarSpeed(), width = CarWidth(this);
-		float allowed = AllowedSpeed(mySpeed);//what I may drive here, held up by no one
 		cut += (myLat - overtakeOffset - cut) * 0.02f;
 		float deceleration = Deceleration();
 		//the room inside the track limits, and what the cars beside leave of it
@@ -638,7 +638,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			o.freeSpaceOnLeft = lat[i] - need[i] >= (o.obstacleToLeftIndex < 0 ? lo : lat[o.obstacleToLeftIndex] + need[o.obstacleToLeftIndex]);
 			o.freeSpaceOnRight = lat[i] + need[i] <= (o.obstacleToRightIndex < 0 ? hi : lat[o.obstacleToRightIndex] - need[o.obstacleToRightIndex]);
 			obstacles[i] = o;
-			//ahead and not clear of it sideways: no faster than lets me settle a quarter second behind it (boxed in, that is about its speed)
+			//ahead and not clear of it sideways: no faster than lets me settle 0.15 s behind it (boxed in, that is about its speed)
 			float held = float.MaxValue;
 			if (along[i] > 0 && Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin)
 				speedCap = Mathf.Min(speedCap, held = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (along[i] - beside - mySpeed * 0.15f), 0)));
