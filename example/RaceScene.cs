@@ -33,7 +33,7 @@ public static class RaceScene
     // The circuit: a tight and a wide bend, their centres CentreDistance apart, joined by two straights; driven
     // anticlockwise seen from above (left turns), the main straight first. Waypoint 0 is StartOffset waypoints into it.
     public const float TightRadius = 25, WideRadius = 70, CentreDistance = 250, HalfWidth = 6, PitOffset = 14;
-    public const int StraightSegments = 12, WideSegments = 24, TightSegments = 12, StartOffset = 3;
+    public const int StraightSegments = 20, WideSegments = 24, TightSegments = 12, StartOffset = 5;
     public const int FirstPitBox = 3, LastPitBox = 8;
     public static readonly string[] DriverNames = { "Ana Lopez", "Ben Okafor", "Chen Wei", "Dora Novak", "Emil Berg", "Farah Haddad", "Goro Sato" };
 
