@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -25,12 +26,24 @@ public class CameraTests
     public void FliesOverTheTrackUntilAKeyThenFollowsThePlayersCarWithDamping()
     {
         IRDSCarCamera camera = StartRace(true);
-        Host.RunFrames(50);
-        Vector3 flying = camera.transform.position;
-        Host.RunFrames(50);
+        List<Transform> waypoints = IRDSWPManager.mainWaypoints;
+        int waypoint = 0, passed = 0;
+        for (int step = 0; step < 22; step++)//the fly-over goes on along the track, waypoint after waypoint, for 11 s
+        {
+            Host.RunFrames(25);
+            int nearest = 0;
+            for (int i = 1; i < waypoints.Count; i++)
+                if ((waypoints[i].position - camera.Target.position).magnitude < (waypoints[nearest].position - camera.Target.position).magnitude)
+                    nearest = i;
+            Assert.True((waypoints[nearest].position - camera.Target.position).magnitude < 8);
+            int ahead = (nearest - waypoint + waypoints.Count) % waypoints.Count;
+            Assert.InRange(ahead, 1, 12);
+            passed += ahead;
+            waypoint = nearest;
+        }
+        Assert.True(passed > waypoints.Count);//more than a lap
         Assert.True(IRDSCarCamera.InitialView);
         Assert.Null(Car(camera));
-        Assert.True((camera.transform.position - flying).magnitude > 1);
         Assert.False(camera.HintText.enabled);//no countdown yet
         Assert.False(IRDSStatistics.GetCanRace());
 
@@ -41,11 +54,11 @@ public class CameraTests
         Assert.False(IRDSCarCamera.InitialView);
         Assert.Same(Player, Car(camera));
         Assert.Same(Player, IRDSStatistics.CurrentCar);
-        float height = camera.transform.position.y - camera.Target.position.y;
-        Assert.True(height > camera.Height + 5);//still coming down from the fly-over
+        float turned = Vector3.Angle(Flat(camera.Target.position - camera.transform.position), Flat(Player.transform.forward));
+        Assert.True(turned > 30);//still turning from the fly-over's heading, in the wide bend
         Host.RunFrames(10);
-        float lower = camera.transform.position.y - camera.Target.position.y;
-        Assert.True(lower < height && lower > camera.Height);//damped
+        float less = Vector3.Angle(Flat(camera.Target.position - camera.transform.position), Flat(Player.transform.forward));
+        Assert.True(less < turned && less > 5);//damped
         Host.RunFrames(100);
         Vector3 behind = Flat(camera.Target.position - camera.transform.position);
         Assert.Equal(camera.Distance, behind.magnitude, 1);
