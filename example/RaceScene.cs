@@ -182,6 +182,9 @@ public static class RaceScene
         Statistics.LapLabelOffset = new Vector2(0.02f, 0.9f);
         Statistics.LapValueOffset = new Vector2(0.12f, 0.9f);
         Statistics.LapTimeOffset = new Vector2(0.02f, 0.85f);
+        Statistics.MinimapLeftScale = Statistics.MinimapTopScale = 1;//the minimap in the top right corner
+        Statistics.StatsEndScaleX = 0.8f;//the standings below it
+        Statistics.StatsEndScaleY = 0.75f;
         Manager.RaceStatistics = Statistics;
 
         //the surfaces the wheels read
@@ -344,7 +347,24 @@ public static class RaceScene
         car.AddComponent<IRDSCarControllerAI>();
         car.AddComponent<IRDSNavigateTWaypoints>();
         car.AddComponent<IRDSCarVisuals>().VisualSteeringMaxAngle = 270;
-        car.AddComponent<IRDSSoundController>();
+        //blank placeholders for the missing sound art: silent clips of a usual length
+        IRDSSoundController sound = car.AddComponent<IRDSSoundController>();
+        sound.engineClip = Clip("Engine", 1);
+        sound.skidClip = Clip("Skid", 1);
+        sound.turboClip = Clip("Turbo", 1);
+        sound.blowOffValveClip = Clip("BlowOffValve", 0.5f);
+        sound.gearsClip = Clip("Gears", 0.3f);
+        sound.gravelClip = Clip("Gravel", 1);
+        sound.crashClip = Clip("Crash", 0.2f);
+        sound.crashHardClip = Clip("CrashHard", 0.2f);
+        sound.backFireClip = Clip("BackFire", 0.3f);
+        sound.startEngine = Clip("StartEngine", 0.8f);
+        sound.tireBump = Clip("TireBump", 0.2f);
+        sound.wind = Clip("Wind", 1);
+        sound.breakSound = Clip("Brake", 1);
+        sound.grass = Clip("Grass", 1);
+        sound.scratch = Clip("Scratch", 1);
+        sound.policeSiren = Clip("PoliceSiren", 1);
         car.AddComponent<IRDSCarDamage>().optionalMeshRoot = shellMesh.transform;
 
         View(t, "ExteriorViewFar", new Vector3(0, 1.5f, 0), 2.2f, 6.5f);
@@ -370,6 +390,13 @@ public static class RaceScene
         wheel.TireModel = Child("Tyre" + position, g.transform);
         wheel.CaliperModel = Child("Caliper" + position, g.transform);
         return wheel;
+    }
+
+    static AudioClip Clip(string name, float length)
+    {
+        AudioClip clip = new AudioClip(length);
+        clip.name = name;
+        return clip;
     }
 
     static void View(Transform car, string name, Vector3 localPosition, float height, float distance)

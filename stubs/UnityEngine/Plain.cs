@@ -79,7 +79,8 @@ namespace UnityEngine {
     public bool mute { get; set; }
     public bool playOnAwake { get; set; } = true;
     public bool bypassEffects { get; set; }
-    public float volume { get; set; } = 1f;
+    float m_Volume = 1f;
+    public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
     public float pitch { get; set; } = 1f;
     public float dopplerLevel { get; set; } = 1f;
     public float maxDistance { get; set; } = 500f;

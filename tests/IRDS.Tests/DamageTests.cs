@@ -12,9 +12,6 @@ public class DamageTests
             IRDSCarDamage damage = prefab.GetComponent<IRDSCarDamage>();
             damage.minForce = 1;
             damage.optionalTransforms = new[] { prefab.transform.Find("Exhaust") };
-            IRDSSoundController sound = prefab.GetComponent<IRDSSoundController>();
-            sound.crashClip = new AudioClip(0.2f);
-            sound.crashHardClip = new AudioClip(0.2f);
         });
         IRDSCarDamage carDamage = car.GetCarDamage();
         Mesh body = car.transform.Find("Body").GetComponent<MeshFilter>().mesh;

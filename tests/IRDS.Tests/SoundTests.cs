@@ -2,30 +2,15 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Job 17: the sound of the example's car (IRDSSoundController), its prefab given clips.
+// Job 17: the sound of the example's car (IRDSSoundController), its prefab's blank clips.
 public class SoundTests
 {
-    // The car with every clip of the sound controller, extra clips played by the given events, and a turbo.
+    // The car with extra clips played by the given events, and a turbo.
     static IRDSSoundController PlaceCar(params IRDSSoundController.IRDSAudioEvents[] extraEvents)
     {
         IRDSCarControllInput car = CarControlTests.PlaceCar(prefab =>
         {
             IRDSSoundController sound = prefab.GetComponent<IRDSSoundController>();
-            sound.engineClip = new AudioClip(1);
-            sound.skidClip = new AudioClip(1);
-            sound.turboClip = new AudioClip(1);
-            sound.blowOffValveClip = new AudioClip(0.5f);
-            sound.gearsClip = new AudioClip(0.3f);
-            sound.gravelClip = new AudioClip(1);
-            sound.crashClip = new AudioClip(0.2f);
-            sound.crashHardClip = new AudioClip(0.2f);
-            sound.backFireClip = new AudioClip(0.3f);
-            sound.startEngine = new AudioClip(0.8f);
-            sound.wind = new AudioClip(1);
-            sound.breakSound = new AudioClip(1);
-            sound.grass = new AudioClip(1);
-            sound.scratch = new AudioClip(1);
-            sound.policeSiren = new AudioClip(1);
             foreach (IRDSSoundController.IRDSAudioEvents e in extraEvents)
                 sound.extraAudioClips.Add(new IRDSSoundController.IRDSAudioClips { audio = new AudioClip(0.5f), audioName = e.ToString(), events = new List<IRDSSoundController.IRDSAudioEvents> { e } });
             prefab.GetComponent<IRDSDrivetrain>().TurboPsi = 10;

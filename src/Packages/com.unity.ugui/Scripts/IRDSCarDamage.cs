@@ -658,7 +658,7 @@ public class IRDSCarDamage : MonoBehaviour {
 		thisTransform.localEulerAngles = Vector3.Slerp(tLocalRot, orgTransformAngle, repairDelta);
 		
 		Vector3 posDelta = thisTransform.localPosition - orgTransformPosition;
-		Vector3 rotDelta = thisTransform.localEulerAngles - orgTransformAngle;
+		Vector3 rotDelta = tLocalRot - orgTransformAngle;
 		
 		
 		if (posDelta.magnitude > repairDelta || rotDelta.magnitude > repairDelta)
