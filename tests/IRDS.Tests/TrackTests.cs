@@ -13,15 +13,17 @@ public class TrackTests
         float a = Mathf.Asin((RaceScene.WideRadius - RaceScene.TightRadius) / RaceScene.CentreDistance);
         float length = 2 * RaceScene.CentreDistance * Mathf.Cos(a) + RaceScene.WideRadius * (Mathf.PI + 2 * a) + RaceScene.TightRadius * (Mathf.PI - 2 * a);
 
+        int n = track.racingLine.transform.childCount, wideBend = RaceScene.StraightSegments - RaceScene.StartOffset, tightBend = wideBend + RaceScene.WideSegments + RaceScene.StraightSegments;
+
         Assert.False(track.dataNotProcessed);
-        Assert.Equal(60, track.numsegments);
+        Assert.Equal(n, track.numsegments);
         for (int i = 1; i < distance.Length; i++)
             Assert.True(distance[i] > distance[i - 1]);
-        Assert.InRange(distance[59] + Vector3.Distance(track.waypointsSerialized[59].position, track.waypointsSerialized[0].position), 0.97f * length, length);
-        float straight = track.radius1[3], wide = track.radius1[21], tight = track.radius1[51];
+        Assert.InRange(distance[n - 1] + Vector3.Distance(track.waypointsSerialized[n - 1].position, track.waypointsSerialized[0].position), 0.97f * length, length);
+        float straight = track.radius1[3], wide = track.radius1[wideBend + RaceScene.WideSegments / 2], tight = track.radius1[tightBend + RaceScene.TightSegments / 2];
         Assert.InRange(tight, 20, 30);
         Assert.True(tight < wide && wide < straight);
-        for (int i = 0; i < 59; i++)
+        for (int i = 0; i < n; i++)
         {
             Assert.Equal(i, track.currentWaypointLeft1[i]);
             Assert.Equal(i, track.currentWaypointRight1[i]);

@@ -632,7 +632,7 @@ public class IRDSWPManager : MonoBehaviour {
         float minDist = 0;
         int currIndex = 0;
 
-        for (int i = 0; i < waypointTrackLimit.Count - 1; i++)
+        for (int i = 0; i < waypointTrackLimit.Count; i++)
         {
             Vector3 relativePoint = waypoint.InverseTransformPoint(waypointTrackLimit[i].position);
             float angle = Vector3.Dot(waypoint.forward, waypointTrackLimit[i].forward);
@@ -657,7 +657,7 @@ public class IRDSWPManager : MonoBehaviour {
         int currIndex = 0;
 
 
-        for (int i = 0; i < waypointTrackLimit.Count - 1; i++)
+        for (int i = 0; i < waypointTrackLimit.Count; i++)
         {
             Vector3 relativePoint = waypoint.InverseTransformPoint(waypointTrackLimit[i].transform.position);
             minDist = relativePoint.magnitude;
