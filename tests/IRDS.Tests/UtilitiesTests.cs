@@ -5,13 +5,28 @@ using Xunit;
 public class UtilitiesTests
 {
     [Fact]
-    public void KalmanFilterConvergesToAConstantMeasurement()
+    public void KalmanFilterSettlesNearerANoisyConstantThanItsSamplesAndGivesTheInnovation()
     {
         KalmanFilter filter = new KalmanFilter();
-        float estimate = 0;
-        for (int i = 0; i < 200; i++)
-            estimate = filter.Update(10f, 0f, 0.02f);
-        Assert.InRange(estimate, 9.9f, 10.1f);
+        filter.SetStateDecay(0.001f);
+        filter.SetProcessNoise(0.003f);
+        filter.SetMeasurementNoise(0.3f);//about the variance of the samples' noise
+        Random.InitState(1);
+        float estimate = 0, sampleError = 0, estimateError = 0;
+        for (int i = 0; i < 500; i++)
+        {
+            float sample = 10 + Random.Range(-1f, 1f);
+            estimate = filter.Update(sample, 0f, 0.02f);
+            if (i >= 400)
+            {
+                sampleError += Mathf.Abs(sample - 10);
+                estimateError += Mathf.Abs(estimate - 10);
+            }
+        }
+        Assert.True(estimateError < sampleError / 3);
+
+        filter.Update(estimate + 10, 0f, 0.02f);
+        Assert.InRange(filter.GetInnovation(), 9.5f, 10.5f);
     }
 
     [Fact]

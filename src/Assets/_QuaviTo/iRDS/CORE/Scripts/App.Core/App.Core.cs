@@ -43,7 +43,7 @@ namespace App.Core {
         }
 
         public float GetInnovation() {
-            return this.rate;
+            return this.innovation;
         }
 
         public void SetStateDecay(float value) {
