@@ -63,6 +63,7 @@ public class RaceModeTests
         float laps = 0;
         car.onLapCompleted.AddListener(() => laps += car.GetEllapsedTime());
         int lapLength = car.GetNavigateTWaypoints().waypoints.Count;
+        Drive(car, lapLength - 1 - car.GetCurrentWaypointS());//to the last waypoint before the line
 
         Drive(car, lapLength * IRDSStatistics.TotalLaps - 1);
         Assert.False(car.GetEndRace());
@@ -186,10 +187,10 @@ public class RaceModeTests
         GUIText speed = null;
         List<IRDSCarControllerAI> drivers = Race(new RaceScene.Options { mode = IRDSManager.RaceModes.SpeedTrap }, menu => speed = AddLabel(label => label.displaySpeedTrap = true));
         IRDSCarControllerAI fast = drivers[3], slow = drivers[2];
-        int secondTrap = RaceScene.WaypointManager.checkPoints[1].myCheckPointWaypoint;
+        int secondTrap = RaceScene.WaypointManager.checkPoints[1].myCheckPointWaypoint, count = fast.GetNavigateTWaypoints().waypoints.Count;
 
-        Drive(fast, (secondTrap - fast.GetCurrentWaypointS() + 60) % 60 + 2, 30);
-        Drive(slow, (secondTrap - slow.GetCurrentWaypointS() + 60) % 60 + 2, 20);
+        Drive(fast, (secondTrap - fast.GetCurrentWaypointS() + count) % count + 2, 30);
+        Drive(slow, (secondTrap - slow.GetCurrentWaypointS() + count) % count + 2, 20);
         Host.Frame();
 
         Assert.Equal(60, fast.speedTrapPoints, 0);
