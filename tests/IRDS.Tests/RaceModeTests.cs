@@ -153,6 +153,25 @@ public class RaceModeTests
     }
 
     [Fact]
+    public void CheckPointsPlaceTheCarThatFinishedAheadOfTheCarsOutOfTimeAndThoseByHowFarTheyGot()
+    {
+        List<IRDSCarControllerAI> drivers = Race(new RaceScene.Options { mode = IRDSManager.RaceModes.CheckPoints, laps = 1 }, menu => RaceScene.Manager.checkPointStartTime = 3);
+        IRDSCarControllerAI finisher = drivers[drivers.Count - 1];
+        finisher.checkPointTimeLeft = 1000;
+        for (int i = 0; i < 60 && !drivers.All(c => c.GetEndRace()); i++)
+            Host.RunSeconds(1);
+        Host.RunSeconds(0.3f);
+
+        IRDSCarControllerAI[] standings = RaceScene.Statistics.GetAllDrivers();
+        Assert.Same(finisher, standings[0]);
+        Assert.Equal(IRDSStatistics.TotalLaps + 1, finisher.GetLap());
+        Assert.All(standings.Skip(1), c => Assert.True(c.GetEndRace() && c.checkPointTimeLeft == 0));
+        for (int i = 2; i < standings.Length; i++)
+            Assert.True(standings[i - 1].GetPosition() < standings[i].GetPosition());
+        Assert.StartsWith("1.  " + finisher.driverName, StandingsTexts()[0]);
+    }
+
+    [Fact]
     public void CaptureTheFlagTakenByTouchAndByACopsHitAndItsHolderPlacedFirst()
     {
         List<IRDSCarControllerAI> drivers = Race(new RaceScene.Options { mode = IRDSManager.RaceModes.CaptureTheFlag });

@@ -768,6 +768,12 @@ public class IRDSStatistics : MonoBehaviour
 
                 return x.GetPosition().CompareTo(y.GetPosition());
 
+            case IRDSManager.RaceModes.CheckPoints:
+                if (x.GetEndRace() && y.GetEndRace() && (x.checkPointTimeLeft == 0 || y.checkPointTimeLeft == 0))
+                {
+                    return x.GetPosition().CompareTo(y.GetPosition());
+                }
+                break;
 
             case IRDSManager.RaceModes.SpeedTrap:
 
