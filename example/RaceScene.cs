@@ -139,7 +139,7 @@ public static class RaceScene
                 checkPoint.thisCollider = g.AddComponent<BoxCollider>();
                 checkPoint.thisCollider.center = new Vector3(0, 2, 0);
                 checkPoint.thisCollider.size = new Vector3(2 * HalfWidth + 2, 4, 6);
-                checkPoint.thisCollider.enabled = false;//a trigger in Unity; the stand-in has no triggers, and the wheels would stand on it
+                checkPoint.thisCollider.isTrigger = true;//the wheels do not stand on it
                 checkPoints.Add(checkPoint);
             }
         }

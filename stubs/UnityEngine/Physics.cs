@@ -25,6 +25,7 @@ namespace UnityEngine {
     // the body 'skip' are passed over. A ray starting inside a box misses it, as in Unity, unless fromInside
     // (the wheels' cast) and the box is static (no body): then it hits at distance 0 with the normal of the face
     // it came in through, so a wheel sunk into the ground still pushes up rather than letting the body fall through.
+    // The wheels' cast passes over trigger colliders: wheels do not stand on them.
     internal static bool Cast(Vector3 origin, Vector3 dir, float maxDistance, Rigidbody skip, bool fromInside, out RaycastHit hitInfo) {
       hitInfo = default(RaycastHit);
       bool found = false;
@@ -37,7 +38,7 @@ namespace UnityEngine {
       foreach (CastEntry e in s_Colliders) {
         Collider c = e.collider;
         if (c == null || !c.enabled || !c.gameObject.activeInHierarchy) continue;
-        if (skip != null && e.body == skip) continue;
+        if ((skip != null && e.body == skip) || (fromInside && c.isTrigger)) continue;
         if (!Near(e.bounds, origin, dir, best)) continue;
         Vector3 center, size, point, normal;
         float dist;
@@ -271,8 +272,10 @@ namespace UnityEngine {
 
   public class Collider : Component {
     [SerializeField] internal bool m_Enabled = true;
+    [SerializeField] internal bool m_IsTrigger;
     [SerializeField] internal PhysicMaterial m_Material;
     public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+    public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
     public Rigidbody attachedRigidbody {
       get {
         for (Transform t = transform; t != null; t = t.parent) {
@@ -285,6 +288,7 @@ namespace UnityEngine {
     public Bounds bounds {
       get {
         Vector3 center, size;
+        if (!m_Enabled) return new Bounds(Vector3.zero, Vector3.zero);//empty, as Unity gives a disabled collider's
         if (!LocalBox(out center, out size)) return new Bounds(transform.position, Vector3.zero);
         return Physics.WorldBounds(transform, center, size);
       }
