@@ -220,6 +220,7 @@ public static class RaceScene
         settings.AddRange(options.extraDriversSettings);
         LevelLoad.driverSettings = settings.ToArray();
         LevelLoad.automaticGearShifting = true;
+        LevelLoad.agresivenessMultiplier = 1.2f;//cops chase at up to 1.2 times their usual speed
         LevelLoad.flag = flag;
 
         //what the editor does when the IRDSManager object is selected

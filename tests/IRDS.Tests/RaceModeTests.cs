@@ -201,6 +201,23 @@ public class RaceModeTests
     }
 
     [Fact]
+    public void CaptureTheFlagChangesHandsByDriving()
+    {
+        List<IRDSCarControllerAI> drivers = Race(new RaceScene.Options { mode = IRDSManager.RaceModes.CaptureTheFlag });
+        IRDSCarControllerAI first = null, taker = null;
+        for (int i = 0; i < 1500 && taker == null; i++)
+        {
+            Host.Frame();
+            IRDSCarControllerAI holder = drivers.SingleOrDefault(c => c.haveTheFlag);
+            if (first == null)
+                first = holder;
+            else if (holder != first)
+                taker = holder;
+        }
+        Assert.NotNull(taker);
+    }
+
+    [Fact]
     public void SpeedTrapsAddTheSpeedAndTheStandingsSortHighestFirst()
     {
         GUIText speed = null;
@@ -245,9 +262,21 @@ public class RaceModeTests
         }
         Assert.InRange(fastest, 8, 10.5f);
 
+        int count = racer.GetNavigateTWaypoints().waypoints.Count;
+        Drive(racer, (cop.GetCurrentWaypointS() - racer.GetCurrentWaypointS() + count) % count, 10);//round to the cop, its waypoints followed
         Place(racer, cop.transform.position - cop.transform.right * 3 + cop.transform.forward, cop.transform.rotation, cop.GetCarInputs().GetCarSpeed());
         Host.Frame();
         Assert.True(cop.GetCarInputs().GetSteerInput() < -0.5f);
+
+        //locked on, it closes on the racer ahead of it to within its own car length
+        Place(racer, cop.transform.position + cop.transform.forward * 8, cop.transform.rotation, cop.GetCarInputs().GetCarSpeed());
+        float closest = float.MaxValue;
+        for (int i = 0; i < 500; i++)
+        {
+            Host.Frame();
+            closest = Mathf.Min(closest, Vector3.Distance(cop.GetCenter().position, racer.GetCenter().position));
+        }
+        Assert.InRange(closest, 0, cop.GetCarDepth());
     }
 
     [Fact]

@@ -493,11 +493,11 @@ public class IRDSCarControllerAI : MonoBehaviour
 			speedCap = copPatrolSpeed;//patrols the racing line
 			return;
 		}
-		//it steers for the target (Steering) at up to copAgressivenessMultiplier times its usual speed (AllowedSpeed), braking when faster than it inside copBrakeRange
+		//it steers for the target (Steering) at up to copAgressivenessMultiplier times its usual speed (AllowedSpeed); inside copBrakeRange it closes on it just faster than captureTheFlagHitStrength, to touch it
 		Vector3 toTarget = copTarget.GetCenter().position - GetCenter().position;
 		float targetSpeed = copTarget.GetCarInputs().GetCarSpeed();
 		if (toTarget.magnitude < copBrakeRange && carInputs.GetCarSpeed() > targetSpeed)
-			speedCap = targetSpeed;
+			speedCap = targetSpeed + captureTheFlagHitStrength + 1;
 		//a cop that hits the flag holder ahead of it at a closing speed above captureTheFlagHitStrength takes the flag
 		if (copTarget.haveTheFlag && toTarget.magnitude < GetCarDepth() && Vector3.Dot(transform.forward, toTarget) > 0
 			&& Vector3.Dot(body.velocity - copTarget.body.velocity, toTarget.normalized) > captureTheFlagHitStrength)
@@ -640,7 +640,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			obstacles[i] = o;
 			//ahead and not clear of it sideways: no faster than lets me settle 0.15 s behind it (boxed in, that is about its speed)
 			float held = float.MaxValue;
-			if (along[i] > 0 && Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin)
+			if (along[i] > 0 && Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin && o.vars != copTarget)//a cop closes on its target
 				speedCap = Mathf.Min(speedCap, held = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (along[i] - beside - mySpeed * 0.15f), 0)));
 			if (Mathf.Abs(along[i]) < beside || (along[i] < 0 && along[i] + speed - mySpeed > -beside))
 			{
