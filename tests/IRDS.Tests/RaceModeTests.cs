@@ -63,6 +63,7 @@ public class RaceModeTests
         float laps = 0;
         car.onLapCompleted.AddListener(() => laps += car.GetEllapsedTime());
         int lapLength = car.GetNavigateTWaypoints().waypoints.Count;
+        Drive(car, lapLength - 1 - car.GetCurrentWaypointS());//to the last waypoint before the line
 
         Drive(car, lapLength * IRDSStatistics.TotalLaps - 1);
         Assert.False(car.GetEndRace());
@@ -152,6 +153,25 @@ public class RaceModeTests
     }
 
     [Fact]
+    public void CheckPointsPlaceTheCarThatFinishedAheadOfTheCarsOutOfTimeAndThoseByHowFarTheyGot()
+    {
+        List<IRDSCarControllerAI> drivers = Race(new RaceScene.Options { mode = IRDSManager.RaceModes.CheckPoints, laps = 1 }, menu => RaceScene.Manager.checkPointStartTime = 3);
+        IRDSCarControllerAI finisher = drivers[drivers.Count - 1];
+        finisher.checkPointTimeLeft = 1000;
+        for (int i = 0; i < 60 && !drivers.All(c => c.GetEndRace()); i++)
+            Host.RunSeconds(1);
+        Host.RunSeconds(0.3f);
+
+        IRDSCarControllerAI[] standings = RaceScene.Statistics.GetAllDrivers();
+        Assert.Same(finisher, standings[0]);
+        Assert.Equal(IRDSStatistics.TotalLaps + 1, finisher.GetLap());
+        Assert.All(standings.Skip(1), c => Assert.True(c.GetEndRace() && c.checkPointTimeLeft == 0));
+        for (int i = 2; i < standings.Length; i++)
+            Assert.True(standings[i - 1].GetPosition() < standings[i].GetPosition());
+        Assert.StartsWith("1.  " + finisher.driverName, StandingsTexts()[0]);
+    }
+
+    [Fact]
     public void CaptureTheFlagTakenByTouchAndByACopsHitAndItsHolderPlacedFirst()
     {
         List<IRDSCarControllerAI> drivers = Race(new RaceScene.Options { mode = IRDSManager.RaceModes.CaptureTheFlag });
@@ -181,15 +201,32 @@ public class RaceModeTests
     }
 
     [Fact]
+    public void CaptureTheFlagChangesHandsByDriving()
+    {
+        List<IRDSCarControllerAI> drivers = Race(new RaceScene.Options { mode = IRDSManager.RaceModes.CaptureTheFlag });
+        IRDSCarControllerAI first = null, taker = null;
+        for (int i = 0; i < 1500 && taker == null; i++)
+        {
+            Host.Frame();
+            IRDSCarControllerAI holder = drivers.SingleOrDefault(c => c.haveTheFlag);
+            if (first == null)
+                first = holder;
+            else if (holder != first)
+                taker = holder;
+        }
+        Assert.NotNull(taker);
+    }
+
+    [Fact]
     public void SpeedTrapsAddTheSpeedAndTheStandingsSortHighestFirst()
     {
         GUIText speed = null;
         List<IRDSCarControllerAI> drivers = Race(new RaceScene.Options { mode = IRDSManager.RaceModes.SpeedTrap }, menu => speed = AddLabel(label => label.displaySpeedTrap = true));
         IRDSCarControllerAI fast = drivers[3], slow = drivers[2];
-        int secondTrap = RaceScene.WaypointManager.checkPoints[1].myCheckPointWaypoint;
+        int secondTrap = RaceScene.WaypointManager.checkPoints[1].myCheckPointWaypoint, count = fast.GetNavigateTWaypoints().waypoints.Count;
 
-        Drive(fast, (secondTrap - fast.GetCurrentWaypointS() + 60) % 60 + 2, 30);
-        Drive(slow, (secondTrap - slow.GetCurrentWaypointS() + 60) % 60 + 2, 20);
+        Drive(fast, (secondTrap - fast.GetCurrentWaypointS() + count) % count + 2, 30);
+        Drive(slow, (secondTrap - slow.GetCurrentWaypointS() + count) % count + 2, 20);
         Host.Frame();
 
         Assert.Equal(60, fast.speedTrapPoints, 0);
@@ -225,9 +262,21 @@ public class RaceModeTests
         }
         Assert.InRange(fastest, 8, 10.5f);
 
+        int count = racer.GetNavigateTWaypoints().waypoints.Count;
+        Drive(racer, (cop.GetCurrentWaypointS() - racer.GetCurrentWaypointS() + count) % count, 10);//round to the cop, its waypoints followed
         Place(racer, cop.transform.position - cop.transform.right * 3 + cop.transform.forward, cop.transform.rotation, cop.GetCarInputs().GetCarSpeed());
         Host.Frame();
         Assert.True(cop.GetCarInputs().GetSteerInput() < -0.5f);
+
+        //locked on, it closes on the racer ahead of it to within its own car length
+        Place(racer, cop.transform.position + cop.transform.forward * 8, cop.transform.rotation, cop.GetCarInputs().GetCarSpeed());
+        float closest = float.MaxValue;
+        for (int i = 0; i < 500; i++)
+        {
+            Host.Frame();
+            closest = Mathf.Min(closest, Vector3.Distance(cop.GetCenter().position, racer.GetCenter().position));
+        }
+        Assert.InRange(closest, 0, cop.GetCarDepth());
     }
 
     [Fact]
