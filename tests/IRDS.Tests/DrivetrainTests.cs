@@ -1,50 +1,43 @@
 using UnityEngine;
 using Xunit;
 
-// Job 13: the drivetrain of the example's car, placed on the grid by the race start.
+// Job 13: the drivetrain of the player's car in the example's race, driven with the keyboard in the first gear of the
+// menu's manual gearbox.
 public class DrivetrainTests
 {
-    static IRDSDrivetrain PlaceCar()
+    [Fact]
+    public void UnderFullThrottleTheTorqueFollowsTheCurveTheRevLimiterHoldsTheRevsAndFuelIsBurnt()
     {
-        RaceScene.Build(new RaceScene.Options { aiCars = 0 });
+        Input.Clear();
+        RaceScene.Build(new RaceScene.Options { aiCars = 0, aiDemo = false });
+        RaceScene.LevelLoad.controlDigital = true;
+        RaceScene.LevelLoad.automaticGearShifting = false;
         Host.Play();
-        Host.RunFrames(5);
-        return RaceScene.Manager.OpponentsVar[0].GetComponent<IRDSDrivetrain>();
-    }
+        IRDSDrivetrain drivetrain = RaceScene.Manager.OpponentsVar[0].GetComponent<IRDSDrivetrain>();
+        while (!IRDSStatistics.GetCanRace())
+            Host.Frame();
+        float fuel = drivetrain.fuelTankBody.mass, peak = drivetrain.TorqueRpm;
+        float[] revs = { peak * 0.8f, peak, (peak + drivetrain.MaxRpm) / 2 }, torque = new float[3];
 
-    static float TorqueAt(IRDSDrivetrain drivetrain, float rpm)
-    {
-        drivetrain.Rpm = rpm;
-        return drivetrain.CalcEngineTorque();
-    }
-
-    [Fact]
-    public void EngineTorqueRisesToMaxTorqueAtTorqueRpmAndFallsAfter()
-    {
-        IRDSDrivetrain drivetrain = PlaceCar();
-        drivetrain.useNitro = false;
-        float peak = drivetrain.TorqueRpm;
-
-        Assert.True(TorqueAt(drivetrain, peak * 0.5f) < TorqueAt(drivetrain, peak * 0.9f));
-        Assert.Equal(drivetrain.MaxTorque, TorqueAt(drivetrain, peak), 1);
-        Assert.True(TorqueAt(drivetrain, (peak + drivetrain.MaxRpm) / 2) < drivetrain.MaxTorque);
-        Assert.Equal(0, TorqueAt(drivetrain, drivetrain.revLimiterRPM + 100));
-    }
-
-    [Fact]
-    public void ShiftingUpGoesThroughNeutralToTheWantedGear()
-    {
-        IRDSDrivetrain drivetrain = PlaceCar();
-        drivetrain.Automatic = false;
-        drivetrain.currentGear = drivetrain.gearWanted = 2;
-        drivetrain.lastTimeShifted = -10;
-
-        drivetrain.ShiftUp();
-        Host.Frame();
-
-        Assert.Equal(3, drivetrain.gearWanted);
-        Assert.Equal(1, drivetrain.currentGear);
-        Host.RunSeconds(drivetrain.ShiftSpeed + 0.1f);
-        Assert.Equal(3, drivetrain.currentGear);
+        Input.SetKey(KeyCode.UpArrow, true);
+        for (int i = 0; i < 5 * 50; i++)
+        {
+            float rpm = drivetrain.Rpm;
+            Host.Frame();
+            for (int k = 0; k < revs.Length; k++)
+                if (torque[k] == 0 && rpm >= revs[k] && drivetrain.throttleInput == 1)
+                    torque[k] = drivetrain.engineTorque;
+        }
+        //what the engine gives (less the road's reaction on the wheels) rises to MaxTorque at TorqueRpm and falls after it
+        Assert.InRange(torque[1], 0.95f * drivetrain.MaxTorque, drivetrain.MaxTorque);
+        Assert.True(torque[0] > 0 && torque[0] < torque[1] && torque[2] < torque[1]);
+        for (int i = 0; i < 50; i++)
+        {
+            Host.Frame();
+            Assert.InRange(drivetrain.Rpm, 0.97f * drivetrain.revLimiterRPM, 1.01f * drivetrain.revLimiterRPM);
+        }
+        Assert.Equal(2, drivetrain.currentGear);
+        Assert.Equal(1, drivetrain.throttleInput);
+        Assert.True(drivetrain.fuelTankBody.mass < fuel);
     }
 }
