@@ -18,6 +18,7 @@ public static class RaceScene
         public string[] cars = { "Coupe" };//car prefabs, each registered as Resources "Cars/<name>"; the first is the player's
         public int gridSpots = 4;//at most 6: the pit lane has 6 boxes
         public int checkPoints = -1;//-1: three in CheckPoints and SpeedTrap races, none otherwise
+        public bool subTrack;//a sub track (IRDSManager.mainManager): a shorter way through the wide bend, tight where it leaves and rejoins the line
     }
 
     // The key pieces of the scene last built.
@@ -35,6 +36,8 @@ public static class RaceScene
     public const float TightRadius = 25, WideRadius = 70, CentreDistance = 250, HalfWidth = 6, PitOffset = 14;
     public const int StraightSegments = 20, WideSegments = 24, TightSegments = 12, StartOffset = 5;
     public const int FirstPitBox = 3, LastPitBox = 8;
+    public const float SubTrackTightRadius = 30, SubTrackRadius = 80;
+    public const int SubTrackJoin = 4;
     public static readonly string[] DriverNames = { "Ana Lopez", "Ben Okafor", "Chen Wei", "Dora Novak", "Emil Berg", "Farah Haddad", "Goro Sato" };
 
     public static GameObject Build() { return Build(new Options()); }
@@ -99,6 +102,9 @@ public static class RaceScene
                 Surface("PitSurface" + i.ToString("00"), track.transform, last, p, 4);
             last = p;
         }
+
+        if (options.subTrack)
+            SubTrack(r, track.transform, line);
 
         //the grid behind waypoint 0, staggered, facing along the line
         GameObject grid = Child("Grid", r);
@@ -246,6 +252,48 @@ public static class RaceScene
         line.AddRange(points.GetRange(0, StartOffset));
         return line;
     }
+
+    // The sub track, a shorter way through the wide bend: from the racing line's waypoint where the bend begins, a left
+    // bend of SubTrackTightRadius inside the wide bend, a gentler one of SubTrackRadius round it and another of
+    // SubTrackTightRadius back onto the line where the bend ends, each running into the next without a kink; then it
+    // follows the line for SubTrackJoin waypoints, so that a car is back on the line when Nav takes it back to the line
+    // (a look-ahead before the sub track's end).
+    static void SubTrack(Transform root, Transform track, List<Vector3> mainLine)
+    {
+        //the wide bend turns from -a to PI + a round its centre; the tight bends' circles touch its circle inside where it
+        //begins and ends, and the middle bend's circle, centred on the line between the wide and the tight bend's centres, touches theirs round them
+        float a = Mathf.Asin((WideRadius - TightRadius) / CentreDistance), inset = WideRadius - SubTrackTightRadius;
+        Vector3 wide = Flat(0, CentreDistance), tightIn = wide + Flat(Mathf.Cos(a), -Mathf.Sin(a)) * inset, tightOut = wide + Flat(-Mathf.Cos(a), -Mathf.Sin(a)) * inset;
+        Vector3 middle = wide - Flat(0, inset * Mathf.Sin(a) + Mathf.Sqrt(Sqr(SubTrackRadius - SubTrackTightRadius) - Sqr(inset * Mathf.Cos(a))));
+        float joint = Mathf.Atan2((tightIn - middle).z, (tightIn - middle).x);
+        int end = StraightSegments - StartOffset + WideSegments;//the line's waypoint where the wide bend ends
+        List<Vector3> line = new List<Vector3>();
+        AddArc(line, tightIn, SubTrackTightRadius, -a, joint, 6);
+        AddArc(line, middle, SubTrackRadius, joint, Mathf.PI - joint, 14);
+        AddArc(line, tightOut, SubTrackTightRadius, Mathf.PI - joint, Mathf.PI + a, 6);
+        line.AddRange(mainLine.GetRange(end, SubTrackJoin + 1));
+        Vector3 after = mainLine[end + SubTrackJoin + 1];
+
+        Transform subTrack = Child("SubTrack", root).transform;
+        IRDSManager.IRDSSubTrackData data = new IRDSManager.IRDSSubTrackData();
+        data.subTrackContainer = subTrack.gameObject;
+        data.racingLine = Child("RacingLine", subTrack);
+        data.trackRightContainer = Child("trackLimitRight", subTrack);
+        data.trackLeftContainer = Child("trackLimitLeft", subTrack);
+        for (int i = 0; i < line.Count; i++)
+        {
+            Vector3 next = i + 1 < line.Count ? line[i + 1] : after;
+            GameObject waypoint = Point("SubWP" + i.ToString("00"), data.racingLine.transform, line[i], next - line[i]);
+            waypoint.AddComponent<IRDSSpeedLimits>();
+            Point("SubR" + i.ToString("00"), data.trackRightContainer.transform, line[i] + waypoint.transform.right * HalfWidth, next - line[i]);
+            Point("SubL" + i.ToString("00"), data.trackLeftContainer.transform, line[i] - waypoint.transform.right * HalfWidth, next - line[i]);
+            if (i + 1 < line.Count)
+                Surface("SubSurface" + i.ToString("00"), track, line[i], next, HalfWidth + 0.5f);
+        }
+        Manager.mainManager.Add(data);
+    }
+
+    static float Sqr(float x) { return x * x; }
 
     static Vector3 Flat(float x, float z) { return new Vector3(x, 0, z); }
 

@@ -69,4 +69,43 @@ public class TrackTests
         Host.Frame();
         Assert.True(car.wrongWay);
     }
+
+    [Fact]
+    public void ACarSetToShortestTakesTheSubTrackEachLapAndRejoinsTheMainTrack()
+    {
+        RaceScene.Build(new RaceScene.Options { aiCars = 1, subTrack = true });
+        Host.Play();
+        IRDSCarControllerAI shortest = RaceScene.Manager.OpponentsVar[0], fastest = RaceScene.Manager.OpponentsVar[1];
+        shortest.subTrackChoosedMode = IRDSCarControllerAI.SubTrackChooseModes.Shortest;
+        IRDSNavigateTWaypoints navigation = shortest.GetNavigateTWaypoints();
+        int track = 0, entries = 0, returns = 0, offTrack = 0;
+        float position = float.MaxValue;
+
+        for (int frame = 0; frame < 100 * 50 && !shortest.GetEndRace(); frame++)
+        {
+            Host.Frame();
+            if (navigation.currentTrack != track)
+            {
+                track = navigation.currentTrack;
+                if (track == 1)
+                    entries++;
+                else
+                    returns++;
+            }
+            Assert.Equal(0, fastest.GetNavigateTWaypoints().currentTrack);
+            if (IRDSStatistics.GetCanRace())
+                offTrack += shortest.GetCarInputs().GetOnTrack() ? 0 : 1;
+            if (IRDSStatistics.GetCanRace() && frame % 50 == 0)
+            {
+                //the standings' progress value: lower is further on, each second, on the sub track as on the main track
+                Assert.True(shortest.GetPosition() < position);
+                position = shortest.GetPosition();
+            }
+        }
+
+        Assert.Equal(3, shortest.GetLap());
+        Assert.Equal(2, entries);
+        Assert.Equal(2, returns);
+        Assert.Equal(0, offTrack);
+    }
 }

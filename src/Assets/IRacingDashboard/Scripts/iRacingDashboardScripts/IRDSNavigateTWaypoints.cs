@@ -769,7 +769,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 			
 			if(NextWaypoint == 0)
 			{
-				posZ = NextLocalPos.z;
+				posZ = -NextLocalPos.z;
 			}
 		}
 		
@@ -839,7 +839,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 		}
 		
 		
-		if(LapWaypoint == 0 && controllerAI.GetLap() == 1 && controllerAI.GetEndRace() == false)
+		if(LapWaypoint == 0 && currentTrack == 0 && controllerAI.GetLap() == 1 && controllerAI.GetEndRace() == false)
 		{
 			controllerAI.SetPosition(LapLocalPos.magnitude);
 		}
