@@ -141,7 +141,8 @@ public class RaceModeTests
         float before = car.checkPointTimeLeft;
         Assert.InRange(before, RaceScene.Manager.checkPointStartTime - 1, RaceScene.Manager.checkPointStartTime);
 
-        int toCheckPoint = (first.myCheckPointWaypoint - car.GetCurrentWaypointS() + 60) % 60;
+        int count = IRDSWPManager.mainWaypoints.Count;
+        int toCheckPoint = (first.myCheckPointWaypoint - car.GetCurrentWaypointS() + count) % count;
         Drive(car, toCheckPoint + 2);
 
         Assert.Equal(1, car.currentCheckPoint);
