@@ -39,6 +39,17 @@ public class AIDrivingTests
 
         Assert.True(farRight < nearRight && nearRight < 0);
         Assert.True(left > 0);
+
+        //pushed 20 m off the track at 25 m/s, it comes back onto it and stays within its far limit
+        Place(car, 3, 20, 25);
+        float farLeft = 0;
+        for (int frame = 0; frame < 8 * 50; frame++)
+        {
+            Host.Frame();
+            farLeft = Mathf.Min(farLeft, car.GetNavigateTWaypoints().RelativeWaypointPositionPrevious.x);
+        }
+        Assert.True(farLeft > -RaceScene.HalfWidth, "past the far limit by " + (-farLeft - RaceScene.HalfWidth));
+        Assert.True(car.GetCarInputs().GetOnTrack() && Mathf.Abs(car.GetNavigateTWaypoints().RelativeWaypointPositionPrevious.x) < RaceScene.HalfWidth, "back on the track");
     }
 
     [Fact]
@@ -60,7 +71,7 @@ public class AIDrivingTests
     public void ACarTooFastForTheTightBendBrakesAndOneWellBelowItAccelerates()
     {
         IRDSCarControllerAI car = StartRace(true);
-        int beforeTightBend = 43;
+        int beforeTightBend = 2 * RaceScene.StraightSegments + RaceScene.WideSegments - RaceScene.StartOffset - 3;//37 m before it
         car.GetCarInputs().tclEnable = false;//the AI's throttle, not what traction control makes of it
 
         IRDSCarControllInput slow = Place(car, beforeTightBend, 0, 5);

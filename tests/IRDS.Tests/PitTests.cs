@@ -1,31 +1,38 @@
 using UnityEngine;
 using Xunit;
 
-// Job 8: a pit stop in the example's race, the car driven by its AI.
+// Job 8: pit stops in the example's race, the cars driven by their AI.
 public class PitTests
 {
     [Fact]
     public void ACarLowOnFuelStopsAtItsBoxAndRejoinsTheRacingLine()
     {
-        RaceScene.Build(new RaceScene.Options { aiCars = 0 });
+        RaceScene.Build(new RaceScene.Options { aiCars = 1 });
         Host.Play();
         Host.Frame();
-        IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar[0];
+        IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar[0], other = RaceScene.Manager.OpponentsVar[1];
         IRDSNavigateTWaypoints nav = car.GetNavigateTWaypoints();
         IRDSCarControllInput input = car.GetCarInputs();
-        Rigidbody tank = car.GetComponent<IRDSDrivetrain>().fuelTankBody;
+        Rigidbody tank = car.GetComponent<IRDSDrivetrain>().fuelTankBody, otherTank = other.GetComponent<IRDSDrivetrain>().fuelTankBody;
+        other.myPitNumber = RaceScene.FirstPitBox;//the other car, low on fuel too and first into the lane, stops short of this one's box
+        car.myPitNumber = RaceScene.FirstPitBox + 1;
         Transform box = IRDSWPManager.pitWaypoints[car.GetMyPit()];
         float fullTank = tank.mass;
-        tank.mass = fullTank * car.fuelLoadPercentage * 0.5f;
-        Assert.Equal(new[] { 57, 8, 12 }, new[] { RaceScene.WaypointManager.segmentTotal, RaceScene.WaypointManager.maxSpeedLimit, RaceScene.WaypointManager.minSpeedLimit });
+        tank.mass = otherTank.mass = fullTank * car.fuelLoadPercentage * 0.5f;
+        Assert.Equal(new[] { 72, 14, 12 }, new[] { RaceScene.WaypointManager.segmentTotal, RaceScene.WaypointManager.maxSpeedLimit, RaceScene.WaypointManager.minSpeedLimit });
 
         bool asked = false;
         int entry = -1, rejoin = -1, lapAtEntry = 0;
-        float laneTopSpeed = 0, stopFromBox = float.NaN, stopTime = 0, fuelOnLeaving = 0;
+        float laneTopSpeed = 0, stopFromBox = float.NaN, stopTime = 0, fuelOnLeaving = 0, otherFuelOnLeaving = 0;
+        bool apart = true;
         for (int frame = 0; frame < 90 * 50 && rejoin < 0; frame++)
         {
-            bool wasOnPits = nav.onPits, wasServed = car.alreadyPit;
+            bool wasOnPits = nav.onPits, wasServed = car.alreadyPit, otherWasServed = other.alreadyPit;
             Host.Frame();
+            if (nav.onPits || other.GetNavigateTWaypoints().onPits)
+                apart &= !RacingTests.Overlap(car, other);
+            if (!otherWasServed && other.alreadyPit)
+                otherFuelOnLeaving = otherTank.mass;
             asked |= input.GetGoPits();
             if (!wasOnPits && nav.onPits)
             {
@@ -49,6 +56,8 @@ public class PitTests
         Assert.True(laneTopSpeed <= IRDSWPManager.GetPitMaxSpeed(), "lane top speed " + laneTopSpeed);
         Assert.True(Mathf.Abs(stopFromBox) < 1.5f && stopTime >= 2, "stopped " + stopFromBox + " m from the box for " + stopTime + " s");
         Assert.Equal(fullTank, fuelOnLeaving);
+        Assert.Equal(fullTank, otherFuelOnLeaving);
+        Assert.True(apart, "the two cars kept apart in the pit lane");
         Assert.Equal(RaceScene.WaypointManager.maxSpeedLimit, rejoin);
         Assert.False(input.GetGoPits());
 

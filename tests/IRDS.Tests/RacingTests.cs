@@ -26,7 +26,8 @@ public class RacingTests
         car.GetComponent<Rigidbody>().velocity = w.forward * speed;
     }
 
-    // Metres right of the racing line, and metres along it from waypoint 0 (the main straight runs from waypoint 57 to 9).
+    // Metres right of the racing line, and metres along it from waypoint 0 (the main straight runs from waypoint 71 to StraightEnd).
+    static readonly int StraightEnd = RaceScene.StraightSegments - RaceScene.StartOffset;
     static float Right(IRDSCarControllerAI car) { return Line[0].InverseTransformPoint(car.GetCenter().position).x; }
     static float Along(IRDSCarControllerAI car) { return Line[0].InverseTransformPoint(car.GetCenter().position).z; }
 
@@ -36,8 +37,8 @@ public class RacingTests
         List<IRDSCarControllerAI> cars = StartRace(new RaceScene.Options { aiCars = 1 });
         cars[0].GetCarInputs().isTopSpeedLimited = true;
         cars[0].GetCarInputs().topSpeedLimit = 12;
-        Place(cars[0], 59, 0, slowRight, 12);
-        Place(cars[1], 59, -40, 0, 25);
+        Place(cars[0], -1, 0, slowRight, 12);
+        Place(cars[1], -1, -40, 0, 25);
         Host.RunFrames(5);
         return cars;
     }
@@ -59,7 +60,7 @@ public class RacingTests
         Assert.True(rightOfIt > fast.GetCarInputs().carSize.size.x, "beside it, it kept to its right, where there is more room, clear of it: " + rightOfIt);
         float passed = Right(fast);
         Host.RunSeconds(2.5f);
-        Assert.True(Along(fast) < Line[0].InverseTransformPoint(Line[9].position).z, "still on the straight");
+        Assert.True(Along(fast) < Line[0].InverseTransformPoint(Line[StraightEnd].position).z, "still on the straight");
         Assert.True(Mathf.Abs(Right(fast)) < passed / 2, "back to the line: " + Right(fast) + " from " + passed);
     }
 
@@ -71,13 +72,12 @@ public class RacingTests
         ahead.GetCarInputs().isTopSpeedLimited = true;
         ahead.GetCarInputs().topSpeedLimit = 25;
         held.overtakeSpeedDifference = 5;//it is not slower by that
-        ahead.opponentCars.Clear();//it holds its line
-        ahead.UpdateOppQuantity();
-        Place(ahead, 59, 0, 0, 25);
-        Place(held, 59, -9, 0, 25);
+        ahead.frontCollisionDistance = ahead.backCollisionDistance = 0;//it looks out for no car: it holds its line
+        Place(ahead, -1, 0, 0, 25);
+        Place(held, -1, -9, 0, 25);
         Host.RunSeconds(3);
 
-        Assert.True(Along(ahead) < Line[0].InverseTransformPoint(Line[9].position).z, "still on the straight");
+        Assert.True(Along(ahead) < Line[0].InverseTransformPoint(Line[StraightEnd].position).z, "still on the straight");
         Assert.True(Mathf.Abs(Right(held) - Right(ahead)) > held.GetCarInputs().carSize.size.x, "pulled out of its wake to pass");
     }
 
@@ -86,8 +86,7 @@ public class RacingTests
     {
         List<IRDSCarControllerAI> cars = SlowAheadFastBehind(0);
         IRDSCarControllerAI slow = cars[0], fast = cars[1];
-        slow.opponentCars.Clear();//it holds its line
-        slow.UpdateOppQuantity();
+        slow.frontCollisionDistance = slow.backCollisionDistance = 0;//it looks out for no car: it holds its line
         while (Mathf.Abs(Right(fast)) < 1.5f && Time.time < 20)
             Host.Frame();
         Assert.True(Mathf.Abs(Right(fast)) >= 1.5f, "the faster car moved off the line to pass");
@@ -109,6 +108,78 @@ public class RacingTests
                 throughIt = Mathf.Min(throughIt, Mathf.Abs(Right(fast) - Right(slow)));
         }
         Assert.True(throughIt < fast.GetCarInputs().carSize.size.x, "it drove through the removed car, no longer seeing it: " + throughIt);
+    }
+
+    // The footprints (carSize across and along each car) overlap.
+    internal static bool Overlap(IRDSCarControllerAI a, IRDSCarControllerAI b)
+    {
+        foreach (Vector3 axis in new[] { a.transform.right, a.transform.forward, b.transform.right, b.transform.forward })
+            if (Mathf.Abs(Vector3.Dot(b.transform.position - a.transform.position, axis)) > Reach(a, axis) + Reach(b, axis))
+                return false;
+        return true;
+    }
+
+    static float Reach(IRDSCarControllerAI car, Vector3 axis)
+    {
+        Vector3 size = car.GetCarInputs().carSize.size;
+        return (Mathf.Abs(Vector3.Dot(car.transform.right, axis)) * size.x + Mathf.Abs(Vector3.Dot(car.transform.forward, axis)) * size.z) / 2;
+    }
+
+    [Fact]
+    public void ThreeWideAFasterCarPassesBetweenTwoSlowerOnesSideBySideWithoutTouchingThem()
+    {
+        List<IRDSCarControllerAI> cars = StartRace(new RaceScene.Options { aiCars = 2 });
+        IRDSCarControllerAI left = cars[0], right = cars[1], fast = cars[2];
+        fast.threeWideStyle = true;
+        foreach (IRDSCarControllerAI slow in new[] { left, right })
+        {
+            slow.enabled = false;//held side by side at 12 m/s, 6.1 m apart
+            slow.GetCarInputs().setSteerInput(0);
+            slow.GetCarInputs().setBrakeInput(0);
+        }
+        Place(left, -1, 0, -3.8f, 12);
+        Place(right, -1, 0, 2.3f, 12);
+        Place(fast, -1, -40, 0, 25);
+        bool touched = false;
+        float furthest = 0;
+        while (Along(fast) < Along(left) + 8 && Time.time < 20)
+        {
+            foreach (IRDSCarControllerAI slow in new[] { left, right })
+            {
+                slow.GetComponent<Rigidbody>().velocity = Line[0].forward * 12;
+                slow.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
+            }
+            Host.Frame();
+            touched |= Overlap(fast, left) || Overlap(fast, right);
+            furthest = Mathf.Max(furthest, Mathf.Abs(Right(fast)));
+        }
+
+        Assert.True(Along(fast) > Along(left) + 8, "it got past");
+        Assert.False(touched, "it never touched them");
+        Assert.True(furthest < RaceScene.HalfWidth, "on the track: " + furthest);
+    }
+
+    [Fact]
+    public void AnObstacleAddedDuringTheRaceIsKnownToEveryCarAndOneComingUpBehindItGoesRoundIt()
+    {
+        List<IRDSCarControllerAI> cars = new List<IRDSCarControllerAI>(StartRace(new RaceScene.Options { aiCars = 1 }));
+        Transform w = Line[Line.Count - 1];
+        IRDSCarControllerAI obstacle = RaceScene.PlaceCars.AddNewObstacle(Resources.Load("Cars/Coupe"), true, w.position + Vector3.up * 0.1f, w.rotation);
+        obstacle.GetCarInputs().isTopSpeedLimited = true;//a slow one, to be passed
+        obstacle.GetCarInputs().topSpeedLimit = 12;
+        Place(cars[0], 5, 0, 0, 25);
+        Place(cars[1], -1, -40, 0, 25);
+        Host.Frame();
+        Assert.All(cars, car => Assert.Contains(obstacle, car.opponentCars));
+
+        bool touched = false;
+        while (Along(cars[1]) < Along(obstacle) + 8 && Time.time < 20)
+        {
+            Host.Frame();
+            touched |= Overlap(cars[1], obstacle);
+        }
+        Assert.True(Along(cars[1]) > Along(obstacle) + 8, "it got past");
+        Assert.False(touched, "it went round it");
     }
 
     // Holds cars still (their speed zeroed each frame) until one leaves its spot: the seconds that took, or -1.

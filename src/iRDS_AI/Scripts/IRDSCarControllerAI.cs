@@ -127,6 +127,9 @@ public class IRDSCarControllerAI : MonoBehaviour
 	private IRDSManager manager;
 	private float overtakeOffset;//offset from the racing line, metres to the right
 	private float cut;//how far right of its offset the car runs (the inside of a bend), smoothed
+	private float[] cuts = new float[0];//that at each waypoint, learnt where the car drives its own line (while it moves off it, the difference is only its lag)
+	private float besideLo, besideHi;//where the cars beside leave the car room, metres right of the line (Opponents)
+	private float aimed;//the offset the car has had time to reach: the steering follows the offset about lookAheadDistance / speed late
 	private float wheelBase;//from the front to the rear wheels
 	private float rearAxle;//where the rear wheels are, along the car
 	private float speedCap;//the most the rules, the pits and the cars ahead let the car carry this step
@@ -185,16 +188,11 @@ public class IRDSCarControllerAI : MonoBehaviour
 					waypointCount = Mathf.Max(waypointCount, subTrack.waypointsSerialized.Count);
 		}
 		BB = new float[waypointCount];
+		cuts = new float[waypointCount];
 	}
 
 	void Start()
 	{
-		if (manager != null)
-		{
-			foreach (IRDSCarControllerAI car in manager.OpponentsVar)
-				if (car != this && car != null && !opponentCars.Contains(car))
-					opponentCars.Add(car);
-		}
 		UpdateOppQuantity();
 		float front = 0, rear = 0;
 		foreach (IRDSWheel wheel in GetComponentsInChildren<IRDSWheel>())
@@ -274,7 +272,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		if (carInputs.auto1)
 		{
 			carInputs.setBrakeInput(brake);
-			carInputs.setHandBrakeInput(inPitLane && pitStopTime >= 0 ? 1 : 0);
+			carInputs.setHandBrakeInput(inPitLane && (pitStopTime >= 0 || queued) ? 1 : 0);
 		}
 		if (!overrideNitroInput && carInputs.auto3)
 			carInputs.activateNitro = throttle >= 1 && allowedSpeed >= carInputs.GetTopSpeed() / 3.6f;
@@ -297,11 +295,26 @@ public class IRDSCarControllerAI : MonoBehaviour
 		//pursuit: the wheel angle that puts the car on an arc through the target, sharpened by speedSteeringFactor
 		float wheelAngle = Mathf.Atan(speedSteeringFactor * wheelBase * Mathf.Sin(Mathf.Atan2(target.x, target.z)) / Mathf.Max(target.magnitude, 1)) * Mathf.Rad2Deg;
 		float steer = wheelAngle / Mathf.Max(carInputs.maxSteerAngle, 1);
-		//no further towards a track limit the car is at, and back from past it
-		float lateral = navigateTWaypoints.RelativeWaypointPositionPrevious.x;
-		float room = (steer < 0 ? navigateTWaypoints.clampOffsetL + lateral : navigateTWaypoints.clampOffsetR - lateral) - carInputs.carSize.size.x / 2 - sideMarginLimit;
-		if (!inPitLane && copTarget == null)
-			steer = room >= 0 ? steer * Mathf.Clamp01(room) : -Mathf.Sign(steer) * Mathf.Clamp01(-room) * 0.2f;//over the last metre
+		//no further towards a track limit or a car beside that the car is at (over the last metre), and back from the one it moves towards before it runs past it:
+		//heading across the track at an angle a, the car turns along it over v * v * (1 - cos a) / (corneringSpeedFactor * g) metres; slower where a track limit leaves less
+		float lateral = navigateTWaypoints.RelativeWaypointPositionPrevious.x, grip = Mathf.Max(corneringSpeedFactor, 0.1f) * -Physics.gravity.y;
+		Vector3 velocity = body != null ? body.velocity : Vector3.zero;
+		Transform previous = navigateTWaypoints.waypoints[navigateTWaypoints.PreviousNextWaypoint];
+		float across = Vector3.Dot(velocity, previous.right), turn = speed * Mathf.Max(speed - Mathf.Abs(Vector3.Dot(velocity, previous.forward)), 0) / grip;
+		float roomL = navigateTWaypoints.clampOffsetL + lateral - carInputs.carSize.size.x / 2 - sideMarginLimit, roomR = navigateTWaypoints.clampOffsetR - lateral - carInputs.carSize.size.x / 2 - sideMarginLimit;
+		float room = across < 0 ? roomL : roomR, left = Mathf.Min(room, across < 0 ? lateral - besideLo : besideHi - lateral) - turn;
+		if (!inPitLane && copTarget == null && navigateTWaypoints.clampOffsetL + navigateTWaypoints.clampOffsetR > 0)//Nav measures the limits from the first waypoint passed on
+		{
+			steer *= Mathf.Clamp01(steer < 0 ? Mathf.Min(roomL, lateral - besideLo) : Mathf.Min(roomR, besideHi - lateral));
+			if (left < 0)
+			{
+				//the wheel angle that turns it at that grip, in full from 0.2 m short
+				float back = Mathf.Min(Mathf.Atan(wheelBase * grip / Mathf.Max(speed * speed, 1)) * Mathf.Rad2Deg / Mathf.Max(carInputs.maxSteerAngle, 1), 1) * Mathf.Clamp01(-left / 0.2f);
+				steer = across < 0 ? Mathf.Max(steer, back) : Mathf.Min(steer, -back);
+				if (room < turn)
+					speedCap = Mathf.Min(speedCap, speed * Mathf.Sqrt(Mathf.Clamp01(room / Mathf.Max(turn, 0.01f))));
+			}
+		}
 		if (humanError != 0)
 			steer += UnityEngine.Random.Range(-humanError, humanError);
 		return Mathf.Clamp(steer, -1, 1);
@@ -537,6 +550,8 @@ public class IRDSCarControllerAI : MonoBehaviour
 	private float startFuel, pitStopTime = -1, pitServiceTime = 3;//the fuel tank's mass at the start; since when the car is held at its box
 	private Vector2[] startGrip;//each wheel's longitudinal and lateral stiffness at the start
 	private bool inPitLane;//Nav drives the pit lane: it leads by PitWaypoint
+	private bool queued;//held nearly stopped behind a car in the pit lane (Opponents)
+	private bool toPits;//on Nav's pit branch, in the lane or on the way to it
 	void Pits()
 	{
 		IRDSWheel[] wheels = carInputs.GetIRDSWheels();
@@ -550,13 +565,14 @@ public class IRDSCarControllerAI : MonoBehaviour
 		//Nav's pit branch: it holds CurrentWaypoint where the lane leaves, and is in the lane once onPits
 		bool pitBranch = carInputs.GetGoPits() && carInputs.GetDrivetrain() != null && navigateTWaypoints.currentTrack == 0 && navigateTWaypoints.CurrentWaypoint == IRDSWPManager.segmentTotalStatic;
 		inPitLane = pitBranch && navigateTWaypoints.onPits;
+		toPits = pitBranch;
 		if (!pitBranch)
 			return;
-		//a little under the pit-lane limit (the throttle answers late), braking for it before the lane (Nav's lane starts past the waypoint before segmentTotal)
+		//a little under the pit-lane limit (the throttle answers late), down to it a car length before the lane (Nav's lane starts past the waypoint before segmentTotal)
 		float deceleration = Deceleration() / 2, pitSpeed = 0.95f * IRDSWPManager.GetPitMaxSpeed();
 		List<Transform> line = navigateTWaypoints.waypoints;
 		float toLane = inPitLane ? 0 : -line[(IRDSWPManager.segmentTotalStatic + line.Count - 1) % line.Count].InverseTransformPoint(GetCenter().position).z;
-		speedCap = Mathf.Min(speedCap, Mathf.Sqrt(pitSpeed * pitSpeed + 2 * deceleration * Mathf.Max(toLane, 0)));
+		speedCap = Mathf.Min(speedCap, Mathf.Sqrt(pitSpeed * pitSpeed + 2 * deceleration * Mathf.Max(toLane - BY, 0)));
 		if (!inPitLane || driveThroughPits || alreadyPit)
 			return;
 		//stops at its box, held there by the handbrake while it is served, and drives on
@@ -584,11 +600,34 @@ public class IRDSCarControllerAI : MonoBehaviour
 	{
 		IRDSNavigateTWaypoints nav = navigateTWaypoints;
 		int n = obstacles.Count, last = nav.waypoints.Count - 1, target = -1;
+		besideLo = float.MinValue;
+		besideHi = float.MaxValue;
+		queued = false;
+		if (toPits)
+		{
+			//in the pit lane or on the way to it: behind a car ahead of me there, no faster than lets me settle 0.15 s behind it
+			//(nearly stopped, the handbrake holds the car: below 1 m/s the brake selects reverse)
+			for (int i = 0; i < n; i++)
+			{
+				IRDSCarControllerAI car = obstacles[i].vars;
+				float d = car != null && car.toPits && car.navigateTWaypoints != null && car.gameObject.activeInHierarchy ? PitProgress(car) - PitProgress(this) : -1;
+				if (d <= 0 || d > frontCollisionDistance)
+					continue;
+				float speed = car.carInputs.GetCarSpeed(), mine = carInputs.GetCarSpeed();
+				float follow = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * Deceleration() * (d - (BY + car.BY) / 2 - lengthMargin - mine * 0.15f), 0));
+				speedCap = Mathf.Min(speedCap, Mathf.Max(follow, mine < 1 ? mine : 0));
+				queued |= follow < 1 && mine < 1;
+			}
+		}
 		if (nav.onPits || nav.SegmentDistanceFromStart == null || last < 1)
 			return;
 		float trackLength = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
 		float myLat = nav.RelativeWaypointPositionPrevious.x, mySpeed = carInputs.GetCarSpeed(), width = CarWidth(this);
-		cut += (myLat - overtakeOffset - cut) * 0.02f;
+		int here = nav.PreviousNextWaypoint;
+		aimed += (overtakeOffset - aimed) * Mathf.Clamp01(Time.deltaTime * mySpeed / Mathf.Max(lookAheadDistance, 1));
+		if (here < cuts.Length && Mathf.Abs(overtakeOffset) < 0.1f && Mathf.Abs(aimed) < 0.1f)
+			cuts[here] += (myLat - overtakeOffset - cuts[here]) * 0.1f;
+		cut += ((here < cuts.Length ? cuts[here] : 0) - cut) * 0.1f;
 		float deceleration = Deceleration();
 		//the room inside the track limits, and what the cars beside leave of it
 		float lo = -nav.clampOffsetL + width / 2 + sideMarginLimit, hi = nav.clampOffsetR - width / 2 - sideMarginLimit;
@@ -613,7 +652,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 				{
 					along[i] = d;
 					lat[i] = other.RelativeWaypointPositionPrevious.x;
-					need[i] = (width + CarWidth(car)) / 2 + sideMargin;
+					need[i] = (width + CarWidth(car) + car.BY * Mathf.Min(Mathf.Abs(d) / Mathf.Max(nav.radius[nav.PreviousNextWaypoint], 1), 1)) / 2 + sideMargin;//in a bend it is turned to me by d / radius: its length reaches across too
 					o.distanceWeight = 1 - Mathf.Abs(d) / (d > 0 ? frontCollisionDistance : backCollisionDistance);
 					o.sideWeight = (lat[i] - myLat) / need[i];
 				}
@@ -686,15 +725,35 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float halfTrack = (nav.clampOffsetL + nav.clampOffsetR) / 2;
 		overtakeOffset += Mathf.Clamp(goal - overtakeOffset, -rate * halfTrack, rate * halfTrack);
 		//keep off the cars beside (between two, in the middle), and inside the track limits
-		float keep = overtakeOffset + (sideLo <= sideHi ? Mathf.Clamp(0, sideLo - myLat, sideHi - myLat) : (sideLo + sideHi) / 2 - myLat);//from where the car is
+		besideLo = sideLo;
+		besideHi = sideHi;
+		float keep = sideLo <= sideHi ? Mathf.Clamp(overtakeOffset, sideLo - cut, sideHi - cut) : (sideLo + sideHi) / 2 - cut;
 		overtakeOffset = Mathf.Clamp(overtakeOffset + Mathf.Clamp(keep - overtakeOffset, -sideRate * halfTrack, sideRate * halfTrack), Mathf.Max(lo, lo - cut) + Mathf.Max(lo - myLat, 0), Mathf.Min(hi, hi - cut) - Mathf.Max(myLat - hi, 0));
 	}
 	float Progress(IRDSNavigateTWaypoints nav){return nav.SegmentDistanceFromStart[nav.PreviousNextWaypoint] + nav.RelativeWaypointPositionPrevious.z;}
+	//metres along the pit lane (Nav's NextWaypoint counts its waypoints there; before it, from its start)
+	float PitProgress(IRDSCarControllerAI car)
+	{
+		List<Transform> lane = IRDSWPManager.pitWaypoints;
+		if (!car.navigateTWaypoints.onPits)
+			return lane[0].InverseTransformPoint(car.GetCenter().position).z;
+		int next = Mathf.Clamp(car.navigateTWaypoints.NextWaypoint, 0, lane.Count - 1);
+		float progress = lane[next].InverseTransformPoint(car.GetCenter().position).z;
+		for (int i = 0; i < next; i++)
+			progress += Vector3.Distance(lane[i].position, lane[i + 1].position);
+		return progress;
+	}
 	float CarWidth(IRDSCarControllerAI car){return car.carInputs != null && car.carInputs.carSize.size.x > 0 ? car.carInputs.carSize.size.x : 2;}
 
-	//rebuilds what the AI keeps of each opponent, after opponentCars changed
+	//takes in the cars of the race it does not know yet (an obstacle added too) and rebuilds what the AI keeps of each opponent, after opponentCars changed
 	public void UpdateOppQuantity()
 	{
+		if (manager != null)
+		{
+			foreach (IRDSCarControllerAI car in manager.OpponentsVar)
+				if (car != this && car != null && !opponentCars.Contains(car))
+					opponentCars.Add(car);
+		}
 		opponentCars.RemoveAll(car => car == null || car == this);
 		obstacles.Clear();
 		for (int i = 0; i < opponentCars.Count; i++)
