@@ -600,6 +600,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 	{
 		IRDSNavigateTWaypoints nav = navigateTWaypoints;
 		int n = obstacles.Count, last = nav.waypoints.Count - 1, target = -1;
+		float mySpeed = carInputs.GetCarSpeed(), deceleration = Deceleration();
 		besideLo = float.MinValue;
 		besideHi = float.MaxValue;
 		queued = false;
@@ -607,28 +608,28 @@ public class IRDSCarControllerAI : MonoBehaviour
 		{
 			//in the pit lane or on the way to it: behind a car ahead of me there, no faster than lets me settle 0.15 s behind it
 			//(nearly stopped, the handbrake holds the car: below 1 m/s the brake selects reverse)
+			float myProgress = PitProgress(this);
 			for (int i = 0; i < n; i++)
 			{
 				IRDSCarControllerAI car = obstacles[i].vars;
-				float d = car != null && car.toPits && car.navigateTWaypoints != null && car.gameObject.activeInHierarchy ? PitProgress(car) - PitProgress(this) : -1;
+				float d = car != null && car.toPits && car.navigateTWaypoints != null && car.gameObject.activeInHierarchy ? PitProgress(car) - myProgress : -1;
 				if (d <= 0 || d > frontCollisionDistance)
 					continue;
-				float speed = car.carInputs.GetCarSpeed(), mine = carInputs.GetCarSpeed();
-				float follow = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * Deceleration() * (d - (BY + car.BY) / 2 - lengthMargin - mine * 0.15f), 0));
-				speedCap = Mathf.Min(speedCap, Mathf.Max(follow, mine < 1 ? mine : 0));
-				queued |= follow < 1 && mine < 1;
+				float speed = car.carInputs.GetCarSpeed();
+				float follow = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (d - (BY + car.BY) / 2 - lengthMargin - mySpeed * 0.15f), 0));
+				speedCap = Mathf.Min(speedCap, Mathf.Max(follow, mySpeed < 1 ? mySpeed : 0));
+				queued |= follow < 1 && mySpeed < 1;
 			}
 		}
 		if (nav.onPits || nav.SegmentDistanceFromStart == null || last < 1)
 			return;
 		float trackLength = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
-		float myLat = nav.RelativeWaypointPositionPrevious.x, mySpeed = carInputs.GetCarSpeed(), width = CarWidth(this);
+		float myLat = nav.RelativeWaypointPositionPrevious.x, width = CarWidth(this);
 		int here = nav.PreviousNextWaypoint;
 		aimed += (overtakeOffset - aimed) * Mathf.Clamp01(Time.deltaTime * mySpeed / Mathf.Max(lookAheadDistance, 1));
 		if (here < cuts.Length && Mathf.Abs(overtakeOffset) < 0.1f && Mathf.Abs(aimed) < 0.1f)
 			cuts[here] += (myLat - overtakeOffset - cuts[here]) * 0.1f;
 		cut += ((here < cuts.Length ? cuts[here] : 0) - cut) * 0.1f;
-		float deceleration = Deceleration();
 		//the room inside the track limits, and what the cars beside leave of it
 		float lo = -nav.clampOffsetL + width / 2 + sideMarginLimit, hi = nav.clampOffsetR - width / 2 - sideMarginLimit;
 		if (lo > hi)
