@@ -393,7 +393,7 @@ public static class RaceScene
         input.centerOfMassTransform = centre;
         input.startEngine = true;//the AI cars' engines start with the race; Place sets the player's from the menu
         car.AddComponent<IRDSPlayerControls>();
-        car.AddComponent<IRDSCarControllerAI>();
+        car.AddComponent<IRDSCarControllerAI>().corneringSpeedFactor = 0.95f;//the prefab's own driving, for a car the menu does not set (an obstacle): within its tyres' grip
         car.AddComponent<IRDSNavigateTWaypoints>();
         car.AddComponent<IRDSCarVisuals>().VisualSteeringMaxAngle = 270;
         //blank placeholders for the missing sound art: silent clips of a usual length

@@ -218,6 +218,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		if (hitObject || isNetworkCar || carInputs == null || navigateTWaypoints == null || navigateTWaypoints.waypoints == null)
 			return;
 		float speed = carInputs.GetCarSpeed();
+		absSteps = carInputs.absTriggered ? absSteps + 1 : 0;
 		lookAheadDistance = LookAheadConst + speed * lookAheadFactor;
 		//a player's car: the AI drives only what the assists hand it, and all of it in the pits with the autopilot
 		bool drivesAll = !carInputs.carPilot || (pitsAutopilot && navigateTWaypoints.onPits);
@@ -245,6 +246,9 @@ public class IRDSCarControllerAI : MonoBehaviour
 		{
 			throttle = 0;
 			brake = Mathf.Clamp01((speed - allowedSpeed) / Mathf.Max(fullAccelMargin, 0.5f));
+			//while the ABS holds on, a driven wheel it has let go of does not spin back up (IRDSWheel): off the pedal for a step
+			if (absSteps > 1)
+				brake = 0;
 		}
 		else if (speed > allowedSpeed - fullAccelMargin)
 			throttle = Mathf.Clamp01((allowedSpeed - speed) / Mathf.Max(fullAccelMargin, 0.01f));
@@ -280,6 +284,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			ShiftGears();
 	}
 
+	private int absSteps;//steps in a row the ABS has let go of a wheel
 	float Slip(Vector3 velocity)
 	{
 		Vector3 localVelocity = transform.InverseTransformDirection(velocity);
@@ -297,7 +302,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float steer = wheelAngle / Mathf.Max(carInputs.maxSteerAngle, 1);
 		//no further towards a track limit or a car beside that the car is at (over the last metre), and back from the one it moves towards before it runs past it:
 		//heading across the track at an angle a, the car turns along it over v * v * (1 - cos a) / (corneringSpeedFactor * g) metres; slower where a track limit leaves less
-		float lateral = navigateTWaypoints.RelativeWaypointPositionPrevious.x, grip = Mathf.Max(corneringSpeedFactor, 0.1f) * -Physics.gravity.y;
+		float lateral = FromLine(this).x, grip = Mathf.Max(corneringSpeedFactor, 0.1f) * -Physics.gravity.y;
 		Vector3 velocity = body != null ? body.velocity : Vector3.zero;
 		Transform previous = navigateTWaypoints.waypoints[navigateTWaypoints.PreviousNextWaypoint];
 		float across = Vector3.Dot(velocity, previous.right), turn = speed * Mathf.Max(speed - Mathf.Abs(Vector3.Dot(velocity, previous.forward)), 0) / grip;
@@ -305,7 +310,13 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float room = across < 0 ? roomL : roomR, left = Mathf.Min(room, across < 0 ? lateral - besideLo : besideHi - lateral) - turn;
 		if (!inPitLane && copTarget == null && navigateTWaypoints.clampOffsetL + navigateTWaypoints.clampOffsetR > 0)//Nav measures the limits from the first waypoint passed on
 		{
-			steer *= Mathf.Clamp01(steer < 0 ? Mathf.Min(roomL, lateral - besideLo) : Mathf.Min(roomR, besideHi - lateral));
+			//(where the line bends that way, turning with it at the car's radius is not further)
+			int index = navigateTWaypoints.PreviousNextWaypoint;
+			float bendSide = Mathf.Sign(previous.InverseTransformDirection(navigateTWaypoints.waypoints[(index + 1) % navigateTWaypoints.waypoints.Count].forward).x);
+			float radius = navigateTWaypoints.radius != null && index < navigateTWaypoints.radius.Length ? navigateTWaypoints.radius[index] - bendSide * lateral : float.MaxValue;
+			float bend = bendSide * Mathf.Atan(wheelBase / Mathf.Max(radius, 1)) * Mathf.Rad2Deg / Mathf.Max(carInputs.maxSteerAngle, 1), along = steer < 0 ? Mathf.Min(bend, 0) : Mathf.Max(bend, 0);
+			if (Mathf.Abs(steer) > Mathf.Abs(along))
+				steer = along + (steer - along) * Mathf.Clamp01(steer < 0 ? Mathf.Min(roomL, lateral - besideLo) : Mathf.Min(roomR, besideHi - lateral));
 			if (left < 0)
 			{
 				//the wheel angle that turns it at that grip, in full from 0.2 m short
@@ -533,10 +544,20 @@ public class IRDSCarControllerAI : MonoBehaviour
 		offTrackTime = off && !navigateTWaypoints.onPits ? offTrackTime + Time.deltaTime : 0;
 		if (!respawn || (carInputs.carPilot && !alwaysRespawn) || (stuckTime < unstuckTime && offTrackTime < respawnTimer))
 			return;
-		//at its waypoint or where it left the track, above it, facing along the racing line
+		//at its waypoint or where it left the track, above it, facing along the racing line, once no car is on the spot or a second behind it
 		Transform waypoint = navigateTWaypoints.waypoints[GetCurrentWaypointS()];
+		Vector3 spot = (respawnAtWP ? waypoint.position : lastOnTrackPosition) + Vector3.up * respawnHeight;
+		foreach (IRDSCarControllerAI car in opponentCars)
+		{
+			if (car == null || car.hitObject || car.carInputs == null || !car.gameObject.activeInHierarchy)
+				continue;
+			Vector3 from = Quaternion.Inverse(waypoint.rotation) * (car.transform.position - spot);
+			float length = (BY + car.BY) / 2 + lengthMargin;
+			if (Mathf.Abs(from.x) < (CarWidth(this) + CarWidth(car)) / 2 + sideMargin && from.z < length && from.z > -length - car.carInputs.GetCarSpeed())
+				return;
+		}
 		transform.rotation = waypoint.rotation;
-		transform.position = (respawnAtWP ? waypoint.position : lastOnTrackPosition) + Vector3.up * respawnHeight;
+		transform.position = spot;
 		if (body != null)
 		{
 			body.velocity = transform.forward * respawnSpeed;
@@ -624,7 +645,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		if (nav.onPits || nav.SegmentDistanceFromStart == null || last < 1)
 			return;
 		float trackLength = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
-		float myLat = nav.RelativeWaypointPositionPrevious.x, width = CarWidth(this);
+		float myLat = FromLine(this).x, width = CarWidth(this);
 		int here = nav.PreviousNextWaypoint;
 		aimed += (overtakeOffset - aimed) * Mathf.Clamp01(Time.deltaTime * mySpeed / Mathf.Max(lookAheadDistance, 1));
 		if (here < cuts.Length && Mathf.Abs(overtakeOffset) < 0.1f && Mathf.Abs(aimed) < 0.1f)
@@ -645,15 +666,17 @@ public class IRDSCarControllerAI : MonoBehaviour
 			o.distanceWeight = o.sideWeight = 0;
 			o.freeSpaceOnLeft = o.freeSpaceOnRight = false;
 			along[i] = float.NaN;
-			if (other != null && !car.hitObject && car.gameObject.activeInHierarchy && !other.onPits && other.currentTrack == nav.currentTrack && Mathf.Abs(car.transform.position.y - transform.position.y) <= heightMargin)
+			if (other != null && !car.hitObject && car.gameObject.activeInHierarchy && (other.onPits || other.currentTrack == nav.currentTrack) && Mathf.Abs(car.transform.position.y - transform.position.y) <= heightMargin)
 			{
 				//how far ahead of me along the track (behind when negative), how far right of the line, the clearance I need from it
-				float d = Mathf.Repeat(Progress(other) - Progress(nav) + trackLength / 2, trackLength) - trackLength / 2;
+				//(a car in the pit lane, where Nav counts the lane's waypoints, from where it is by my waypoint)
+				Vector3 inLane = nav.waypoints[here].InverseTransformPoint(car.GetCenter().position);
+				float d = other.onPits ? inLane.z - FromLine(this).z : Mathf.Repeat(Progress(car) - Progress(this) + trackLength / 2, trackLength) - trackLength / 2;
 				if (d <= frontCollisionDistance && d >= -backCollisionDistance)
 				{
 					along[i] = d;
-					lat[i] = other.RelativeWaypointPositionPrevious.x;
-					need[i] = (width + CarWidth(car) + car.BY * Mathf.Min(Mathf.Abs(d) / Mathf.Max(nav.radius[nav.PreviousNextWaypoint], 1), 1)) / 2 + sideMargin;//in a bend it is turned to me by d / radius: its length reaches across too
+					lat[i] = (other.onPits ? inLane : FromLine(car)).x;
+					need[i] = (WidthAcross(this, nav) + WidthAcross(car, other.onPits ? nav : other) + car.BY * Mathf.Min(Mathf.Abs(d) / Mathf.Max(nav.radius[nav.PreviousNextWaypoint], 1), 1)) / 2 + sideMargin;//in a bend it is turned to me by d / radius: its length reaches across too, as do ours turned across the line
 					o.distanceWeight = 1 - Mathf.Abs(d) / (d > 0 ? frontCollisionDistance : backCollisionDistance);
 					o.sideWeight = (lat[i] - myLat) / need[i];
 				}
@@ -678,9 +701,10 @@ public class IRDSCarControllerAI : MonoBehaviour
 			o.freeSpaceOnLeft = lat[i] - need[i] >= (o.obstacleToLeftIndex < 0 ? lo : lat[o.obstacleToLeftIndex] + need[o.obstacleToLeftIndex]);
 			o.freeSpaceOnRight = lat[i] + need[i] <= (o.obstacleToRightIndex < 0 ? hi : lat[o.obstacleToRightIndex] - need[o.obstacleToRightIndex]);
 			obstacles[i] = o;
-			//ahead and not clear of it sideways: no faster than lets me settle 0.15 s behind it (boxed in, that is about its speed)
-			float held = float.MaxValue;
-			if (along[i] > 0 && Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin && o.vars != copTarget)//a cop closes on its target
+			//ahead and not clear of it sideways, now or on my way across to where I am when I reach it (within a second):
+			//no faster than lets me settle 0.15 s behind it (boxed in, that is about its speed)
+			float held = float.MaxValue, moved = myLat + (body != null && o.vars.body != null ? Vector3.Dot(body.velocity - o.vars.body.velocity, nav.waypoints[here].right) : 0) * Mathf.Clamp01(along[i] / Mathf.Max(mySpeed - speed, 0.1f));
+			if (along[i] > 0 && Mathf.Abs(lat[i] - Mathf.Clamp(lat[i], Mathf.Min(myLat, moved), Mathf.Max(myLat, moved))) < need[i] - sideMargin && o.vars != copTarget)//a cop closes on its target
 				speedCap = Mathf.Min(speedCap, held = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (along[i] - beside - mySpeed * 0.15f), 0)));
 			if (Mathf.Abs(along[i]) < beside || (along[i] < 0 && along[i] + speed - mySpeed > -beside))
 			{
@@ -731,20 +755,34 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float keep = sideLo <= sideHi ? Mathf.Clamp(overtakeOffset, sideLo - cut, sideHi - cut) : (sideLo + sideHi) / 2 - cut;
 		overtakeOffset = Mathf.Clamp(overtakeOffset + Mathf.Clamp(keep - overtakeOffset, -sideRate * halfTrack, sideRate * halfTrack), Mathf.Max(lo, lo - cut) + Mathf.Max(lo - myLat, 0), Mathf.Min(hi, hi - cut) - Mathf.Max(myLat - hi, 0));
 	}
-	float Progress(IRDSNavigateTWaypoints nav){return nav.SegmentDistanceFromStart[nav.PreviousNextWaypoint] + nav.RelativeWaypointPositionPrevious.z;}
-	//metres along the pit lane (Nav's NextWaypoint counts its waypoints there; before it, from its start)
+	float Progress(IRDSCarControllerAI car){return car.navigateTWaypoints.SegmentDistanceFromStart[car.navigateTWaypoints.PreviousNextWaypoint] + FromLine(car).z;}
+	//where a car is from the waypoint it has passed (on its way into the pit lane Nav leaves RelativeWaypointPositionPrevious as it was)
+	Vector3 FromLine(IRDSCarControllerAI car){return car.navigateTWaypoints.waypoints[car.navigateTWaypoints.PreviousNextWaypoint].InverseTransformPoint(car.GetCenter().position);}
+	//metres along the pit lane (Nav's NextWaypoint counts its waypoints there; before it, along the track from where the lane leaves it)
 	float PitProgress(IRDSCarControllerAI car)
 	{
 		List<Transform> lane = IRDSWPManager.pitWaypoints;
-		if (!car.navigateTWaypoints.onPits)
-			return lane[0].InverseTransformPoint(car.GetCenter().position).z;
-		int next = Mathf.Clamp(car.navigateTWaypoints.NextWaypoint, 0, lane.Count - 1);
+		IRDSNavigateTWaypoints nav = car.navigateTWaypoints;
+		if (!nav.onPits)
+		{
+			int last = nav.waypoints.Count - 1;
+			float length = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
+			return Mathf.Repeat(Progress(car) - nav.SegmentDistanceFromStart[IRDSWPManager.segmentTotalStatic % (last + 1)] + length / 2, length) - length / 2;
+		}
+		int next = Mathf.Clamp(nav.NextWaypoint, 0, lane.Count - 1);
 		float progress = lane[next].InverseTransformPoint(car.GetCenter().position).z;
 		for (int i = 0; i < next; i++)
 			progress += Vector3.Distance(lane[i].position, lane[i + 1].position);
 		return progress;
 	}
 	float CarWidth(IRDSCarControllerAI car){return car.carInputs != null && car.carInputs.carSize.size.x > 0 ? car.carInputs.carSize.size.x : 2;}
+	//the width a car takes across the track, turned from the line by its heading (at the waypoint nav has passed)
+	float WidthAcross(IRDSCarControllerAI car, IRDSNavigateTWaypoints nav)
+	{
+		Vector3 heading = nav.waypoints[nav.PreviousNextWaypoint].InverseTransformDirection(car.transform.forward);
+		float turned = Mathf.Atan2(Mathf.Abs(heading.x), Mathf.Abs(heading.z));
+		return CarWidth(car) * Mathf.Cos(turned) + car.BY * Mathf.Sin(turned);
+	}
 
 	//takes in the cars of the race it does not know yet (an obstacle added too) and rebuilds what the AI keeps of each opponent, after opponentCars changed
 	public void UpdateOppQuantity()
