@@ -7,7 +7,8 @@ public class PitTests
     [Fact]
     public void ACarLowOnFuelStopsAtItsBoxAndRejoinsTheRacingLine()
     {
-        RaceScene.Build(new RaceScene.Options { aiCars = 1 });
+        RaceScene.Build(new RaceScene.Options());
+        Random.InitState(7);//a draw in which the two reach the lane with other cars close by
         Host.Play();
         Host.Frame();
         IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar[0], other = RaceScene.Manager.OpponentsVar[1];
@@ -29,8 +30,10 @@ public class PitTests
         {
             bool wasOnPits = nav.onPits, wasServed = car.alreadyPit, otherWasServed = other.alreadyPit;
             Host.Frame();
-            if (nav.onPits || other.GetNavigateTWaypoints().onPits)
-                apart &= !RacingTests.Overlap(car, other);
+            foreach (IRDSCarControllerAI pitting in new[] { car, other })//in the lane, it touches no car: in the lane or on the track beside its entry
+                foreach (IRDSCarControllerAI any in RaceScene.Manager.OpponentsVar)
+                    if (any != pitting && pitting.GetNavigateTWaypoints().onPits)
+                        apart &= !RacingTests.Overlap(pitting, any);
             if (!otherWasServed && other.alreadyPit)
                 otherFuelOnLeaving = otherTank.mass;
             asked |= input.GetGoPits();
@@ -57,7 +60,7 @@ public class PitTests
         Assert.True(Mathf.Abs(stopFromBox) < 1.5f && stopTime >= 2, "stopped " + stopFromBox + " m from the box for " + stopTime + " s");
         Assert.Equal(fullTank, fuelOnLeaving);
         Assert.Equal(fullTank, otherFuelOnLeaving);
-        Assert.True(apart, "the two cars kept apart in the pit lane");
+        Assert.True(apart, "in the pit lane they touched no car");
         Assert.Equal(RaceScene.WaypointManager.maxSpeedLimit, rejoin);
         Assert.False(input.GetGoPits());
 

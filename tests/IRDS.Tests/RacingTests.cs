@@ -160,26 +160,26 @@ public class RacingTests
     }
 
     [Fact]
-    public void AnObstacleAddedDuringTheRaceIsKnownToEveryCarAndOneComingUpBehindItGoesRoundIt()
+    public void AnObstacleAddedDuringTheExampleRaceIsKnownToEveryCarAndNoCarRunsIntoIt()
     {
-        List<IRDSCarControllerAI> cars = new List<IRDSCarControllerAI>(StartRace(new RaceScene.Options { aiCars = 1 }));
-        Transform w = Line[Line.Count - 1];
-        IRDSCarControllerAI obstacle = RaceScene.PlaceCars.AddNewObstacle(Resources.Load("Cars/Coupe"), true, w.position + Vector3.up * 0.1f, w.rotation);
-        obstacle.GetCarInputs().isTopSpeedLimited = true;//a slow one, to be passed
-        obstacle.GetCarInputs().topSpeedLimit = 12;
-        Place(cars[0], 5, 0, 0, 25);
-        Place(cars[1], -1, -40, 0, 25);
+        List<IRDSCarControllerAI> cars = new List<IRDSCarControllerAI>(StartRace(new RaceScene.Options()));
+        while (Time.time < 15)
+            Host.Frame();
+        IRDSCarControllerAI leader = cars[0];
+        cars.ForEach(car => leader = car.GetPosition() < leader.GetPosition() ? car : leader);
+        Transform w = Line[(leader.GetNavigateTWaypoints().PreviousNextWaypoint + 8) % Line.Count];//on the racing line, standing, 8 waypoints ahead of the leader
+        IRDSCarControllerAI obstacle = RaceScene.PlaceCars.AddNewObstacle(Resources.Load("Cars/Coupe"), true, w.position + Vector3.up * 0.3f, w.rotation);
         Host.Frame();
         Assert.All(cars, car => Assert.Contains(obstacle, car.opponentCars));
 
         bool touched = false;
-        while (Along(cars[1]) < Along(obstacle) + 8 && Time.time < 20)
+        while (!cars.TrueForAll(car => car.GetEndRace()) && Time.time < 120)
         {
             Host.Frame();
-            touched |= Overlap(cars[1], obstacle);
+            touched |= cars.Exists(car => Overlap(car, obstacle));
         }
-        Assert.True(Along(cars[1]) > Along(obstacle) + 8, "it got past");
-        Assert.False(touched, "it went round it");
+        Assert.True(cars.TrueForAll(car => car.GetEndRace()), "every car finished");
+        Assert.False(touched, "no car ran into it");
     }
 
     // Holds cars still (their speed zeroed each frame) until one leaves its spot: the seconds that took, or -1.
