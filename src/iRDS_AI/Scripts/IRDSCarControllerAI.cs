@@ -627,7 +627,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		queued = false;
 		if (toPits)
 		{
-			//in the pit lane or on the way to it: behind a car ahead of me there, no faster than lets me settle 0.15 s behind it
+			//in the pit lane or on the way to it: behind a car ahead of me there, no faster than lets me settle 0.15 s behind it, braking at half my rate as for the box
 			//(nearly stopped, the handbrake holds the car: below 1 m/s the brake selects reverse)
 			float myProgress = PitProgress(this);
 			for (int i = 0; i < n; i++)
@@ -637,7 +637,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 				if (d <= 0 || d > frontCollisionDistance)
 					continue;
 				float speed = car.carInputs.GetCarSpeed();
-				float follow = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (d - (BY + car.BY) / 2 - lengthMargin - mySpeed * 0.15f), 0));
+				float follow = Mathf.Sqrt(Mathf.Max(speed * speed + deceleration * (d - (BY + car.BY) / 2 - lengthMargin - mySpeed * 0.15f), 0));
 				speedCap = Mathf.Min(speedCap, Mathf.Max(follow, mySpeed < 1 ? mySpeed : 0));
 				queued |= follow < 1 && mySpeed < 1;
 			}
@@ -703,16 +703,17 @@ public class IRDSCarControllerAI : MonoBehaviour
 			obstacles[i] = o;
 			//ahead and not clear of it sideways, now or on my way across to where I am when I reach it (within a second):
 			//no faster than lets me settle 0.15 s behind it (boxed in, that is about its speed)
-			float held = float.MaxValue, moved = myLat + (body != null && o.vars.body != null ? Vector3.Dot(body.velocity - o.vars.body.velocity, nav.waypoints[here].right) : 0) * Mathf.Clamp01(along[i] / Mathf.Max(mySpeed - speed, 0.1f));
+			float closing = body != null && o.vars.body != null ? Vector3.Dot(body.velocity - o.vars.body.velocity, nav.waypoints[here].right) : 0;//how fast I move across to its right
+			float held = float.MaxValue, moved = myLat + closing * Mathf.Clamp01(along[i] / Mathf.Max(mySpeed - speed, 0.1f));
 			if (along[i] > 0 && Mathf.Abs(lat[i] - Mathf.Clamp(lat[i], Mathf.Min(myLat, moved), Mathf.Max(myLat, moved))) < need[i] - sideMargin && o.vars != copTarget)//a cop closes on its target
 				speedCap = Mathf.Min(speedCap, held = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (along[i] - beside - mySpeed * 0.15f), 0)));
 			if (Mathf.Abs(along[i]) < beside || (along[i] < 0 && along[i] + speed - mySpeed > -beside))
 			{
-				//beside me, or within a second of it: keep off its side, harder when already touching
+				//beside me, or within a second of it: keep off its side, and off where it moves across to within half a second; harder when already touching
 				if (lat[i] < myLat)
-					sideLo = Mathf.Max(sideLo, lat[i] + need[i]);
+					sideLo = Mathf.Max(sideLo, lat[i] + need[i] - Mathf.Min(closing, 0) * 0.5f);
 				else
-					sideHi = Mathf.Min(sideHi, lat[i] - need[i]);
+					sideHi = Mathf.Min(sideHi, lat[i] - need[i] - Mathf.Max(closing, 0) * 0.5f);
 				sideRate = Mathf.Max(sideRate, overtakeOffsetIncrementMax * sideAvoidingFactor * (Mathf.Abs(lat[i] - myLat) < need[i] - sideMargin ? collisionSideFactor : 1));
 			}
 			else if (along[i] > 0 && (target < 0 || along[i] < along[target]) && (mySpeed - speed > overtakeSpeedDifference || held < allowed))
