@@ -163,11 +163,9 @@ public class RacingTests
     public void AnObstacleAddedDuringTheExampleRaceIsKnownToEveryCarAndNoCarRunsIntoIt()
     {
         List<IRDSCarControllerAI> cars = new List<IRDSCarControllerAI>(StartRace(new RaceScene.Options()));
-        while (Time.time < 15)
+        while (Time.time < 20)
             Host.Frame();
-        IRDSCarControllerAI leader = cars[0];
-        cars.ForEach(car => leader = car.GetPosition() < leader.GetPosition() ? car : leader);
-        Transform w = Line[(leader.GetNavigateTWaypoints().PreviousNextWaypoint + 8) % Line.Count];//on the racing line, standing, 8 waypoints ahead of the leader
+        Transform w = Line[40];//standing on the racing line of the back straight, a second or two ahead of the leading cars
         IRDSCarControllerAI obstacle = RaceScene.PlaceCars.AddNewObstacle(Resources.Load("Cars/Coupe"), true, w.position + Vector3.up * 0.3f, w.rotation);
         Host.Frame();
         Assert.All(cars, car => Assert.Contains(obstacle, car.opponentCars));

@@ -204,6 +204,19 @@ public class IRDSCarControllerAI : MonoBehaviour
 		rearAxle = rear;
 		for (int i = 0; i < BB.Length && navigateTWaypoints != null && i < navigateTWaypoints.waypoints.Count; i++)
 			BB[i] = GetMaxSpeed(i, navigateTWaypoints.radius[i], ref navigateTWaypoints.waypoints, ref navigateTWaypoints.bankedAngle);
+		//Nav walks the line a waypoint a step from waypoint 0, as from the grid: a car that joins the race under way further on (an obstacle) starts it at the waypoint ahead of it
+		if (IRDSStatistics.GetCanRace() && navigateTWaypoints != null && navigateTWaypoints.currentTrack == 0 && navigateTWaypoints.waypoints.Count > 1)
+		{
+			List<Transform> line = navigateTWaypoints.waypoints;
+			int ahead = 0;
+			for (int i = 1; i < line.Count; i++)
+				if (Vector3.Distance(line[i].position, transform.position) < Vector3.Distance(line[ahead].position, transform.position))
+					ahead = i;
+			if (line[ahead].InverseTransformPoint(transform.position).z > 0)
+				ahead = (ahead + 1) % line.Count;
+			if (ahead != 0)
+				navigateTWaypoints.SwitchTrack(0, false, ahead);
+		}
 		//the fuel and tyres a pit stop serves the car back to
 		startFuel = drivetrain != null && drivetrain.fuelTankBody != null ? drivetrain.fuelTankBody.mass : 0;
 		startGrip = new Vector2[carInputs != null && carInputs.GetIRDSWheels() != null ? carInputs.GetIRDSWheels().Length : 0];
