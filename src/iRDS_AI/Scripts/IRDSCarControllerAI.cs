@@ -208,10 +208,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		if (IRDSStatistics.GetCanRace() && navigateTWaypoints != null && navigateTWaypoints.currentTrack == 0 && navigateTWaypoints.waypoints.Count > 1)
 		{
 			List<Transform> line = navigateTWaypoints.waypoints;
-			int ahead = 0;
-			for (int i = 1; i < line.Count; i++)
-				if (Vector3.Distance(line[i].position, transform.position) < Vector3.Distance(line[ahead].position, transform.position))
-					ahead = i;
+			int ahead = IRDSWPManager.GetNearWaytpointTrackLimit(transform, line, false);
 			if (line[ahead].InverseTransformPoint(transform.position).z > 0)
 				ahead = (ahead + 1) % line.Count;
 			if (ahead != 0)
@@ -657,9 +654,9 @@ public class IRDSCarControllerAI : MonoBehaviour
 		}
 		if (nav.onPits || nav.SegmentDistanceFromStart == null || last < 1)
 			return;
-		float trackLength = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
-		float myLat = FromLine(this).x, width = CarWidth(this);
 		int here = nav.PreviousNextWaypoint;
+		Vector3 me = FromLine(this);
+		float trackLength = TrackLength(nav), myTrackProgress = Progress(this), myLat = me.x, width = CarWidth(this), myWidthAcross = WidthAcross(this, nav);
 		aimed += (overtakeOffset - aimed) * Mathf.Clamp01(Time.deltaTime * mySpeed / Mathf.Max(lookAheadDistance, 1));
 		if (here < cuts.Length && Mathf.Abs(overtakeOffset) < 0.1f && Mathf.Abs(aimed) < 0.1f)
 			cuts[here] += (myLat - overtakeOffset - cuts[here]) * 0.1f;
@@ -683,13 +680,13 @@ public class IRDSCarControllerAI : MonoBehaviour
 			{
 				//how far ahead of me along the track (behind when negative), how far right of the line, the clearance I need from it
 				//(a car in the pit lane, where Nav counts the lane's waypoints, from where it is by my waypoint)
-				Vector3 inLane = nav.waypoints[here].InverseTransformPoint(car.GetCenter().position);
-				float d = other.onPits ? inLane.z - FromLine(this).z : Mathf.Repeat(Progress(car) - Progress(this) + trackLength / 2, trackLength) - trackLength / 2;
+				Vector3 from = other.onPits ? nav.waypoints[here].InverseTransformPoint(car.GetCenter().position) : FromLine(car);
+				float d = other.onPits ? from.z - me.z : Mathf.Repeat(Progress(car) - myTrackProgress + trackLength / 2, trackLength) - trackLength / 2;
 				if (d <= frontCollisionDistance && d >= -backCollisionDistance)
 				{
 					along[i] = d;
-					lat[i] = (other.onPits ? inLane : FromLine(car)).x;
-					need[i] = (WidthAcross(this, nav) + WidthAcross(car, other.onPits ? nav : other) + car.BY * Mathf.Min(Mathf.Abs(d) / Mathf.Max(nav.radius[nav.PreviousNextWaypoint], 1), 1)) / 2 + sideMargin;//in a bend it is turned to me by d / radius: its length reaches across too, as do ours turned across the line
+					lat[i] = from.x;
+					need[i] = (myWidthAcross + WidthAcross(car, other.onPits ? nav : other) + car.BY * Mathf.Min(Mathf.Abs(d) / Mathf.Max(nav.radius[nav.PreviousNextWaypoint], 1), 1)) / 2 + sideMargin;//in a bend it is turned to me by d / radius: its length reaches across too, as do ours turned across the line
 					o.distanceWeight = 1 - Mathf.Abs(d) / (d > 0 ? frontCollisionDistance : backCollisionDistance);
 					o.sideWeight = (lat[i] - myLat) / need[i];
 				}
@@ -769,6 +766,8 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float keep = sideLo <= sideHi ? Mathf.Clamp(overtakeOffset, sideLo - cut, sideHi - cut) : (sideLo + sideHi) / 2 - cut;
 		overtakeOffset = Mathf.Clamp(overtakeOffset + Mathf.Clamp(keep - overtakeOffset, -sideRate * halfTrack, sideRate * halfTrack), Mathf.Max(lo, lo - cut) + Mathf.Max(lo - myLat, 0), Mathf.Min(hi, hi - cut) - Mathf.Max(myLat - hi, 0));
 	}
+	//a lap of the track nav drives: to its last waypoint, and on to the first
+	float TrackLength(IRDSNavigateTWaypoints nav){int last = nav.waypoints.Count - 1; return nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);}
 	float Progress(IRDSCarControllerAI car){return car.navigateTWaypoints.SegmentDistanceFromStart[car.navigateTWaypoints.PreviousNextWaypoint] + FromLine(car).z;}
 	//where a car is from the waypoint it has passed (on its way into the pit lane Nav leaves RelativeWaypointPositionPrevious as it was)
 	Vector3 FromLine(IRDSCarControllerAI car){return car.navigateTWaypoints.waypoints[car.navigateTWaypoints.PreviousNextWaypoint].InverseTransformPoint(car.GetCenter().position);}
@@ -779,9 +778,8 @@ public class IRDSCarControllerAI : MonoBehaviour
 		IRDSNavigateTWaypoints nav = car.navigateTWaypoints;
 		if (!nav.onPits)
 		{
-			int last = nav.waypoints.Count - 1;
-			float length = nav.SegmentDistanceFromStart[last] + Vector3.Distance(nav.waypoints[last].position, nav.waypoints[0].position);
-			return Mathf.Repeat(Progress(car) - nav.SegmentDistanceFromStart[IRDSWPManager.segmentTotalStatic % (last + 1)] + length / 2, length) - length / 2;
+			float length = TrackLength(nav);
+			return Mathf.Repeat(Progress(car) - nav.SegmentDistanceFromStart[IRDSWPManager.segmentTotalStatic % nav.waypoints.Count] + length / 2, length) - length / 2;
 		}
 		int next = Mathf.Clamp(nav.NextWaypoint, 0, lane.Count - 1);
 		float progress = lane[next].InverseTransformPoint(car.GetCenter().position).z;
