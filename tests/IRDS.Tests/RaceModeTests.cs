@@ -201,21 +201,34 @@ public class RaceModeTests
         Assert.StartsWith("F1.  " + cop.driverName, StandingsTexts()[0]);
     }
 
+    // Metres from the racing line: from the line between the waypoint a car has passed and the next.
+    static float FromLine(IRDSCarControllerAI car)
+    {
+        IRDSNavigateTWaypoints nav = car.GetNavigateTWaypoints();
+        Vector3 from = nav.waypoints[nav.PreviousNextWaypoint].position, to = nav.waypoints[(nav.PreviousNextWaypoint + 1) % nav.waypoints.Count].position;
+        return Mathf.Abs(Vector3.Cross((to - from).normalized, car.GetCenter().position - from).y);
+    }
+
     [Fact]
-    public void CaptureTheFlagChangesHandsByDriving()
+    public void CaptureTheFlagChangesHandsByDrivingAndTheChasersKeepToTheTrack()
     {
         List<IRDSCarControllerAI> drivers = Race(new RaceScene.Options { mode = IRDSManager.RaceModes.CaptureTheFlag });
         IRDSCarControllerAI first = null, taker = null;
-        for (int i = 0; i < 1500 && taker == null; i++)
+        float[] offTrack = new float[drivers.Count];
+        while (drivers.Exists(c => !c.GetEndRace()) && Time.time < 200)
         {
             Host.Frame();
             IRDSCarControllerAI holder = drivers.SingleOrDefault(c => c.haveTheFlag);
             if (first == null)
                 first = holder;
-            else if (holder != first)
+            else if (holder != first && taker == null)
                 taker = holder;
+            for (int i = 0; i < drivers.Count; i++)
+                offTrack[i] += FromLine(drivers[i]) > RaceScene.HalfWidth ? Time.deltaTime : 0;
         }
         Assert.NotNull(taker);
+        Assert.All(drivers, c => Assert.True(c.GetEndRace()));
+        Assert.All(offTrack, seconds => Assert.InRange(seconds, 0, 1));//beyond the track limits for no more than a second in all
     }
 
     [Fact]
@@ -267,7 +280,7 @@ public class RaceModeTests
         Drive(racer, (cop.GetCurrentWaypointS() - racer.GetCurrentWaypointS() + count) % count, 10);//round to the cop, its waypoints followed
         Place(racer, cop.transform.position - cop.transform.right * 3 + cop.transform.forward, cop.transform.rotation, cop.GetCarInputs().GetCarSpeed());
         Host.Frame();
-        Assert.True(cop.GetCarInputs().GetSteerInput() < -0.5f);
+        Assert.True(cop.GetCarInputs().GetSteerInput() < -0.05f);//on the straight, it leaves the line for the racer's side
 
         //locked on, it closes on the racer ahead of it to within its own car length
         Place(racer, cop.transform.position + cop.transform.forward * 8, cop.transform.rotation, cop.GetCarInputs().GetCarSpeed());

@@ -226,6 +226,15 @@ public class RacingTests
         Host.RunSeconds(flipped + respawnTime + 1 - Time.time);
         Assert.True(upsideDown.transform.up.y > 0.9f && upsideDown.GetCarInputs().GetOnTrack(), "the car on its roof is back on its wheels");
         Assert.True(Mathf.Abs(Right(upsideDown)) < 1, "on the line");
+
+        //two cars jammed side by side behind waypoint 1, waiting for the same spot: one is put back at unstuckTime, the other once it is clear
+        Place(stuck, 1, -3, -1.6f, 0);
+        Place(upsideDown, 1, -3, 1.6f, 0);
+        Assert.InRange(HoldStill(new List<IRDSCarControllerAI> { stuck, upsideDown, kept }, unstuckTime + 0.5f), unstuckTime, unstuckTime + 0.1f);
+        IRDSCarControllerAI second = Mathf.Abs(Right(stuck)) > 1 ? stuck : upsideDown;
+        Assert.InRange(HoldStill(new List<IRDSCarControllerAI> { second, kept }, 3), 0, 3);
+        AssertOnWaypoint(second, Line[1]);
+        Assert.False(Overlap(stuck, upsideDown), "not on top of each other");
     }
 
     [Fact]

@@ -306,7 +306,10 @@ public class IRDSCarControllerAI : MonoBehaviour
 	{
 		//in the pit lane Nav holds CurrentWaypoint where the lane leaves and leads by PitWaypoint
 		Transform waypoint = inPitLane ? IRDSWPManager.pitWaypoints[navigateTWaypoints.PitWaypoint] : LookAheadWaypoint();
-		Vector3 target = transform.InverseTransformPoint(copTarget != null ? copTarget.transform.position : waypoint.position + waypoint.right * (inPitLane ? 0 : overtakeOffset));
+		//a cop steers for where its target is across the line once it is ahead within copBrakeRange, and follows the line to it before that
+		Vector3 chased = copTarget != null ? transform.InverseTransformPoint(copTarget.transform.position) : Vector3.zero;
+		float offset = inPitLane ? 0 : chased.z > 0 && chased.magnitude < copBrakeRange ? FromLine(copTarget).x : overtakeOffset;
+		Vector3 target = transform.InverseTransformPoint(waypoint.position + waypoint.right * offset);
 		//pursuit: the wheel angle that puts the car on an arc through the target, sharpened by speedSteeringFactor
 		float wheelAngle = Mathf.Atan(speedSteeringFactor * wheelBase * Mathf.Sin(Mathf.Atan2(target.x, target.z)) / Mathf.Max(target.magnitude, 1)) * Mathf.Rad2Deg;
 		float steer = wheelAngle / Mathf.Max(carInputs.maxSteerAngle, 1);
@@ -318,7 +321,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		float across = Vector3.Dot(velocity, previous.right), turn = speed * Mathf.Max(speed - Mathf.Abs(Vector3.Dot(velocity, previous.forward)), 0) / grip;
 		float roomL = navigateTWaypoints.clampOffsetL + lateral - carInputs.carSize.size.x / 2 - sideMarginLimit, roomR = navigateTWaypoints.clampOffsetR - lateral - carInputs.carSize.size.x / 2 - sideMarginLimit;
 		float room = across < 0 ? roomL : roomR, left = Mathf.Min(room, across < 0 ? lateral - besideLo : besideHi - lateral) - turn;
-		if (!inPitLane && copTarget == null && navigateTWaypoints.clampOffsetL + navigateTWaypoints.clampOffsetR > 0)//Nav measures the limits from the first waypoint passed on
+		if (!inPitLane && navigateTWaypoints.clampOffsetL + navigateTWaypoints.clampOffsetR > 0)//Nav measures the limits from the first waypoint passed on
 		{
 			//(where the line bends that way, turning with it at the car's radius is not further)
 			int index = navigateTWaypoints.PreviousNextWaypoint;
@@ -530,7 +533,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		//it steers for the target (Steering) at up to copAgressivenessMultiplier times its usual speed (AllowedSpeed); inside copBrakeRange it closes on it just faster than captureTheFlagHitStrength, to touch it
 		Vector3 toTarget = copTarget.GetCenter().position - GetCenter().position;
 		float targetSpeed = copTarget.GetCarInputs().GetCarSpeed();
-		if (toTarget.magnitude < copBrakeRange && carInputs.GetCarSpeed() > targetSpeed)
+		if (toTarget.magnitude < copBrakeRange && carInputs.GetCarSpeed() > targetSpeed && Vector3.Dot(transform.forward, toTarget) > 0)
 			speedCap = targetSpeed + captureTheFlagHitStrength + 1;
 		//a cop that hits the flag holder ahead of it at a closing speed above captureTheFlagHitStrength takes the flag
 		if (copTarget.haveTheFlag && toTarget.magnitude < GetCarDepth() && Vector3.Dot(transform.forward, toTarget) > 0
@@ -544,6 +547,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 	//stuck, upside-down and off-track cars are put back on the track
 	private float stuckTime, offTrackTime;//how long the car has been stuck, and off the track or upside down
 	private Vector3 lastOnTrackPosition;
+	private bool waiting;//due to be put back, until its spot is clear
 	void Respawn()
 	{
 		bool off = !carInputs.GetOnTrack() || transform.up.y < 0;
@@ -552,14 +556,16 @@ public class IRDSCarControllerAI : MonoBehaviour
 		//not in the pits, where a car stops at its box; stuck only counts once the race has started
 		stuckTime = carInputs.GetCarSpeed() < 1 && IRDSStatistics.GetCanRace() && !navigateTWaypoints.onPits ? stuckTime + Time.deltaTime : 0;
 		offTrackTime = off && !navigateTWaypoints.onPits ? offTrackTime + Time.deltaTime : 0;
-		if (!respawn || (carInputs.carPilot && !alwaysRespawn) || (stuckTime < unstuckTime && offTrackTime < respawnTimer))
+		waiting = respawn && (!carInputs.carPilot || alwaysRespawn) && (stuckTime >= unstuckTime || offTrackTime >= respawnTimer);
+		if (!waiting)
 			return;
 		//at its waypoint or where it left the track, above it, facing along the racing line, once no car is on the spot or a second behind it
+		//(cars waiting for the same spot are put back one after another)
 		Transform waypoint = navigateTWaypoints.waypoints[GetCurrentWaypointS()];
 		Vector3 spot = (respawnAtWP ? waypoint.position : lastOnTrackPosition) + Vector3.up * respawnHeight;
 		foreach (IRDSCarControllerAI car in opponentCars)
 		{
-			if (car == null || car.hitObject || car.carInputs == null || !car.gameObject.activeInHierarchy)
+			if (car == null || car.hitObject || car.carInputs == null || !car.gameObject.activeInHierarchy || (car.waiting && car.GetCurrentWaypointS() == GetCurrentWaypointS()))
 				continue;
 			Vector3 from = Quaternion.Inverse(waypoint.rotation) * (car.transform.position - spot);
 			float length = (BY + car.BY) / 2 + lengthMargin;
@@ -574,6 +580,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			body.angularVelocity = Vector3.zero;
 		}
 		stuckTime = offTrackTime = 0;
+		waiting = false;
 		ResetOvertakeOffsets();
 	}
 
@@ -717,7 +724,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 			float held = float.MaxValue, moved = myLat + closing * Mathf.Clamp01(along[i] / Mathf.Max(mySpeed - speed, 0.1f));
 			if (along[i] > 0 && Mathf.Abs(lat[i] - Mathf.Clamp(lat[i], Mathf.Min(myLat, moved), Mathf.Max(myLat, moved))) < need[i] - sideMargin && o.vars != copTarget)//a cop closes on its target
 				speedCap = Mathf.Min(speedCap, held = Mathf.Sqrt(Mathf.Max(speed * speed + 2 * deceleration * (along[i] - beside - mySpeed * 0.15f), 0)));
-			if (Mathf.Abs(along[i]) < beside || (along[i] < 0 && along[i] + speed - mySpeed > -beside))
+			if ((Mathf.Abs(along[i]) < beside || (along[i] < 0 && along[i] + speed - mySpeed > -beside)) && o.vars != copTarget && o.vars.copTarget != this)//a cop and its target do not keep off each other
 			{
 				//beside me, or within a second of it: keep off its side, and off where it moves across to within half a second; harder when already touching
 				if (lat[i] < myLat)
