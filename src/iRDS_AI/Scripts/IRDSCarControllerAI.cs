@@ -530,13 +530,14 @@ public class IRDSCarControllerAI : MonoBehaviour
 			speedCap = copPatrolSpeed;//patrols the racing line
 			return;
 		}
-		//it steers for the target (Steering) at up to copAgressivenessMultiplier times its usual speed (AllowedSpeed); inside copBrakeRange it closes on it just faster than captureTheFlagHitStrength, to touch it
+		//it drives for the target (Steering) at up to copAgressivenessMultiplier times its usual speed (AllowedSpeed); ahead of it inside copBrakeRange it closes on it just faster than captureTheFlagHitStrength, to touch it
 		Vector3 toTarget = copTarget.GetCenter().position - GetCenter().position;
 		float targetSpeed = copTarget.GetCarInputs().GetCarSpeed();
-		if (toTarget.magnitude < copBrakeRange && carInputs.GetCarSpeed() > targetSpeed && Vector3.Dot(transform.forward, toTarget) > 0)
+		bool ahead = Vector3.Dot(transform.forward, toTarget) > 0;
+		if (toTarget.magnitude < copBrakeRange && carInputs.GetCarSpeed() > targetSpeed && ahead)
 			speedCap = targetSpeed + captureTheFlagHitStrength + 1;
 		//a cop that hits the flag holder ahead of it at a closing speed above captureTheFlagHitStrength takes the flag
-		if (copTarget.haveTheFlag && toTarget.magnitude < GetCarDepth() && Vector3.Dot(transform.forward, toTarget) > 0
+		if (copTarget.haveTheFlag && toTarget.magnitude < GetCarDepth() && ahead
 			&& Vector3.Dot(body.velocity - copTarget.body.velocity, toTarget.normalized) > captureTheFlagHitStrength)
 		{
 			copTarget.haveTheFlag = false;
@@ -547,7 +548,8 @@ public class IRDSCarControllerAI : MonoBehaviour
 	//stuck, upside-down and off-track cars are put back on the track
 	private float stuckTime, offTrackTime;//how long the car has been stuck, and off the track or upside down
 	private Vector3 lastOnTrackPosition;
-	private bool waiting;//due to be put back, until its spot is clear
+	//due to be put back, until it is (its spot may not be clear yet)
+	bool Waiting(){return respawn && (!carInputs.carPilot || alwaysRespawn) && (stuckTime >= unstuckTime || offTrackTime >= respawnTimer);}
 	void Respawn()
 	{
 		bool off = !carInputs.GetOnTrack() || transform.up.y < 0;
@@ -556,8 +558,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		//not in the pits, where a car stops at its box; stuck only counts once the race has started
 		stuckTime = carInputs.GetCarSpeed() < 1 && IRDSStatistics.GetCanRace() && !navigateTWaypoints.onPits ? stuckTime + Time.deltaTime : 0;
 		offTrackTime = off && !navigateTWaypoints.onPits ? offTrackTime + Time.deltaTime : 0;
-		waiting = respawn && (!carInputs.carPilot || alwaysRespawn) && (stuckTime >= unstuckTime || offTrackTime >= respawnTimer);
-		if (!waiting)
+		if (!Waiting())
 			return;
 		//at its waypoint or where it left the track, above it, facing along the racing line, once no car is on the spot or a second behind it
 		//(cars waiting for the same spot are put back one after another)
@@ -565,7 +566,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 		Vector3 spot = (respawnAtWP ? waypoint.position : lastOnTrackPosition) + Vector3.up * respawnHeight;
 		foreach (IRDSCarControllerAI car in opponentCars)
 		{
-			if (car == null || car.hitObject || car.carInputs == null || !car.gameObject.activeInHierarchy || (car.waiting && car.GetCurrentWaypointS() == GetCurrentWaypointS()))
+			if (car == null || car.hitObject || car.carInputs == null || !car.gameObject.activeInHierarchy || (car.Waiting() && car.GetCurrentWaypointS() == GetCurrentWaypointS()))
 				continue;
 			Vector3 from = Quaternion.Inverse(waypoint.rotation) * (car.transform.position - spot);
 			float length = (BY + car.BY) / 2 + lengthMargin;
@@ -580,7 +581,6 @@ public class IRDSCarControllerAI : MonoBehaviour
 			body.angularVelocity = Vector3.zero;
 		}
 		stuckTime = offTrackTime = 0;
-		waiting = false;
 		ResetOvertakeOffsets();
 	}
 
