@@ -1,7 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// Job 18: damage (IRDSCarDamage) of the example's car, hit from behind; its exhaust is the part that moves.
+// Job 18: damage (IRDSCarDamage) of the example's car, hit from behind; its exhaust (turned on its length past 180
+// degrees) is the part that moves, and its body has a mesh collider as well.
 public class DamageTests
 {
     [Fact]
@@ -12,6 +13,9 @@ public class DamageTests
             IRDSCarDamage damage = prefab.GetComponent<IRDSCarDamage>();
             damage.minForce = 1;
             damage.optionalTransforms = new[] { prefab.transform.Find("Exhaust") };
+            prefab.transform.Find("Exhaust").localEulerAngles = new Vector3(0, 0, 270);
+            Transform shell = prefab.transform.Find("Body");
+            shell.gameObject.AddComponent<MeshCollider>().sharedMesh = shell.GetComponent<MeshFilter>().sharedMesh;
         });
         IRDSCarDamage carDamage = car.GetCarDamage();
         Mesh body = car.transform.Find("Body").GetComponent<MeshFilter>().mesh;
@@ -19,6 +23,9 @@ public class DamageTests
         Host.RunFrames(20);
         Vector3[] original = body.vertices;
         Vector3 exhaustAt = exhaust.localPosition;
+        Vector3 exhaustUp = exhaust.localRotation * Vector3.up;
+        MeshCollider bodyCollider = car.transform.Find("Body").GetComponent<MeshCollider>();
+        Mesh sharedShell = ((GameObject)Resources.Load("Cars/Coupe")).transform.Find("Body").GetComponent<MeshFilter>().sharedMesh;
 
         //another car runs into the right rear corner at 12 m/s
         Collider wall = new GameObject("OtherCar").AddComponent<BoxCollider>();
@@ -44,6 +51,7 @@ public class DamageTests
                 Assert.Equal(Vector3.zero, moved);
         }
         Assert.True(exhaust.localPosition.z > exhaustAt.z);
+        Mesh dentedCollider = bodyCollider.sharedMesh;
         Assert.Equal(2, car.GetSoundController().GetCrashSource().oneShots.Count);//both hits sound
 
         carDamage.repairNeeded = true;
@@ -51,6 +59,13 @@ public class DamageTests
         Assert.False(carDamage.repairNeeded);
         Assert.Equal(0, carDamage.totalDamage);
         Assert.Equal(original, body.vertices);
+        Assert.Equal(exhaustAt, exhaust.localPosition);
+        Assert.True(exhaust.localRotation * Vector3.up == exhaustUp);
+        Assert.True(dentedCollider == null && sharedShell != null);//the collider meshes it replaced are destroyed, not the prefab's
+
+        //a part with no room to move (bounds of zero) keeps its place
+        carDamage.boundsX = carDamage.boundsY = carDamage.boundsZ = 0;
+        carDamage.OnCollisionEnter(hit);
         Assert.Equal(exhaustAt, exhaust.localPosition);
     }
 }

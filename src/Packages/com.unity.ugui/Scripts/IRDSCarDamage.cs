@@ -191,6 +191,7 @@ public class IRDSCarDamage : MonoBehaviour {
 			{
 				colliderSnapshots[i] = new MeshSnapshot();
 				colliderSnapshots[i].OriginalVertices = meshColliders[i].sharedMesh.vertices;
+				meshColliders[i].sharedMesh = Instantiate(meshColliders[i].sharedMesh);
 			}
 		}
 
@@ -256,6 +257,7 @@ public class IRDSCarDamage : MonoBehaviour {
 						repairedCollider = true;
 					}
 					
+					Destroy(meshColliders[i].sharedMesh);
 					meshColliders[i].sharedMesh = mesh;
 				}
 				
@@ -287,8 +289,8 @@ public class IRDSCarDamage : MonoBehaviour {
 	void OnCollisionStay(Collision collision) {
 		if (Time.timeScale != 0) {
 			if (collision.contacts.Length > 0) {
-				Vector3 sum = Vector3.zero;
 				for (int i = 0; i < collision.contacts.Length; i++) {
+					Vector3 sum = Vector3.zero;
 					Collider oc = collision.contacts[i].otherCollider;
 					Collider tc = collision.contacts[i].thisCollider;
 					
@@ -361,10 +363,10 @@ public class IRDSCarDamage : MonoBehaviour {
 				
 				Vector3 localForce = Vector3.zero;
 				Vector3 collisionPoint = Vector3.zero;
-				Vector3 sum = Vector3.zero;
 				int count = 0;
 				for (int i = 0; i < collision.contacts.Length; i++)
 				{
+					Vector3 sum = Vector3.zero;
 					Collider oc = collision.contacts[i].otherCollider;
 					Collider tc = collision.contacts[i].thisCollider;
 					
@@ -440,6 +442,7 @@ public class IRDSCarDamage : MonoBehaviour {
 								
 								OnMeshForce(mesh, meshColliders[i].transform, collisionPoint, localForce, colliderSnapshots[i].OriginalVertices);
 								
+								Destroy(meshColliders[i].sharedMesh);
 								meshColliders[i].sharedMesh = mesh;
 							}
 						}
@@ -581,9 +584,9 @@ public class IRDSCarDamage : MonoBehaviour {
 						
 						
 						
-						float x = Mathf.Clamp(thisTransform.localPosition.x, -boundsX / 2, boundsX / 2);
-						float y = Mathf.Clamp(thisTransform.localPosition.y, -boundsY / 2, boundsY / 2);
-						float z = Mathf.Clamp(thisTransform.localPosition.z, -boundsZ / 2, boundsZ / 2);
+						float x = Mathf.Clamp(thisTransform.localPosition.x, orgTransformPosition.x - boundsX / 2, orgTransformPosition.x + boundsX / 2);
+						float y = Mathf.Clamp(thisTransform.localPosition.y, orgTransformPosition.y - boundsY / 2, orgTransformPosition.y + boundsY / 2);
+						float z = Mathf.Clamp(thisTransform.localPosition.z, orgTransformPosition.z - boundsZ / 2, orgTransformPosition.z + boundsZ / 2);
 						thisTransform.localPosition = new Vector3(x, y, z);
 						
 						
@@ -652,10 +655,14 @@ public class IRDSCarDamage : MonoBehaviour {
 		if (tLocalRot.x > 180) tLocalRot.x += -360;
 		if (tLocalRot.y > 180) tLocalRot.y += -360;
 		if (tLocalRot.z > 180) tLocalRot.z += -360;
+		if (orgTransformAngle.x > 180) orgTransformAngle.x += -360;
+		if (orgTransformAngle.y > 180) orgTransformAngle.y += -360;
+		if (orgTransformAngle.z > 180) orgTransformAngle.z += -360;
 		
 		thisTransform.localPosition = Vector3.Slerp(thisTransform.localPosition, orgTransformPosition, repairDelta);
 		
-		thisTransform.localEulerAngles = Vector3.Slerp(tLocalRot, orgTransformAngle, repairDelta);
+		tLocalRot = Vector3.Slerp(tLocalRot, orgTransformAngle, repairDelta);
+		thisTransform.localEulerAngles = tLocalRot;
 		
 		Vector3 posDelta = thisTransform.localPosition - orgTransformPosition;
 		Vector3 rotDelta = tLocalRot - orgTransformAngle;
