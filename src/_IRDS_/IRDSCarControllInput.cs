@@ -442,6 +442,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 			OnGround=true;
 			allTiresOffGround = true;
 			OnTrack=false;  
+			slipvelo=0f;
 
 			for ( int i = 0 ; i < Wheels.Length ; i ++ ) {
 				Wheels[i].BrakeFactor=brake;

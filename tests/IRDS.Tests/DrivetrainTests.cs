@@ -40,4 +40,34 @@ public class DrivetrainTests
         Assert.Equal(1, drivetrain.throttleInput);
         Assert.True(drivetrain.fuelTankBody.mass < fuel);
     }
+
+    [Fact]
+    public void TheFuelTankBodyIsTakenFromItsTransformAndACarWithoutATankStillSetsUp()
+    {
+        //the tank's transform is set but not its body: the body is taken from the tank, whose fuel the engine burns
+        Input.Clear();
+        RaceScene.Build(new RaceScene.Options { aiCars = 0 });
+        GameObject prefab = (GameObject)Resources.Load("Cars/Coupe");
+        prefab.GetComponent<IRDSDrivetrain>().fuelTankBody = null;
+        Host.Play();
+        IRDSDrivetrain drivetrain = RaceScene.Manager.OpponentsVar[0].GetComponent<IRDSDrivetrain>();
+        Rigidbody tank = drivetrain.transform.Find("FuelTank").GetComponent<Rigidbody>();
+        Assert.Same(tank, drivetrain.fuelTankBody);
+        float fuel = tank.mass;
+        while (!IRDSStatistics.GetCanRace())
+            Host.Frame();
+        Host.RunSeconds(1);
+        Assert.True(tank.mass < fuel);
+
+        //no tank at all: the drivetrain still works out its gears' top speeds
+        RaceScene.Build(new RaceScene.Options { aiCars = 0 });
+        prefab = (GameObject)Resources.Load("Cars/Coupe");
+        prefab.GetComponent<IRDSDrivetrain>().FuelTankTransform = null;
+        prefab.GetComponent<IRDSDrivetrain>().fuelTankBody = null;
+        prefab.transform.Find("FuelTank").name = "Ballast";
+        Host.Play();
+        Host.RunFrames(10);
+        drivetrain = RaceScene.Manager.OpponentsVar[0].GetComponent<IRDSDrivetrain>();
+        Assert.True(drivetrain.gearSpeed[2] > 0);
+    }
 }

@@ -85,6 +85,10 @@ public class PlayerControlsTests
         Assert.Equal(-0.5f / 0.9f, car.steerInput, 4);//at once, past the dead zone
         Assert.Equal(0.65f / 0.9f, State(car).Throttle(), 4);
         Assert.Equal(0, State(car).Brake());
+
+        Input.SetButton("Nitro", true);//held: nitro for as long as it is
+        Host.RunFrames(3);
+        Assert.True(car.activateNitro);
     }
 
     [Fact]

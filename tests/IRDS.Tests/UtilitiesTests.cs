@@ -27,6 +27,18 @@ public class UtilitiesTests
 
         filter.Update(estimate + 10, 0f, 0.02f);
         Assert.InRange(filter.GetInnovation(), 9.5f, 10.5f);
+
+        //with its own defaults it learns the rate's bias (here 1, the angle stays put): what it foresees is off by
+        //about the samples' own jitter (2/3 of their range), no more
+        filter = new KalmanFilter();
+        float innovation = 0;
+        for (int i = 0; i < 500; i++)
+        {
+            filter.Update(Random.Range(-0.01f, 0.01f), 1f, 0.02f);
+            if (i >= 400)
+                innovation += Mathf.Abs(filter.GetInnovation());
+        }
+        Assert.True(innovation / 100 < 0.008f);
     }
 
     [Fact]

@@ -38,6 +38,10 @@ public class WheelTests
         }
         Assert.Equal(0, wheels[2].TyreTemp);//wear is off
         Assert.True(car.GetCarSpeed() < 18);
+
+        //on a surface without friction a new mass fraction works the slip maxima out again, and that ends
+        wheel.materialFriction = 0;
+        Assert.True(System.Threading.Tasks.Task.Run(() => wheel.SetMassFraction(wheel.MassFraction)).Wait(10000));
     }
 
     [Fact]

@@ -1846,7 +1846,7 @@ public class IRDSWheel : MonoBehaviour
 		var sA = 0.001f;
 
 		float sARange;
-		while (true)
+		while (sA < Mathf.PI / 2)
 		{
 			sARange = CalcLateralForce(tmpFz, sA, CurrentCamberAngle);
 			if (maxLat < sARange)

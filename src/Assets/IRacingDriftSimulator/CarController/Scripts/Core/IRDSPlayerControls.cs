@@ -1249,7 +1249,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		}
 		if (!overrideNitroInput)
 		{
-			if (Input.GetButtonDown(nitroButton))
+			if (Input.GetButton(nitroButton))
 			{
 				carInput.activateNitro = true;
 			}
@@ -1756,6 +1756,10 @@ public class IRDSPlayerControls : MonoBehaviour
 			{
 				steerValue = Mathf.Sign(steerValue) * (Mathf.Abs(steerValue) - mobileControls[mobileControlSelected].accelerometerDeadZone) / (1f - mobileControls[mobileControlSelected].accelerometerDeadZone);
 				InputState.Steer(steerValue * mobileControls[mobileControlSelected].steerSensitivity);
+			}
+			else
+			{
+				InputState.Steer(0f);
 			}
 			break;
 		case MobileType.TouchSteering:

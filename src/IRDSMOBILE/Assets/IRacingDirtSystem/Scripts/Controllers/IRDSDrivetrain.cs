@@ -400,6 +400,9 @@ public class IRDSDrivetrain : MonoBehaviour
         if (FuelTankTransform == null)
         {
             FuelTankTransform = transform.Find("FuelTank");
+        }
+        if (FuelTankTransform != null && fuelTankBody == null)
+        {
             fuelTankBody = FuelTankTransform.GetComponent<Rigidbody>();
         }
 

@@ -31,10 +31,12 @@ namespace App.Core {
             this.innovation = measurement - this.estimate;
             this.estimate += this.gain[0] * this.innovation;
             this.bias += this.gain[1] * this.innovation;
-            this.covariance[0, 0] -= this.gain[0] * this.covariance[0, 0];
-            this.covariance[0, 1] -= this.gain[0] * this.covariance[0, 1];
-            this.covariance[1, 0] -= this.gain[1] * this.covariance[0, 0];
-            this.covariance[1, 1] -= this.gain[1] * this.covariance[0, 1];
+            float covariance00 = this.covariance[0, 0];
+            float covariance01 = this.covariance[0, 1];
+            this.covariance[0, 0] -= this.gain[0] * covariance00;
+            this.covariance[0, 1] -= this.gain[0] * covariance01;
+            this.covariance[1, 0] -= this.gain[1] * covariance00;
+            this.covariance[1, 1] -= this.gain[1] * covariance01;
             return this.estimate;
         }
 
