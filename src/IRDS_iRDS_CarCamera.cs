@@ -147,7 +147,7 @@ public class IRDSCarCamera : MonoBehaviour {
 		foreach(IRDSCarControllInput c in cars){
 			if(c.GetDrivetrain() && c.GetComponent<IRDSCarControllerAI>() != null && !targetCars.Contains(c)){
 				targetCars.Add(c);
-			}else if(c.GetComponent<IRDSCarControllerAI>().isExternalCarPhysics){
+			}else if(c.GetComponent<IRDSCarControllerAI>() != null && c.GetComponent<IRDSCarControllerAI>().isExternalCarPhysics){
 				targetCars.Add(c);
 			}
 		}
@@ -199,7 +199,7 @@ public class IRDSCarCamera : MonoBehaviour {
 	}
 	void FixedUpdate(){
 		if(IRDSStatistics.CurrentCar != null && activateDampingSpeed){
-			currentDampingSpeedMultiplier = Mathf.Lerp(dampingSpeedMultiplierMin, dampingSpeedMultiplierMax, (IRDSStatistics.CurrentCar.GetCarInputs().body.velocity.sqrMagnitude - dampingMinSpeed) / dampingMaxSpeed);
+			currentDampingSpeedMultiplier = Mathf.Lerp(dampingSpeedMultiplierMin, dampingSpeedMultiplierMax, (IRDSStatistics.CurrentCar.GetCarInputs().body.velocity.magnitude - dampingMinSpeed) / (dampingMaxSpeed - dampingMinSpeed));
 		}else{
 			currentDampingSpeedMultiplier = 1;
 		}
@@ -511,6 +511,8 @@ public class IRDSCarCamera : MonoBehaviour {
 	void NavigateToRoadpoints(){
 		float dist = 0;
 		float tmp = float.MaxValue;
+		if(roadPoints == null)
+			return;
 		for(int counter=0;counter < roadPoints.Count;counter++){
 			dist = Target.InverseTransformPoint(roadPoints[counter].position).magnitude;
 			if(dist < tmp){
@@ -563,7 +565,8 @@ public class IRDSCarCamera : MonoBehaviour {
 		if( targetCars.Count>0){
 			if(RoadCameraActive)
 				return Target;
-			//go to the next view, skipping empty ones
+			//go to the next view, skipping empty ones, once round the views at most
+			int views = 0;
 			do{
 				//if not at the end of the list, go to the next one
 				if(viewIndex < cameraViews.GetLength(1) - 1)
@@ -571,7 +574,7 @@ public class IRDSCarCamera : MonoBehaviour {
 				//otherwhise go back to the first
 				else 
 					viewIndex = 0;
-			}while(!cameraViews[targetIndex,viewIndex]);
+			}while(!cameraViews[targetIndex,viewIndex] && ++views < cameraViews.GetLength(1));
 			if(cameraViews[targetIndex,viewIndex].name == "ExteriorViewFar" || cameraViews[targetIndex,viewIndex].name == "ExteriorViewNear"){
 				Target = targetCars[targetIndex].transform;
 			}else{

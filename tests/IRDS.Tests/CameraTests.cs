@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -131,5 +132,28 @@ public class CameraTests
         Assert.Equal(roadPoint.position, camera.transform.position);
         Assert.True(Vector3.Angle(camera.transform.forward, car.position - camera.transform.position) < 1);
         Assert.True(camera.GetComponent<Camera>().fieldOfView < 25);//zoomed in on the car
+    }
+
+    [Fact]
+    public void APlainCarWithAnEngineIsNoTargetAndChangingToACarWithoutViewsEnds()
+    {
+        Input.Clear();
+        RaceScene.Build(new RaceScene.Options { aiDemo = false });
+        GameObject parked = (GameObject)Object.Instantiate(Resources.Load("Cars/Coupe"), new Vector3(0, 0, -500), Quaternion.identity);
+        foreach (System.Type ai in new[] { typeof(IRDSCarControllerAI), typeof(IRDSNavigateTWaypoints) })
+            Object.Destroy(parked.GetComponent(ai));//a car with an engine and no AI
+        Host.Play();
+        Host.RunFrames(5);
+        IRDSCarCamera camera = RaceScene.Camera;
+        Assert.Same(Player, Car(camera));
+
+        //a car's views are gone: going round the cars to it ends (the camera has no view of it to show)
+        IRDSCarControllerAI viewless = RaceScene.Manager.OpponentsVar[1];
+        foreach (IRDSCameraPosition view in viewless.GetComponentsInChildren<IRDSCameraPosition>())
+            Object.Destroy(view);
+        Host.Frame();
+        camera.AddOpponent(viewless.GetCarInputs());
+        Task round = Task.Run(() => { for (int i = 0; i < RaceScene.Manager.OpponentsVar.Count; i++) camera.changeTarget(); });
+        Assert.Equal(0, Task.WaitAny(new Task[] { round }, 10000));
     }
 }

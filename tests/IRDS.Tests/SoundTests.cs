@@ -93,4 +93,38 @@ public class SoundTests
         Assert.True(grass > 0.5f);
         Assert.Equal(0, sound.GetSkidSource().volume);
     }
+
+    [Fact]
+    public void EachWheelBumpsOnItsOwnExtraClipsKeepToTheMasterVolumeAndACarWithoutEngineHasThem()
+    {
+        IRDSSoundController sound = PlaceCar(IRDSSoundController.IRDSAudioEvents.None, IRDSSoundController.IRDSAudioEvents.None);
+        IRDSCarControllInput car = sound.GetComponent<IRDSCarControllInput>();
+        Host.RunFrames(60);
+
+        //the car drops onto its wheels: each wheel's bump plays from its own place
+        AudioSource[] bumps = sound.GetTireBumpSource();
+        int[] played = System.Array.ConvertAll(bumps, bump => bump.oneShots.Count);
+        car.GetComponent<Rigidbody>().velocity = Vector3.down * 3;
+        Host.RunFrames(6);
+        for (int i = 0; i < bumps.Length; i++)
+            Assert.True(bumps[i].oneShots.Count > played[i]);
+
+        //rpm and speed set the extra clips' volume, within the master volume
+        sound.extraAudioClips[0].volOpt = IRDSSoundController.IRDSAudioVolumeOptions.RpmDependent;
+        sound.extraAudioClips[1].volOpt = IRDSSoundController.IRDSAudioVolumeOptions.SpeedDependent;
+        sound.masterVolume = 0;
+        CarControlTests.Launch(car, 20);
+        Host.Frame();
+        Assert.Equal(0, sound.extraAudioClips[0].source.volume);
+        Assert.Equal(0, sound.extraAudioClips[1].source.volume);
+
+        //a car of another physics, with no drivetrain
+        GameObject other = new GameObject("OtherPhysics");
+        other.AddComponent<Rigidbody>();
+        other.AddComponent<IRDSCarControllInput>();
+        IRDSSoundController otherSound = other.AddComponent<IRDSSoundController>();
+        otherSound.extraAudioClips = new List<IRDSSoundController.IRDSAudioClips> { new IRDSSoundController.IRDSAudioClips { audio = new AudioClip(0.5f), events = new List<IRDSSoundController.IRDSAudioEvents>() } };
+        Host.RunFrames(2);
+        Assert.Equal(1, otherSound.extraAudioClips[0].source.volume);
+    }
 }

@@ -477,6 +477,11 @@ public class IRDSSoundController : MonoBehaviour
         grassSource.volume = 0;
         windSource.volume = 0;
         scratchSource.volume = 0;
+        policeSirenSource.volume = 0;
+        foreach (IRDSAudioClips ac in extraAudioClips)
+        {
+            ac.source.volume = 0;
+        }
     }
 
     void CreateTireBumpSound()
@@ -540,10 +545,7 @@ public class IRDSSoundController : MonoBehaviour
                 }
             }
 
-            if (!carInput.GetOnGround())
-            {
-                count++;
-            }
+            count++;
         }
         //Get the average
         _tiresForce /= carInput.Wheels.Length;
@@ -809,14 +811,14 @@ public class IRDSSoundController : MonoBehaviour
                 case IRDSAudioVolumeOptions.RpmDependent:
                     if (drivetrain)
                     {
-                        extraAudioClips[i].source.volume = masterVolume * extraAudioClips[i].minVol + extraAudioClips[i].maxVol * drivetrain.Rpm / drivetrain.MaxRpm;
+                        extraAudioClips[i].source.volume = masterVolume * (extraAudioClips[i].minVol + extraAudioClips[i].maxVol * drivetrain.Rpm / drivetrain.MaxRpm);
                     }
                     break;
 
                 case IRDSAudioVolumeOptions.SpeedDependent:
                     if (carInput.GetCarSpeed() > extraAudioClips[i].volMinSpeed)
                     {
-                        extraAudioClips[i].source.volume = masterVolume * extraAudioClips[i].minVol + extraAudioClips[i].maxVol * carInput.GetCarSpeed() /extraAudioClips[i].volMaxSpeed;
+                        extraAudioClips[i].source.volume = masterVolume * (extraAudioClips[i].minVol + extraAudioClips[i].maxVol * carInput.GetCarSpeed() /extraAudioClips[i].volMaxSpeed);
                     }
                     else
                     {
@@ -1134,7 +1136,10 @@ public class IRDSSoundController : MonoBehaviour
         startingEngine = false;
         turboBlowingOff = false;
         currentCar = false;
-        carInput.GetDrivetrain().shiftingDownSoundSignal = carInput.GetDrivetrain().shiftingUpSoundSignal = false;
+        if (carInput.GetDrivetrain() != null)
+        {
+            carInput.GetDrivetrain().shiftingDownSoundSignal = carInput.GetDrivetrain().shiftingUpSoundSignal = false;
+        }
 
     }
 
