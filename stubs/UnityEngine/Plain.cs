@@ -160,12 +160,14 @@ namespace UnityEngine {
   public sealed class Mesh : Object {
     Vector3[] m_Vertices = new Vector3[0];
     int[] m_Triangles = new int[0];
+    Color[] m_Colors = new Color[0];
     internal Component m_Owner;
     public Mesh() { }
-    internal Mesh(Mesh source) { name = source.name; m_Vertices = source.m_Vertices; m_Triangles = source.m_Triangles; bounds = source.bounds; }
-    // Like Unity, vertices and triangles are copied in and out.
+    internal Mesh(Mesh source) { name = source.name; m_Vertices = source.m_Vertices; m_Triangles = source.m_Triangles; m_Colors = source.m_Colors; bounds = source.bounds; }
+    // Like Unity, vertices, triangles and colors are copied in and out.
     public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
     public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = value == null ? new int[0] : (int[])value.Clone(); } }
+    public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = value == null ? new Color[0] : (Color[])value.Clone(); } }
     public int vertexCount { get { return m_Vertices.Length; } }
     public Bounds bounds { get; set; }
     public void RecalculateBounds() {

@@ -6,8 +6,9 @@ using Xunit;
 public class SkidmarksTests
 {
     // The example's race with the player's car alone, on the keyboard; the surfaces get emitters (legacy smoke on
-    // the track, shuriken grass on the grass) and the car prefab a steering wheel and a brake light. Plays to the start.
-    static IRDSCarControllInput StartRace()
+    // the track, with a tyre emitter that legacy smoke leaves unused, shuriken grass on the grass) and the car prefab a
+    // steering wheel and two brake lights, with one and two lens flares. setup may change the scene; plays to the start.
+    static IRDSCarControllInput StartRace(System.Action setup = null)
     {
         Input.Clear();
         RaceScene.Build(new RaceScene.Options { aiCars = 0, aiDemo = false });
@@ -15,7 +16,9 @@ public class SkidmarksTests
         Transform skidmarks = RaceScene.Skidmarks.transform;
         ParticleEmitter smoke = new GameObject("TyreSmoke").AddComponent<ParticleEmitter>();
         smoke.transform.parent = skidmarks;
-        RaceScene.Skidmarks.trackPhysicMaterial.newParticlesEmitters = new List<IRDSSkidmarks.IRDSParticlesEmitter> { new IRDSSkidmarks.IRDSParticlesEmitter { useLegacy = true, emitter = smoke } };
+        ParticleSystem tyreSmoke = new GameObject("TyreSmokeOnTyre").AddComponent<ParticleSystem>();
+        tyreSmoke.transform.parent = skidmarks;
+        RaceScene.Skidmarks.trackPhysicMaterial.newParticlesEmitters = new List<IRDSSkidmarks.IRDSParticlesEmitter> { new IRDSSkidmarks.IRDSParticlesEmitter { useLegacy = true, emitter = smoke, shurikenTire = tyreSmoke } };
         ParticleSystem grass = new GameObject("GrassParticles").AddComponent<ParticleSystem>();
         grass.transform.parent = skidmarks;
         RaceScene.Skidmarks.grassPhysicMaterial.newParticlesEmitters = new List<IRDSSkidmarks.IRDSParticlesEmitter> { new IRDSSkidmarks.IRDSParticlesEmitter { shuriken = grass } };
@@ -28,8 +31,15 @@ public class SkidmarksTests
         GameObject brakeLight = new GameObject("BrakeLight");
         brakeLight.transform.parent = prefab.transform;
         brakeLight.AddComponent<MeshRenderer>();
-        visuals.BrakeLightTransforms = new[] { brakeLight.transform };
+        new GameObject("Flare").AddComponent<LensFlare>().transform.parent = brakeLight.transform;
+        GameObject brakeLight2 = new GameObject("BrakeLight2");
+        brakeLight2.transform.parent = prefab.transform;
+        for (int i = 0; i < 2; i++)
+            new GameObject("Flare" + i).AddComponent<LensFlare>().transform.parent = brakeLight2.transform;
+        visuals.BrakeLightTransforms = new[] { brakeLight.transform, brakeLight2.transform };
         visuals.onOffBrakeLightsRenderers = true;
+        if (setup != null)
+            setup();
 
         Random.InitState(1);
         Host.Play();
@@ -111,22 +121,83 @@ public class SkidmarksTests
         Assert.Equal(0, RaceScene.Skidmarks.GetComponent<MeshFilter>().mesh.vertexCount);
     }
 
+    // The table's second surface (the grass here) has an emitter, its first none.
+    [Fact]
+    public void OnASurfaceOfTheTableTheCarThrowsThatSurfacesParticles()
+    {
+        Host.Reset();
+        ParticleSystem dirt = null;
+        IRDSCarControllInput car = StartRace(() =>
+        {
+            dirt = new GameObject("Dirt").AddComponent<ParticleSystem>();
+            dirt.transform.parent = RaceScene.Skidmarks.transform;
+            RaceScene.Skidmarks.physicsMaterials = new List<IRDSSkidmarks.IRDSPhysicMaterial> {
+                new IRDSSkidmarks.IRDSPhysicMaterial { physicsMaterials = new PhysicMaterial { name = "Gravel" } },//no emitters
+                new IRDSSkidmarks.IRDSPhysicMaterial { physicsMaterials = RaceScene.GrassMaterial, newParticlesEmitters = new List<IRDSSkidmarks.IRDSParticlesEmitter> { new IRDSSkidmarks.IRDSParticlesEmitter { shuriken = dirt } } } };
+        });
+        Transform waypoint = RaceScene.WaypointManager.racingLine.transform.GetChild(0);
+        car.transform.position = waypoint.position + waypoint.right * (RaceScene.HalfWidth + 10) - Vector3.up * 0.05f;
+        car.transform.rotation = waypoint.rotation;
+
+        Slide(car, waypoint.forward * 10, 50);
+
+        Assert.All(car.GetIRDSWheels(), w => Assert.Equal(1, w.materialIndex));
+        Assert.True(dirt.emitCount > 0);
+        Assert.Equal(0, Grass().emitCount);
+    }
+
+    // Shuriken smoke on the track, without and with a tyre emitter, while the car slides on locked wheels.
+    [Fact]
+    public void SmokeOnTheTyreComesFromTheTyreEmitterAsWideAsTheTyre()
+    {
+        foreach (bool onTyre in new[] { false, true })
+        {
+            Host.Reset();
+            ParticleSystem smoke = null, tyreSmoke = null;
+            IRDSCarControllInput car = StartRace(() =>
+            {
+                smoke = new GameObject("Smoke").AddComponent<ParticleSystem>();
+                tyreSmoke = onTyre ? new GameObject("SmokeOnTyre").AddComponent<ParticleSystem>() : null;
+                RaceScene.Skidmarks.trackPhysicMaterial.newParticlesEmitters = new List<IRDSSkidmarks.IRDSParticlesEmitter> { new IRDSSkidmarks.IRDSParticlesEmitter { shuriken = smoke, shurikenTire = tyreSmoke } };
+            });
+            Input.SetKey(KeyCode.Space, true);//hand brake
+            Input.SetKey(KeyCode.DownArrow, true);
+
+            Slide(car, car.transform.forward * 20, 15);
+
+            float radius = car.GetIRDSWheels()[0].Radius;
+            Assert.True(smoke.emitCount > 0);
+            Assert.Equal(2 * radius, smoke.startSize, 3);
+            if (onTyre)
+            {
+                Assert.True(tyreSmoke.emitCount > 0);
+                Assert.Equal(radius, tyreSmoke.startSize, 3);
+                Assert.True(Vector3.Distance(tyreSmoke.transform.position, car.transform.position) < 3);
+            }
+        }
+    }
+
     [Fact]
     public void TheBrakeLightsComeOnWithTheBrake()
     {
         Host.Reset();
         IRDSCarControllInput car = StartRace();
         Renderer brakeLight = car.GetComponent<IRDSCarVisuals>().BrakeLightTransforms[0].GetComponent<Renderer>();
+        LensFlare[] flares = car.GetComponentsInChildren<LensFlare>();
+        Assert.Equal(3, flares.Length);
         Assert.False(brakeLight.enabled);
+        Assert.All(flares, f => Assert.False(f.enabled));
 
         Input.SetKey(KeyCode.DownArrow, true);
         Host.RunFrames(5);
         Assert.True(car.GetBrakeInput() > 0);
         Assert.True(brakeLight.enabled);
+        Assert.All(flares, f => Assert.True(f.enabled));
 
         Input.SetKey(KeyCode.DownArrow, false);
         Host.RunFrames(50);
         Assert.False(brakeLight.enabled);
+        Assert.All(flares, f => Assert.False(f.enabled));
     }
 
     [Fact]

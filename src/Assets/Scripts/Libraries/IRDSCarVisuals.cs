@@ -208,9 +208,9 @@ public class IRDSCarVisuals : MonoBehaviour
         {
             for (int j = 0; j < this.skidmarks.physicsMaterials.Count; j++)
             {
+                this.lastPosition.Add(new List<Vector3[]>());
                 for (int k = 0; k < this.skidmarks.physicsMaterials[j].newParticlesEmitters.Count; k++)
                 {
-                    this.lastPosition.Add(new List<Vector3[]>());
                     this.lastPosition[j].Add(new Vector3[this.carInput.Wheels.Length]);
                 }
             }
@@ -229,7 +229,7 @@ public class IRDSCarVisuals : MonoBehaviour
         index = 0;
         if (this.skidmarks != null && this.skidmarks.trackPhysicMaterial != null && this.skidmarks.trackPhysicMaterial.newParticlesEmitters != null && this.skidmarks.trackPhysicMaterial.newParticlesEmitters.Count > 0)
         {
-            if (this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire != null)
+            if (this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire != null && !this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].useLegacy)
             {
                 this.tireSmoke = new UnityEngine.ParticleSystem[this.carInput.Wheels.Length];
             }
@@ -415,7 +415,6 @@ public class IRDSCarVisuals : MonoBehaviour
                         if(this.skidmarks.trackPhysicMaterial.physicsMaterials == null && collider.sharedMaterial != null && collider.sharedMaterial.dynamicFriction == 1f)
                         {
                             this.skidmarks.trackPhysicMaterial.physicsMaterials = collider.sharedMaterial;
-                            return;
                         }
                         float slipRatio = Mathf.Abs(this.wheels[i].CurrentSlipRatio / this.wheels[i].MaxSlipRatio);
                         float skidIntensity = Mathf.Abs(this.wheels[i].SlipVelocity) * 0.07f - this.skidEffectsThreshold;
@@ -438,7 +437,7 @@ public class IRDSCarVisuals : MonoBehaviour
                                 }
                                 else
                                 {
-                                    if (this.tireSmoke[i].isStopped && this.wheels[i].MaterialSlipOffset > 0f && this.carInput.GetCarSpeed() <= 12f)
+                                    if (this.useTireSmoke && this.tireSmoke[i].isStopped && this.wheels[i].MaterialSlipOffset > 0f && this.carInput.GetCarSpeed() <= 12f)
                                     {
                                         
                                         this.tireSmoke[i].Play();
@@ -563,11 +562,11 @@ public class IRDSCarVisuals : MonoBehaviour
                                     {
                                         if (this.skidmarks.physicsMaterials[this.wheels[i].materialIndex].newParticlesEmitters[j].useLegacy && this.skidmarks.physicsMaterials[this.wheels[i].materialIndex].newParticlesEmitters[j].emitter != null)
                                         {
-                                            this.lastPosition[this.wheels[i].materialIndex][j][i] = this.skidmarks.addParticle(particlePosition, normal, particleIntensity, this.wheels[i].WheelVelocity, this.wheels[i], this.lastPowderPosition[i], this.lastParticleTime[i], this.wheels[i].materialIndex, j, false);
+                                            this.lastPosition[this.wheels[i].materialIndex][j][i] = this.skidmarks.addParticle(particlePosition, normal, particleIntensity, this.wheels[i].WheelVelocity, this.wheels[i], this.lastPosition[this.wheels[i].materialIndex][j][i], this.lastParticleTime[i], this.wheels[i].materialIndex, j, false);
                                         }
                                         else if (this.skidmarks.physicsMaterials[this.wheels[i].materialIndex].newParticlesEmitters[j].shuriken != null)
                                         {
-                                            this.lastPosition[this.wheels[i].materialIndex][j][i] = this.skidmarks.addParticle(particlePosition, normal, particleIntensity, this.wheels[i].WheelVelocity, this.wheels[i], this.lastPowderPosition[i], this.lastParticleTime[i], this.wheels[i].materialIndex, j,true);
+                                            this.lastPosition[this.wheels[i].materialIndex][j][i] = this.skidmarks.addParticle(particlePosition, normal, particleIntensity, this.wheels[i].WheelVelocity, this.wheels[i], this.lastPosition[this.wheels[i].materialIndex][j][i], this.lastParticleTime[i], this.wheels[i].materialIndex, j,true);
                                         }
                                     }
                                     break;
@@ -657,21 +656,22 @@ public class IRDSCarVisuals : MonoBehaviour
         }
         LensFlare[] flares;
         LensFlare[,] flareGrid;
-        if (this.BrakeLightTransforms[0] != null)
+        int flareWidth = 0;
+        foreach (Transform transform in this.BrakeLightTransforms)
         {
-            flareGrid = new LensFlare[this.BrakeLightTransforms.Length, this.BrakeLightTransforms[0].GetComponentsInChildren<LensFlare>().Length];
+            if (transform != null)
+            {
+                flareWidth = Mathf.Max(flareWidth, transform.GetComponentsInChildren<LensFlare>().Length);
+            }
         }
-        else
-        {
-            flareGrid = new LensFlare[0, 0];
-        }
+        flareGrid = new LensFlare[this.BrakeLightTransforms.Length, flareWidth];
         foreach (Transform transform in this.BrakeLightTransforms)
         {
             if (transform != null)
             {
                 this.brakeLightRenderers[lightIndex] = transform.GetComponent<Renderer>();
                 flares = transform.GetComponentsInChildren<LensFlare>();
-                flareCount = flares.Length;
+                flareCount += flares.Length;
                 for (int j = 0; j < flares.Length; j++)
                 {
                     flareGrid[lightIndex, flareIndex] = flares[j];
@@ -681,14 +681,17 @@ public class IRDSCarVisuals : MonoBehaviour
             flareIndex = 0;
             lightIndex++;
         }
-        this.brakeLensFlares = new LensFlare[flareGrid.Length];
+        this.brakeLensFlares = new LensFlare[flareCount];
         int flatIndex = 0;
         for (int k = 0; k < this.BrakeLightTransforms.Length; k++)
         {
-            for (int l = 0; l < flareCount; l++)
+            for (int l = 0; l < flareWidth; l++)
             {
-                this.brakeLensFlares[flatIndex] = flareGrid[k, l];
-                flatIndex++;
+                if (flareGrid[k, l] != null)
+                {
+                    this.brakeLensFlares[flatIndex] = flareGrid[k, l];
+                    flatIndex++;
+                }
             }
         }
         flareIndex = 0;

@@ -199,6 +199,7 @@ public class IRDSSkidmarks : MonoBehaviour
 		}
 		Vector3[] vertices = new Vector3[quads * 4];
 		int[] triangles = new int[quads * 6];
+		Color[] colors = new Color[quads * 4];
 		int quad = 0;
 		for (int i = 0; i < maxMarks; i++)
 		{
@@ -212,6 +213,9 @@ public class IRDSSkidmarks : MonoBehaviour
 			vertices[quad * 4 + 1] = base.transform.InverseTransformPoint(last.posr);
 			vertices[quad * 4 + 2] = base.transform.InverseTransformPoint(current.posl);
 			vertices[quad * 4 + 3] = base.transform.InverseTransformPoint(current.posr);
+			//as opaque as each section's intensity
+			colors[quad * 4] = colors[quad * 4 + 1] = new Color(1f, 1f, 1f, last.intensity);
+			colors[quad * 4 + 2] = colors[quad * 4 + 3] = new Color(1f, 1f, 1f, current.intensity);
 			//facing up, along the road's normal
 			triangles[quad * 6] = quad * 4;
 			triangles[quad * 6 + 1] = quad * 4 + 2;
@@ -224,29 +228,30 @@ public class IRDSSkidmarks : MonoBehaviour
 		//no triangle may point past the vertices while they change
 		this.mesh.triangles = new int[0];
 		this.mesh.vertices = vertices;
+		this.mesh.colors = colors;
 		this.mesh.triangles = triangles;
 		this.mesh.RecalculateBounds();
 	}
 
-	//smoke of the track's emitters: on the tire model (onTire) or at the contact, shuriken or legacy (useShuriken)
+	//smoke of the track's emitters: on the tire model (onTire, from shurikenTire where there is one) or at the contact, shuriken or legacy (useShuriken)
 	public Vector3 addSmoke(Vector3 pos, Vector3 normal, float intensity, Vector3 wheelVelocity, IRDSWheel wheel, Vector3 lastPos, float lastTime, float radius, bool onTire, bool useShuriken)
 	{
 		Transform wheelTransform = (wheel != null) ? wheel.transform : null;
 		//the smoke from the tire spreads as wide as the tire, the one at the contact twice as wide
 		float size = (onTire) ? radius : radius * 2f;
-		return this.EmitParticles(this.trackPhysicMaterial, -1, pos, normal, intensity, wheelVelocity, wheelTransform, lastPos, lastTime, size, smokeRate, useShuriken);
+		return this.EmitParticles(this.trackPhysicMaterial, -1, pos, normal, intensity, wheelVelocity, wheelTransform, lastPos, lastTime, size, smokeRate, useShuriken, onTire);
 	}
 
 	//grass of the grass surface's emitters at the contact
 	public Vector3 addGrass(Vector3 pos, Vector3 normal, float intensity, Vector3 wheelVelocity, Transform wheel, Vector3 lastPos, float lastTime, bool useShuriken)
 	{
-		return this.EmitParticles(this.grassPhysicMaterial, -1, pos, normal, intensity, wheelVelocity, wheel, lastPos, lastTime, 0f, particleRate, useShuriken);
+		return this.EmitParticles(this.grassPhysicMaterial, -1, pos, normal, intensity, wheelVelocity, wheel, lastPos, lastTime, 0f, particleRate, useShuriken, false);
 	}
 
 	//powder of the sand surface's emitters at the contact
 	public Vector3 addPowder(Vector3 pos, Vector3 normal, float intensity, Vector3 wheelVelocity, Transform wheel, Vector3 lastPos, float lastTime, bool useShuriken)
 	{
-		return this.EmitParticles(this.sandPhysicMaterial, -1, pos, normal, intensity, wheelVelocity, wheel, lastPos, lastTime, 0f, particleRate, useShuriken);
+		return this.EmitParticles(this.sandPhysicMaterial, -1, pos, normal, intensity, wheelVelocity, wheel, lastPos, lastTime, 0f, particleRate, useShuriken, false);
 	}
 
 	//particles of the emitter emitterIndex of the material materialIndex at the contact
@@ -257,11 +262,11 @@ public class IRDSSkidmarks : MonoBehaviour
 			return lastPos;
 		}
 		Transform wheelTransform = (wheel != null) ? wheel.transform : null;
-		return this.EmitParticles(this.physicsMaterials[materialIndex], emitterIndex, pos, normal, intensity, wheelVelocity, wheelTransform, lastPos, lastTime, 0f, particleRate, useShuriken);
+		return this.EmitParticles(this.physicsMaterials[materialIndex], emitterIndex, pos, normal, intensity, wheelVelocity, wheelTransform, lastPos, lastTime, 0f, particleRate, useShuriken, false);
 	}
 
-	//emits the material's emitters (all, or the one at emitterIndex) along the path from the last emission to pos, as many particles as the time since lastTime and the intensity give; returns pos, or lastPos if nothing was emitted
-	private Vector3 EmitParticles(IRDSPhysicMaterial material, int emitterIndex, Vector3 pos, Vector3 normal, float intensity, Vector3 wheelVelocity, Transform wheel, Vector3 lastPos, float lastTime, float size, float rate, bool useShuriken)
+	//emits the material's emitters (all, or the one at emitterIndex; their shurikenTire onTire) along the path from the last emission to pos, as many particles as the time since lastTime and the intensity give; returns pos, or lastPos if nothing was emitted
+	private Vector3 EmitParticles(IRDSPhysicMaterial material, int emitterIndex, Vector3 pos, Vector3 normal, float intensity, Vector3 wheelVelocity, Transform wheel, Vector3 lastPos, float lastTime, float size, float rate, bool useShuriken, bool onTire)
 	{
 		if (material == null || material.newParticlesEmitters == null || intensity <= 0f)
 		{
@@ -339,11 +344,16 @@ public class IRDSSkidmarks : MonoBehaviour
 			}
 			else if (!legacy && particles.shuriken != null)
 			{
-				particles.shuriken.transform.rotation = rotation;
+				ParticleSystem shuriken = (onTire && particles.shurikenTire != null) ? particles.shurikenTire : particles.shuriken;
+				shuriken.transform.rotation = rotation;
+				if (size > 0f)
+				{
+					shuriken.startSize = size;
+				}
 				for (int j = 1; j <= count; j++)
 				{
-					particles.shuriken.transform.position = Vector3.Lerp(from, pos, (float)j / count);
-					particles.shuriken.Emit(1);
+					shuriken.transform.position = Vector3.Lerp(from, pos, (float)j / count);
+					shuriken.Emit(1);
 				}
 				emitted = true;
 			}
