@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -68,6 +70,111 @@ public class TrackTests
         car.transform.rotation = line[5].rotation * Quaternion.Euler(0, 180, 0);
         Host.Frame();
         Assert.True(car.wrongWay);
+    }
+
+    [Fact]
+    public void ACarMovedThroughThePitLaneCountsEachLapOnceWholeAndSeesNoWrongWay()
+    {
+        foreach (bool laneCrossesTheLine in new[] { true, false })
+        {
+            RaceScene.Build(new RaceScene.Options { aiCars = 0, aiDemo = false, laps = 5 });
+            List<Transform> line = RaceScene.WaypointManager.waypointsSerialized;
+            if (!laneCrossesTheLine)
+            {
+                //the pit lane moved beside the back straight: it leaves the line at waypoint 42 and rejoins it at 53
+                Transform lane = RaceScene.WaypointManager.pitLine.transform;
+                for (int i = 0; i < lane.childCount; i++)
+                {
+                    lane.GetChild(i).position = line[42 + i].position - line[42 + i].right * 10;
+                    lane.GetChild(i).rotation = line[42 + i].rotation;
+                }
+                RaceScene.WaypointManager.ProcessTrackData();
+            }
+            Host.Play();
+            while (!IRDSStatistics.GetCanRace())
+                Host.Frame();
+            IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar[0];
+            IRDSNavigateTWaypoints navigation = car.GetNavigateTWaypoints();
+            List<float> laps = new List<float>();
+            car.onLapCompleted.AddListener(() => laps.Add(car.GetEllapsedTime()));
+            car.GetComponent<Rigidbody>().isKinematic = true;
+            car.GetCarInputs().SetGoPits(true);
+
+            for (int i = 0; !navigation.onPits; i++)
+                MoveTo(car.transform, line[i], 1, 3);
+            foreach (Transform waypoint in IRDSWPManager.pitWaypoints)
+            {
+                MoveTo(car.transform, waypoint, 1, 3);
+                Assert.False(car.wrongWay, "along the pit lane");
+            }
+            Assert.False(navigation.onPits);
+            for (int i = RaceScene.WaypointManager.maxSpeedLimit; i <= line.Count; i++)
+                MoveTo(car.transform, line[i % line.Count], 1, 3);
+
+            //a lap counted where the lane crosses the start line, and at the line; each a whole lap
+            Assert.Equal(laneCrossesTheLine ? 2 : 1, laps.Count);
+            Assert.Equal(laneCrossesTheLine ? 3 : 2, car.GetLap());
+            Assert.Equal(laps.Sum(), car.GetTotalTime(), 3);
+            Assert.Equal(laps.Min(), car.fastestLapTime, 3);
+        }
+    }
+
+    // A copy of stretch from..to of a track's racing line and limits, as a sub track's containers.
+    static IRDSManager.IRDSSubTrackData CopyOf(IRDSManager.IRDSSubTrackData track, int from, int to)
+    {
+        GameObject[] containers = { new GameObject("InnerLine"), new GameObject("InnerRight"), new GameObject("InnerLeft") };
+        List<Transform>[] lines = { track.waypointsSerialized, track.waypointsRightSerialized, track.waypointsLeftSerialized };
+        for (int k = 0; k < 3; k++)
+            for (int i = from; i <= to; i++)
+            {
+                GameObject point = new GameObject("Inner" + k + "_" + i);
+                point.transform.parent = containers[k].transform;
+                point.transform.position = lines[k][i].position;
+                point.transform.rotation = lines[k][i].rotation;
+                point.AddComponent<IRDSSpeedLimits>();
+            }
+        return new IRDSManager.IRDSSubTrackData { racingLine = containers[0], trackRightContainer = containers[1], trackLeftContainer = containers[2] };
+    }
+
+    [Fact]
+    public void ASubTrackOfASubTrackIsMeasuredOnItAndACarRejoiningATrackHeadsForItsNextCheckPoint()
+    {
+        RaceScene.Build(new RaceScene.Options { aiCars = 0, aiDemo = false, subTrack = true, checkPoints = 4 });
+        IRDSManager.IRDSSubTrackData subTrack = RaceScene.Manager.mainManager[0];
+        //an inner track along the sub track's own waypoints 2 to 14, leaving and rejoining it there
+        IRDSManager.IRDSSubTrackData inner = CopyOf(subTrack, 2, 14);
+        inner.myMainTrackInitial = inner.myMainTrackEnd = 1;
+        inner.mainTrackInitialWaypoint = 2;
+        inner.mainTrackEndWaypoint = 14;
+        RaceScene.Manager.mainManager.Add(inner);
+        foreach (int waypoint in new[] { 10, 20, 25 })
+        {
+            IRDSCheckPoints checkPoint = new GameObject("SubCheckPoint").AddComponent<IRDSCheckPoints>();
+            checkPoint.myCheckPointWaypoint = waypoint;
+            subTrack.checkPoints.Add(checkPoint);
+        }
+        RaceScene.WaypointManager.ProcessTrackData();
+
+        //it is as long as the stretch of the sub track it runs along, and that stretch's bends set its mean radius
+        Assert.Equal(inner.totalSubTrackDisance, inner.myTotalDistance, 2);
+        Assert.InRange(inner.avarageRadiusForSpeedMainTrack, RaceScene.SubTrackTightRadius * 0.8f, RaceScene.SubTrackRadius * 1.2f);
+
+        Host.Play();
+        while (!IRDSStatistics.GetCanRace())
+            Host.Frame();
+        IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar[0];
+        IRDSNavigateTWaypoints navigation = car.GetNavigateTWaypoints();
+        car.GetComponent<Rigidbody>().isKinematic = true;
+        MoveTo(car.transform, inner.waypointsSerialized[0], 1, 1);
+        navigation.SwitchTrack(2, false, -1);
+        foreach (Transform waypoint in inner.waypointsSerialized)
+            MoveTo(car.transform, waypoint, 1, 3);
+        Assert.Equal(1, navigation.currentTrack);
+        Assert.Equal(1, car.currentCheckPoint);//the sub track's checkpoint at 20, after where it rejoined at 14
+        for (int i = 15; navigation.currentTrack == 1; i++)
+            MoveTo(car.transform, subTrack.waypointsSerialized[i], 1, 3);
+        Assert.Equal(0, navigation.currentTrack);
+        Assert.Equal(2, car.currentCheckPoint);//the main track's checkpoint at 45, after where it rejoined at 43
     }
 
     [Fact]

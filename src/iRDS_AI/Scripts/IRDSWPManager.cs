@@ -321,24 +321,28 @@ public class IRDSWPManager : MonoBehaviour {
             item.waypointsLeftSerialized.RemoveAt(0);
             ProcessTrackWaypoints(item.waypointsSerialized, item.waypointsRightSerialized, item.waypointsLeftSerialized, out item.SegmentDistanceFromStart1, out item.radius1, out item.radiusHill1, out item.bankedAngle1, out item.currentWaypointLeft1, out item.currentWaypointRight1);
             item.numSegments = item.waypointsSerialized.Count;
-            //where it leaves and rejoins the main track, as the pit lane, unless the scene holds them
+            //the track it leaves and rejoins: the main track, or the sub track it belongs to (myMainTrackInitial and myMainTrackEnd)
+            IRDSManager.IRDSSubTrackData mainTrack = item.myMainTrackInitial > 0 && item.myMainTrackInitial == item.myMainTrackEnd ? manager.mainManager[item.myMainTrackInitial - 1] : null;
+            List<Transform> mainLine = mainTrack != null ? mainTrack.waypointsSerialized : waypointsSerialized;
+            float[] mainDistance = mainTrack != null ? mainTrack.SegmentDistanceFromStart1 : SegmentDistanceFromStart1, mainRadius = mainTrack != null ? mainTrack.radius1 : radius1;
+            //where it leaves and rejoins that track, as the pit lane, unless the scene holds them
             if (item.mainTrackInitialWaypoint == 0 && item.mainTrackEndWaypoint == 0)
             {
-                item.mainTrackInitialWaypoint = GetNearWaytpointTrackLimit(item.waypointsSerialized[0], waypointsSerialized, false);
-                item.mainTrackEndWaypoint = GetNearWaytpointTrackLimit(item.waypointsSerialized[item.numSegments - 1], waypointsSerialized, false);
+                item.mainTrackInitialWaypoint = GetNearWaytpointTrackLimit(item.waypointsSerialized[0], mainLine, false);
+                item.mainTrackEndWaypoint = GetNearWaytpointTrackLimit(item.waypointsSerialized[item.numSegments - 1], mainLine, false);
             }
-            //its length and mean radius, and those of the main track between those waypoints, which the AI chooses by
+            //its length and mean radius, and those of that track between those waypoints, which the AI chooses by
             //(the harmonic mean: the bends set it, not the straights' near endless radii)
             item.totalSubTrackDisance = item.SegmentDistanceFromStart1[item.numSegments - 1];
-            item.myTotalDistance = Mathf.Repeat(SegmentDistanceFromStart1[item.mainTrackEndWaypoint] - SegmentDistanceFromStart1[item.mainTrackInitialWaypoint], SegmentDistanceFromStart1[numsegments - 1] + Vector3.Distance(waypointsSerialized[numsegments - 1].position, waypointsSerialized[0].position));
+            item.myTotalDistance = Mathf.Repeat(mainDistance[item.mainTrackEndWaypoint] - mainDistance[item.mainTrackInitialWaypoint], mainDistance[mainLine.Count - 1] + Vector3.Distance(mainLine[mainLine.Count - 1].position, mainLine[0].position));
             float inverseSum = 0;
             foreach (float r in item.radius1)
                 inverseSum += 1 / r;
             item.avarageRadiusForSpeedSubTrack = item.numSegments / inverseSum;
             inverseSum = 0;
             int count = 0;
-            for (int i = item.mainTrackInitialWaypoint; i != item.mainTrackEndWaypoint; i = (i + 1) % numsegments, count++)
-                inverseSum += 1 / radius1[i];
+            for (int i = item.mainTrackInitialWaypoint; i != item.mainTrackEndWaypoint; i = (i + 1) % mainLine.Count, count++)
+                inverseSum += 1 / mainRadius[i];
             item.avarageRadiusForSpeedMainTrack = count / inverseSum;
             item.dataNotProcessed = false;
         }
@@ -500,7 +504,7 @@ public class IRDSWPManager : MonoBehaviour {
                     if (waypointsSerialized.Count > 1)
                     {
                         Gizmos.color = Color.red;
-                        Gizmos.DrawLine(isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[waypointsSerialized.Count - 1].position, isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[1].position);
+                        Gizmos.DrawLine(isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[waypointsSerialized.Count - 1].position, isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[0].position);
                     }
 
                     if (allWaypointsHorizontal.Length > 1)

@@ -159,7 +159,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 			{
 				wpNumber = iRDSManager.mainManager[currentTrack-1].mainTrackEndWaypoint;
 			}
-			CurrentWaypoint = NextWaypoint = PreviousNextWaypoint = PreviousWaypoint = NextRightIndex = CurrentRightIndex = NextLeftIndex = CurrentLeftIndex = LapWaypoint = wpNumber;
+			CurrentWaypoint = NextWaypoint = PreviousNextWaypoint = PreviousWaypoint = currentWaypointsForSpeed = NextRightIndex = CurrentRightIndex = NextLeftIndex = CurrentLeftIndex = LapWaypoint = wpNumber;
 
 			
 			if(CurrentWaypoint - 15 > 0)
@@ -178,6 +178,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 				if(iRDSManager.WaypointManager.checkPoints[i].myCheckPointWaypoint >= wpNumber)
 				{
 					controllerAI.currentCheckPoint = i;
+					break;
 				}
 			}
 			
@@ -210,6 +211,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 						if(iRDSManager.mainManager[trackToNumber-1].checkPoints[i].myCheckPointWaypoint >= wpNumber)
 						{
 							controllerAI.currentCheckPoint = i;
+							break;
 						}
 					}
 				}else
@@ -284,10 +286,8 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 				{
 					controllerAI.alreadyPit = false;
 					
-					PitWaypoint = 0;
-					
 					CurrentWaypoint = IRDSWPManager.maxSpeedLimitStatic;
-					PreviousWaypoint = IRDSWPManager.maxSpeedLimitStatic;
+					PreviousWaypoint = LapWaypoint = IRDSWPManager.maxSpeedLimitStatic;
 					
 					int nextWaypointMod = 0;
 					int previousNextWaypointMod = 0;
@@ -322,6 +322,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 						previousNextWaypointMod = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.segmentTotalStatic, IRDSWPManager.maxSpeedLimitStatic, (float)Mathf.Clamp(PitWaypoint, 0, IRDSWPManager.minSpeedLimitStatic-1) / IRDSWPManager.minSpeedLimitStatic));
 					}
 					
+					PitWaypoint = 0;
 					
 					NextWaypoint = nextWaypointMod;
 					PreviousNextWaypoint = previousNextWaypointMod;
@@ -339,7 +340,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 					onPits = false;
 					
 					
-					if(!countedLapOnPits)
+					if(!countedLapOnPits && IRDSWPManager.maxSpeedLimitStatic < IRDSWPManager.segmentTotalStatic)
 					{
 						controllerAI.getEllapsedTime();
 						controllerAI.TimerStart();
@@ -409,7 +410,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 					
 					int pitsPositionPercentFromPitsToStart = Mathf.RoundToInt(IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart);
 					
-					if(NextWaypoint == pitsPositionPercentFromPitsToStart)
+					if(NextWaypoint == pitsPositionPercentFromPitsToStart && IRDSWPManager.maxSpeedLimitStatic < IRDSWPManager.segmentTotalStatic)
 					{
 						controllerAI.getEllapsedTime();
 						controllerAI.TimerStart();
@@ -729,7 +730,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 	
 	void CheckWrongWay()
 	{
-		if(Vector3.Dot(waypoints[NextWaypoint].forward, thisTransform.forward) < -0.5f)
+		if(Vector3.Dot((onPits ? IRDSWPManager.pitWaypoints : waypoints)[NextWaypoint].forward, thisTransform.forward) < -0.5f)
 		{
 			controllerAI.wrongWay = true;
 		} else
