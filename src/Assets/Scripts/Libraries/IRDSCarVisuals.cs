@@ -415,6 +415,7 @@ public class IRDSCarVisuals : MonoBehaviour
                         if(this.skidmarks.trackPhysicMaterial.physicsMaterials == null && collider.sharedMaterial != null && collider.sharedMaterial.dynamicFriction == 1f)
                         {
                             this.skidmarks.trackPhysicMaterial.physicsMaterials = collider.sharedMaterial;
+                            return;
                         }
                         float slipRatio = Mathf.Abs(this.wheels[i].CurrentSlipRatio / this.wheels[i].MaxSlipRatio);
                         float skidIntensity = Mathf.Abs(this.wheels[i].SlipVelocity) * 0.07f - this.skidEffectsThreshold;
