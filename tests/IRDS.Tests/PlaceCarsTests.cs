@@ -105,6 +105,29 @@ public class PlaceCarsTests
     }
 
     [Fact]
+    public void PreloadedCarsByTheirOwnNameAndCopsOnTheLineLeaveTheRacersSpotsUsed()
+    {
+        RaceScene.Options options = PlayerRacing(3, 6);
+        options.cars = new[] { "CoupeGT", "Coupe" };
+        RaceScene.Build(options);
+        IRDSLevelLoadVariables menu = RaceScene.LevelLoad;
+        menu.selectedCar = "Coupe";
+        menu.preloadCarsEnabled = true;
+        menu.preloadedCopsCarsPath = menu.preloadedCarsPath;
+        menu.randomGrid = false;
+        menu.activateCopMode = true;
+        menu.numberOfCops = 1;
+        menu.spawnCopsAtRandomPos = true;
+        Play();
+
+        List<IRDSCarControllerAI> racers = RaceScene.Manager.OpponentsVar.FindAll(c => !c.copMode);
+        Assert.Equal("Coupe(Clone)", racers[0].name);//not the CoupeGT listed first
+        racers.Add(Place.AddNewAICar(Prefab, Color.red, "Ivo Petrov"));
+        racers.Add(Place.AddNewAICar(Prefab, Color.red, "Jan Kral"));
+        AssertEachCarOnItsOwnRecordedSpot(racers);
+    }
+
+    [Fact]
     public void CarsAddedDuringTheRaceTakeTheNextFreeSpotsAndJoinTheStandingsAndTheCamera()
     {
         RaceScene.Build(PlayerRacing(2, 6));
@@ -142,6 +165,7 @@ public class PlaceCarsTests
         IRDSCarControllerAI kept = RaceScene.Manager.OpponentsVar[2];
         int spot = removed.myGridPosition;
         RaceScene.Camera.changeTarget(removed.GetCarInputs().GetInstanceID());
+        Assert.Null(Place.AddNewAICar(Prefab, Color.red, "Ivo Petrov"));//the grid is full
 
         Assert.True(Place.RemoveCar(removed));
         Host.RunFrames(2);
@@ -152,6 +176,7 @@ public class PlaceCarsTests
         Assert.All(RaceScene.Manager.OpponentsVar, car => Assert.DoesNotContain(removed, car.opponentCars));
         Assert.True(IRDSStatistics.CurrentCar != null);//the camera went on to another car
         Assert.False(Place.usedGridPosition[spot]);
+        Assert.Null(Place.AddNewCar(new GameObject("Crate"), true));//not a car: none placed, the spot stays free
         IRDSCarControllerAI next = Place.AddNewAICar(Prefab, Color.red, "Ivo Petrov");
         Assert.Equal(spot, next.myGridPosition);
 

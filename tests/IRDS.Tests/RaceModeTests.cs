@@ -336,6 +336,11 @@ public class RaceModeTests
             Assert.Equal((i + 1) + ".  " + standings[i].driverName, texts[i]);
         for (int i = 1; i < standings.Length; i++)
             Assert.True(standings[i - 1].GetTotalTime() <= standings[i].GetTotalTime());
+
+        stats.MinimapTexture = null;//the minimap turned off and on again with no texture for it
+        stats.SetMiniMapsActive(false);
+        stats.SetMiniMapsActive(true);
+        Host.Frame();
     }
 
     [Fact]

@@ -661,7 +661,7 @@ public class IRDSPlaceCars : MonoBehaviour
                         tempIndex = UnityEngine.Random.Range(0, carsAIList.Count);
                     }
 
-                    if (!myLevelLoadVariables.spawnCopsAtRandomPos)//if the cops are placed on the grid normaly
+                    if (!myLevelLoadVariables.spawnCopsAtRandomPos || !(manager.copModeActive && copIndex < myLevelLoadVariables.numberOfCops))//if the cops are placed on the grid normaly, or this is a regular car
                     {
                         //force used position
                         usedGridPosition[randomGridList[playerCounts + myIndexNumber + 1]] = true;
@@ -1150,7 +1150,7 @@ public class IRDSPlaceCars : MonoBehaviour
     {
         for (int i = 0; i < cars.Count; i++)
         {
-            if (cars[i].Contains(carName))
+            if (System.IO.Path.GetFileName(cars[i].Replace("\\", "/")) == carName)
             {
                 return Resources.Load(cars[i].Replace("\\", "/"));
             }
@@ -1168,7 +1168,7 @@ public class IRDSPlaceCars : MonoBehaviour
     {
         for (int i = 0; i < cars.Count; i++)
         {
-            if (cars[i].Contains(carName))
+            if (System.IO.Path.GetFileName(cars[i].Replace("\\", "/")) == carName)
             {
                 return cars[i];
             }
@@ -1989,13 +1989,13 @@ public class IRDSPlaceCars : MonoBehaviour
 
         IRDSWPManager manager = transform.root.GetComponentInChildren<IRDSWPManager>();//get the race manager
 
-        //force used position
+        //next free position
+        lastGridPosition = gridPositions.Length - 1;//out of range unless a free grid position is found
         for (int i = 0; i < usedGridPosition.Length; i++)
         {
             if (usedGridPosition[i] == false)
             {
                 lastGridPosition = i;
-                usedGridPosition[i] = true;
                 break;
             }
         }
@@ -2045,6 +2045,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
                     tempAI.myPitNumber = pitNumber;//set the pit number to the player
                     tempAI.myGridPosition = lastGridPosition;
+                    usedGridPosition[lastGridPosition] = true;//this position would be marked as used
                     lastGridPosition += 1;//increment the last grid position used
                     pitNumber += 1;
 

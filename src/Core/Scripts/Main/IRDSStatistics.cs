@@ -574,6 +574,11 @@ public class IRDSStatistics : MonoBehaviour
 
     public void createMinimap()
     {
+        if (this.MinimapTexture == null)
+        {
+            return;
+        }
+
         this.MinimapTexture.transform.position = new Vector3(0f, 0f, this.MinimapTexture.transform.position.z);
         this.MinimapTexture.transform.localScale = Vector3.zero;
         this.MinimapTexture.pixelInset = new Rect(minimapX * MinimapLeftScale, minimapY * (MinimapTopScale * ((stickTogether[6]) ? screenScale * 1000f / minimapY : 1f)),
@@ -784,13 +789,13 @@ public class IRDSStatistics : MonoBehaviour
                 return y.speedTrapPoints.CompareTo(x.speedTrapPoints);
 
             case IRDSManager.RaceModes.CaptureTheFlag:
-                if (x.GetEndRace() && x.haveTheFlag)
+                if (x.GetEndRace() && x.haveTheFlag && x != y)
                 {
 
                     return -1;
                 }
 
-                if (y.GetEndRace() && y.haveTheFlag)
+                if (y.GetEndRace() && y.haveTheFlag && x != y)
                 {
                     return 1;
                 }
@@ -960,7 +965,7 @@ public class IRDSStatistics : MonoBehaviour
 
                     driverObjects[j].GetComponent<GUIText>().text = this.displayedText.ToString();
                 }
-                num3 -= Mathf.FloorToInt(StatsFontSize * screenScale) + this.statsEndLineSpace;
+                num3 -= Mathf.FloorToInt(this.statsEndFontSize * screenScale) + this.statsEndLineSpace;
             }
             else
             {
@@ -1177,13 +1182,13 @@ public class IRDSStatistics : MonoBehaviour
         this.timeSeconds = Mathf.FloorToInt(seconds - timeHours * 3600f - timeMinutes * 60);
         this.timeMilliseconds = Mathf.FloorToInt((seconds - timeHours * 3600f - timeMinutes * 60 - timeSeconds) * 1000);
 
-        if (this.timeDays == 0)
-        {
-            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:00}", this.timeHours, this.timeMinutes, this.timeSeconds, this.timeMilliseconds);
-        }
         if (this.timeHours == 0)
         {
             timeCounter = String.Format("{0:00}:{1:00}:{2:000}", this.timeMinutes, this.timeSeconds, this.timeMilliseconds);
+        }
+        else if (this.timeDays == 0)
+        {
+            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:000}", this.timeHours, this.timeMinutes, this.timeSeconds, this.timeMilliseconds);
         }
         else
         {
