@@ -105,15 +105,17 @@ public class PlaceCarsTests
     }
 
     [Fact]
-    public void PreloadedCarsByTheirOwnNameAndCopsOnTheLineLeaveTheRacersSpotsUsed()
+    public void PreloadedCarsByTheirOwnNameEveryAILevelAndCopsOnTheLineLeaveTheRacersSpotsUsed()
     {
         RaceScene.Options options = PlayerRacing(3, 6);
         options.cars = new[] { "CoupeGT", "Coupe" };
+        options.extraDriversSettings.Add(new DriversSettings { CorneringSpeedFactorMin = 0.95f, CorneringSpeedFactorMax = 0.95f });
         RaceScene.Build(options);
         IRDSLevelLoadVariables menu = RaceScene.LevelLoad;
         menu.selectedCar = "Coupe";
         menu.preloadCarsEnabled = true;
         menu.preloadedCopsCarsPath = menu.preloadedCarsPath;
+        menu.levelOfAICarsMax = 1;
         menu.randomGrid = false;
         menu.activateCopMode = true;
         menu.numberOfCops = 1;
@@ -122,6 +124,7 @@ public class PlaceCarsTests
 
         List<IRDSCarControllerAI> racers = RaceScene.Manager.OpponentsVar.FindAll(c => !c.copMode);
         Assert.Equal("Coupe(Clone)", racers[0].name);//not the CoupeGT listed first
+        Assert.Contains(racers, c => c.corneringSpeedFactor == 0.95f);//the highest level allowed is drawn too
         racers.Add(Place.AddNewAICar(Prefab, Color.red, "Ivo Petrov"));
         racers.Add(Place.AddNewAICar(Prefab, Color.red, "Jan Kral"));
         AssertEachCarOnItsOwnRecordedSpot(racers);

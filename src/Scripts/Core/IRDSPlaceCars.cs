@@ -1241,7 +1241,7 @@ public class IRDSPlaceCars : MonoBehaviour
             myLevelLoadVariables.levelOfAICarsMax = driverSettings.Length - 1;
         }
 
-        int selector = UnityEngine.Random.Range(myLevelLoadVariables.levelOfAICarsMin, myLevelLoadVariables.levelOfAICarsMax);
+        int selector = UnityEngine.Random.Range(myLevelLoadVariables.levelOfAICarsMin, myLevelLoadVariables.levelOfAICarsMax + 1);
 
 
         //SETTINGS
