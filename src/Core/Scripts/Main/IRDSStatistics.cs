@@ -1182,13 +1182,13 @@ public class IRDSStatistics : MonoBehaviour
         this.timeSeconds = Mathf.FloorToInt(seconds - timeHours * 3600f - timeMinutes * 60);
         this.timeMilliseconds = Mathf.FloorToInt((seconds - timeHours * 3600f - timeMinutes * 60 - timeSeconds) * 1000);
 
-        if (this.timeHours == 0)
+        if (this.timeDays == 0 && this.timeHours != 0)
+        {
+            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:00}", this.timeHours, this.timeMinutes, this.timeSeconds, this.timeMilliseconds);
+        }
+        else if (this.timeHours == 0)
         {
             timeCounter = String.Format("{0:00}:{1:00}:{2:000}", this.timeMinutes, this.timeSeconds, this.timeMilliseconds);
-        }
-        else if (this.timeDays == 0)
-        {
-            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:000}", this.timeHours, this.timeMinutes, this.timeSeconds, this.timeMilliseconds);
         }
         else
         {
