@@ -138,6 +138,11 @@ public class CarControlTests
         }
         Assert.True(released);
         Assert.True(wheels[0].AngularVelocity > 10 && wheels[1].AngularVelocity > 10);
+        //a driven wheel turning past the road as the brake goes on: ABS lets go till the road brings it back, then brakes
+        Launch(car, 20);
+        wheels[2].AngularVelocity *= 1.2f;
+        Host.RunFrames(15);
+        Assert.True(car.GetCarSpeed() < 20 - 1.5f);
         car.absEnable = false;
         Host.RunFrames(15);
         Assert.Equal(0, wheels[0].AngularVelocity);

@@ -31,6 +31,10 @@ public class DrivetrainTests
         //what the engine gives (less the road's reaction on the wheels) rises to MaxTorque at TorqueRpm and falls after it
         Assert.InRange(torque[1], 0.95f * drivetrain.MaxTorque, drivetrain.MaxTorque);
         Assert.True(torque[0] > 0 && torque[0] < torque[1] && torque[2] < torque[1]);
+        //at the limiter the torque stays cut till the revs sink to it, then comes back for a frame: the revs bounce
+        //some 4 % over, and the wheels, kicked past the limiter, bring them down to it again only some 5 s later
+        for (int i = 0; i < 6 * 50 && drivetrain.engineTorque <= 0; i++)
+            Host.Frame();
         for (int i = 0; i < 50; i++)
         {
             Host.Frame();

@@ -161,6 +161,7 @@ public class SkidmarksTests
                 RaceScene.Skidmarks.trackPhysicMaterial.newParticlesEmitters = new List<IRDSSkidmarks.IRDSParticlesEmitter> { new IRDSSkidmarks.IRDSParticlesEmitter { shuriken = smoke, shurikenTire = tyreSmoke } };
             });
             Input.SetKey(KeyCode.Space, true);//hand brake
+            Host.RunFrames(50);//pulled fully before the slide: it keeps a rear wheel locked, smoking
             Input.SetKey(KeyCode.DownArrow, true);
 
             Slide(car, car.transform.forward * 20, 15);

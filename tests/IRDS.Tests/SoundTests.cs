@@ -82,7 +82,8 @@ public class SoundTests
 
         //rolling on the grass beside the track
         car.brake = 0;
-        car.transform.position += car.transform.right * 20;
+        Vector3 across = car.transform.right * 20;
+        car.transform.position += new Vector3(across.x, -0.05f, across.z);//level, onto the grass 5 cm below the track
         CarControlTests.Launch(car, 20);
         float grass = 0;
         for (int i = 0; i < 10; i++)

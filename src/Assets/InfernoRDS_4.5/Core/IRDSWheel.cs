@@ -1351,7 +1351,7 @@ public class IRDSWheel : MonoBehaviour
 
 		roadforce = forceFunction.z * radius * Time.deltaTime;
 
-		if (!m_carCtrl.absTriggered)
+		if (!m_carCtrl.absTriggered || !drive)
 		{
 			AngularVelocity += -roadforce / inertia_;
 		}
