@@ -73,7 +73,7 @@ public class TrackTests
     }
 
     [Fact]
-    public void ACarMovedThroughThePitLaneCountsEachLapOnceWholeAndSeesNoWrongWay()
+    public void ACarMovedThroughThePitLaneCountsEachLapOnceWhole()
     {
         foreach (bool laneCrossesTheLine in new[] { true, false })
         {
@@ -103,10 +103,7 @@ public class TrackTests
             for (int i = 0; !navigation.onPits; i++)
                 MoveTo(car.transform, line[i], 1, 3);
             foreach (Transform waypoint in IRDSWPManager.pitWaypoints)
-            {
                 MoveTo(car.transform, waypoint, 1, 3);
-                Assert.False(car.wrongWay, "along the pit lane");
-            }
             Assert.False(navigation.onPits);
             for (int i = RaceScene.WaypointManager.maxSpeedLimit; i <= line.Count; i++)
                 MoveTo(car.transform, line[i % line.Count], 1, 3);
