@@ -39,16 +39,23 @@ public class TrackTests
         Host.RunFrames(frames);
     }
 
-    [Fact]
-    public void ACarMovedAlongTheLineCountsLapsGoesBackAndSeesTheWrongWay()
+    // Plays the scene built to the start; the player's car, held kinematic for MoveTo.
+    static IRDSCarControllerAI PlayToTheStart()
     {
-        RaceScene.Build(new RaceScene.Options { aiCars = 0, aiDemo = false, laps = 5 });
         Host.Play();
         while (!IRDSStatistics.GetCanRace())
             Host.Frame();
         IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar[0];
-        IRDSNavigateTWaypoints navigation = car.GetNavigateTWaypoints();
         car.GetComponent<Rigidbody>().isKinematic = true;
+        return car;
+    }
+
+    [Fact]
+    public void ACarMovedAlongTheLineCountsLapsGoesBackAndSeesTheWrongWay()
+    {
+        RaceScene.Build(new RaceScene.Options { aiCars = 0, aiDemo = false, laps = 5 });
+        IRDSCarControllerAI car = PlayToTheStart();
+        IRDSNavigateTWaypoints navigation = car.GetNavigateTWaypoints();
         System.Collections.Generic.List<Transform> line = RaceScene.WaypointManager.waypointsSerialized;
 
         for (int lap = 0; lap < 2; lap++)
@@ -90,14 +97,10 @@ public class TrackTests
                 }
                 RaceScene.WaypointManager.ProcessTrackData();
             }
-            Host.Play();
-            while (!IRDSStatistics.GetCanRace())
-                Host.Frame();
-            IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar[0];
+            IRDSCarControllerAI car = PlayToTheStart();
             IRDSNavigateTWaypoints navigation = car.GetNavigateTWaypoints();
             List<float> laps = new List<float>();
             car.onLapCompleted.AddListener(() => laps.Add(car.GetEllapsedTime()));
-            car.GetComponent<Rigidbody>().isKinematic = true;
             car.GetCarInputs().SetGoPits(true);
 
             for (int i = 0; !navigation.onPits; i++)
@@ -156,12 +159,8 @@ public class TrackTests
         Assert.Equal(inner.totalSubTrackDisance, inner.myTotalDistance, 2);
         Assert.InRange(inner.avarageRadiusForSpeedMainTrack, RaceScene.SubTrackTightRadius * 0.8f, RaceScene.SubTrackRadius * 1.2f);
 
-        Host.Play();
-        while (!IRDSStatistics.GetCanRace())
-            Host.Frame();
-        IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar[0];
+        IRDSCarControllerAI car = PlayToTheStart();
         IRDSNavigateTWaypoints navigation = car.GetNavigateTWaypoints();
-        car.GetComponent<Rigidbody>().isKinematic = true;
         MoveTo(car.transform, inner.waypointsSerialized[0], 1, 1);
         navigation.SwitchTrack(2, false, -1);
         foreach (Transform waypoint in inner.waypointsSerialized)
