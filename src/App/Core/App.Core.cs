@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -121,10 +120,5 @@ namespace App.Core {
     public class SaveFiles
     {
         public static string SaveFileName = "SaveData.cjc";
-    }
-
-    public class TableHolder : MonoBehaviour
-    {
-        public Hashtable Table;
     }
 }

@@ -1,0 +1,9 @@
+using System.Collections;
+using UnityEngine;
+
+namespace App.Core {
+    public class TableHolder : MonoBehaviour
+    {
+        public Hashtable Table;
+    }
+}
