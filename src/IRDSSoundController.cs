@@ -379,7 +379,7 @@ public class IRDSSoundController : MonoBehaviour
             }
             if (gravelClip)
             {
-                graveSoundUpdate();
+                gravelSoundUpdate();
             }
             if (grass)
             {
@@ -400,7 +400,7 @@ public class IRDSSoundController : MonoBehaviour
                 {
                     if (turboClip != null && turboSource != null)
                     {
-                        turboSounsUpdate();
+                        turboSoundUpdate();
                     }
 
                     if (blowOffValveClip !=null)
@@ -644,7 +644,7 @@ public class IRDSSoundController : MonoBehaviour
         }
     }
 
-    void graveSoundUpdate()
+    void gravelSoundUpdate()
     {
         if (carInput.GetOnGround())
         {
@@ -677,7 +677,7 @@ public class IRDSSoundController : MonoBehaviour
         }
     }
 
-    void turboSounsUpdate()
+    void turboSoundUpdate()
     {
         turboSource.pitch = turboMinPitch + turboMaxPitch * drivetrain.Rpm / drivetrain.MaxRpm;
 
@@ -1145,7 +1145,7 @@ public class IRDSSoundController : MonoBehaviour
 
     void PlaySoundByEvent(IRDSAudioClips audioClip)
     {
-        bool playOneShot = false;
+        bool playLimitReached = false;
         if (!audioClip.loop)
         {
             if (audioClip.isPerNumberOfPlays)
@@ -1156,11 +1156,11 @@ public class IRDSSoundController : MonoBehaviour
                 }
                 else
                 {
-                    playOneShot = true;
+                    playLimitReached = true;
                 }
             }
 
-            if (audioClip.isTimeInterval && Time.time - audioClip.timeInterval > audioClip.lastTimePlayed && !playOneShot)
+            if (audioClip.isTimeInterval && Time.time - audioClip.timeInterval > audioClip.lastTimePlayed && !playLimitReached)
             {
                 audioClip.lastTimePlayed = Time.time;
                 audioClip.source.volume = audioClip.source.volume;
@@ -1168,7 +1168,7 @@ public class IRDSSoundController : MonoBehaviour
                 audioClip.source.dopplerLevel = 0;
                 audioClip.source.PlayOneShot(audioClip.audio);
             }
-            else if (!playOneShot && !audioClip.isTimeInterval)
+            else if (!playLimitReached && !audioClip.isTimeInterval)
             {
                 audioClip.source.volume = audioClip.source.volume;
                 audioClip.source.pitch = audioClip.source.pitch;
