@@ -271,15 +271,15 @@ public class IRDSCarCamera : MonoBehaviour {
 							//change the field of view if allowed to do so
 							if(!overrideFieldOfView){
 								if(!InitialView && cameraViews.Length > 0){
-									float mSpeed = Mathf.Clamp01(targetRigidbody.velocity.magnitude * cameraViews[targetIndex,viewIndex].fieldOfViewChangeSpeedMultiplier/70);
-									myCamera.fieldOfView += (Mathf.Lerp(cameraViews[targetIndex,viewIndex].minFieldOfView, cameraViews[targetIndex,viewIndex].maxFieldOfView, mSpeed) - myCamera.fieldOfView) *.05f;
+									float speedFactor = Mathf.Clamp01(targetRigidbody.velocity.magnitude * cameraViews[targetIndex,viewIndex].fieldOfViewChangeSpeedMultiplier/70);
+									myCamera.fieldOfView += (Mathf.Lerp(cameraViews[targetIndex,viewIndex].minFieldOfView, cameraViews[targetIndex,viewIndex].maxFieldOfView, speedFactor) - myCamera.fieldOfView) *.05f;
 								}
 							}
 							//store the current rotation
 							float desiredHeading = Target.eulerAngles.y;
-							bool speedBasedRotation = false;
+							bool rotationFromWaypoints = false;
 							if(IRDSStatistics.GetCurrentCar() != null && cameraViews[targetIndex,viewIndex].getRotationFromWaypoints){
-								speedBasedRotation = true;
+								rotationFromWaypoints = true;
 								if(IRDSStatistics.GetCurrentCar().GetNavigateTWaypoints().onPits)
 									desiredHeading = Mathf.LerpAngle(lastRotation, IRDSWPManager.pitWaypoints[IRDSStatistics.GetCurrentCar().GetCurrentWaypointS()].eulerAngles.y, RotationDamping * Time.deltaTime * currentDampingSpeedMultiplier);
 								else
@@ -291,56 +291,56 @@ public class IRDSCarCamera : MonoBehaviour {
 							if(!overrideRotation && !useDistanceSides)
 								currentRotation = Mathf.LerpAngle(currentRotation, desiredHeading, RotationDamping * Time.deltaTime * currentDampingSpeedMultiplier);
 							//store 'external rotation'
-							Quaternion currentRotationTar = Quaternion.Euler(0, externalRotation.y + currentRotation, 0);
+							Quaternion yawRotation = Quaternion.Euler(0, externalRotation.y + currentRotation, 0);
 							//unless overridden, change camera position
 							if(!overridePosition && !useDistanceSides){
 								//store the target height
-								float desiredForDistanceposition = Target.position.y + Height;
+								float desiredHeight = Target.position.y + Height;
 								//store the current height
-								float currentPosition = transform.position.y;
+								float currentHeight = transform.position.y;
 								//set the current height based on a damped transition to targetheight
-								currentPosition = Mathf.Lerp(currentPosition, desiredForDistanceposition, HeightDamping * Time.deltaTime * currentDampingSpeedMultiplier);
+								currentHeight = Mathf.Lerp(currentHeight, desiredHeight, HeightDamping * Time.deltaTime * currentDampingSpeedMultiplier);
 								//set the postion to the target
 								transform.position = Target.position;
 								//apply the distance from target value, considering camera rotation
-								transform.position -= currentRotationTar * (Vector3.forward * Distance);
+								transform.position -= yawRotation * (Vector3.forward * Distance);
 								//set the height
 								Vector3 vec = transform.position;
-								vec.y = currentPosition;
+								vec.y = currentHeight;
 								transform.position = vec;
 							}
 							//if useDistanceSides is active, use a different computation
 							if(useDistanceSides){
 								//store the target height
-								float desiredForDistanceposition = Target.position.y + distanceSides.y;
+								float desiredHeight = Target.position.y + distanceSides.y;
 								//store the current height
-								float currentPosition = transform.position.y;
+								float currentHeight = transform.position.y;
 								//set the current height based on a damped transition to targetheight
-								currentPosition = Mathf.Lerp(currentPosition, desiredForDistanceposition, sidesDamping * Time.deltaTime * currentDampingSpeedMultiplier);
+								currentHeight = Mathf.Lerp(currentHeight, desiredHeight, sidesDamping * Time.deltaTime * currentDampingSpeedMultiplier);
 								//store the original car rotation
 								Vector3 carRotation = Target.eulerAngles;
 								//if the rotation comes from the waypoints, align the target with the current waypoint
-								if(speedBasedRotation){
+								if(rotationFromWaypoints){
 									if(IRDSStatistics.GetCurrentCar().GetNavigateTWaypoints().onPits)
 										Target.eulerAngles = IRDSWPManager.pitWaypoints[IRDSStatistics.GetCurrentCar().GetCurrentWaypointS()].eulerAngles;
 									else
 										Target.eulerAngles = IRDSStatistics.GetCurrentCar().GetNavigateTWaypoints().waypoints[IRDSStatistics.GetCurrentCar().GetCurrentWaypointS()].eulerAngles;
 								}
 								//store the camera position relative to the target
-								Vector3 Tlocal = Target.InverseTransformPoint(transform.position);
+								Vector3 localCameraPosition = Target.InverseTransformPoint(transform.position);
 								//store the desired side offset
-								Vector3 Tremove = distanceSides;
+								Vector3 sideOffset = distanceSides;
 								//store temporary variable for swing like movement
-								Vector3 Tremove2 = Tlocal;
-								Tremove2 = Vector3.Lerp(Tremove2,Tremove, sidesDamping * Time.deltaTime * currentDampingSpeedMultiplier);
+								Vector3 swungPosition = localCameraPosition;
+								swungPosition = Vector3.Lerp(swungPosition,sideOffset, sidesDamping * Time.deltaTime * currentDampingSpeedMultiplier);
 								//set the position
-								transform.position = Target.TransformPoint(Tremove2);
+								transform.position = Target.TransformPoint(swungPosition);
 								//set the height
 								Vector3 vec = transform.position;
-								vec.y = currentPosition;
+								vec.y = currentHeight;
 								transform.position = vec;
 								//restore the original car rotation
-								if(speedBasedRotation)
+								if(rotationFromWaypoints)
 									Target.eulerAngles = carRotation;
 							}
 							if(!overrideLookAt){
@@ -360,7 +360,7 @@ public class IRDSCarCamera : MonoBehaviour {
 									count += Time.deltaTime;
 									if(count > .01f){
 										float dist = Vector3.Distance(rayCenter, hit.point) - .28f;
-										transform.position = Target.position - (((currentRotationTar * Vector3.forward) * dist) + new Vector3(0,-Height,0));
+										transform.position = Target.position - (((yawRotation * Vector3.forward) * dist) + new Vector3(0,-Height,0));
 									}
 									return;
 								}
