@@ -34,8 +34,8 @@ public class IRDSCarCamera : MonoBehaviour {
 	public bool freeCamera;
 	public bool forceFreeCamera;
 	public bool isColliding;
-	float count;
-	bool wasOnRoadMode;
+	float blockedTime;
+	bool wasInViewMode;
 	public int zoomFactorMin = 5;
 	public int zoomFactorMax = 25;
 	public int zoomingDistance = 100;
@@ -242,13 +242,13 @@ public class IRDSCarCamera : MonoBehaviour {
 					//if the road view is active, change mode
 					if(RoadCameraActive){
 						//if just entered road view, change the camera mounting position
-						if(wasOnRoadMode){
+						if(wasInViewMode){
 							//the target must be reverted to the player car before entering road view
 							if(Target == cameraViews[targetIndex,viewIndex].transform){
 								Target = IRDSStatistics.CurrentCar.transform;
 								targetRigidbody = Target.root.GetComponent<Rigidbody>();
 							}
-							wasOnRoadMode = false;
+							wasInViewMode = false;
 						}
 						float dist = 1 - Mathf.Clamp01(Target.transform.InverseTransformPoint(myCamera.transform.position).magnitude/zoomingDistance);
 						myCamera.fieldOfView = Mathf.Lerp(zoomFactorMin,zoomFactorMax,dist);
@@ -258,13 +258,13 @@ public class IRDSCarCamera : MonoBehaviour {
 						else
 							transform.LookAt(Target);
 					}else{
-						if(!wasOnRoadMode && !InitialView && cameraViews.Length > 0){
+						if(!wasInViewMode && !InitialView && cameraViews.Length > 0){
 							//if just entered view, change the camera view to allow rears to be changed
 							if(Target != cameraViews[targetIndex,viewIndex].transform){
 								Target = cameraViews[targetIndex,viewIndex].transform;
 								targetRigidbody = Target.root.GetComponent<Rigidbody>();
 							}
-							wasOnRoadMode = true;
+							wasInViewMode = true;
 						}
 						bool useDistanceSides = distanceSides.sqrMagnitude!=0;
 						if(Distance != 0 || useDistanceSides){
@@ -357,14 +357,14 @@ public class IRDSCarCamera : MonoBehaviour {
 								RaycastHit hit ;
 								if(Physics.Linecast(rayCenter, transform.position, out hit) && hit.transform != null)
 								if(hit.transform.root != Target.root){
-									count += Time.deltaTime;
-									if(count > .01f){
+									blockedTime += Time.deltaTime;
+									if(blockedTime > .01f){
 										float dist = Vector3.Distance(rayCenter, hit.point) - .28f;
 										transform.position = Target.position - (((yawRotation * Vector3.forward) * dist) + new Vector3(0,-Height,0));
 									}
 									return;
 								}
-								count = 0;
+								blockedTime = 0;
 							}
 							return;
 						}
