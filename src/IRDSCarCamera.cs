@@ -171,9 +171,9 @@ public class IRDSCarCamera : MonoBehaviour {
 			counter = 0;
 			//store the depth point of each car
 			depthPoints = new Transform[targetCars.Count];
-			foreach (IRDSCarControllInput TT in targetCars){
-				if(TT.transform.GetComponentInChildren<IRDSObjectDepthPointFinder>())
-					depthPoints[counter] =  TT.transform.GetComponentInChildren<IRDSObjectDepthPointFinder>().transform;
+			foreach (IRDSCarControllInput car in targetCars){
+				if(car.transform.GetComponentInChildren<IRDSObjectDepthPointFinder>())
+					depthPoints[counter] =  car.transform.GetComponentInChildren<IRDSObjectDepthPointFinder>().transform;
 				counter++;
 			}
 		}
@@ -480,21 +480,21 @@ public class IRDSCarCamera : MonoBehaviour {
 	//allow following the next car on the position list
 	public void changeTargetbyPosition(){
 		if(targetCars.Count>0){
-			IRDSStatistics eS = FindObjectOfType(typeof(IRDSStatistics)) as IRDSStatistics;
-			int pos = eS.GetCurrentCarPosition();
-			if(pos > eS.GetAllDrivers().Length-1)
+			IRDSStatistics statistics = FindObjectOfType(typeof(IRDSStatistics)) as IRDSStatistics;
+			int pos = statistics.GetCurrentCarPosition();
+			if(pos > statistics.GetAllDrivers().Length-1)
 				pos = 0;
-			changeTarget(eS.GetAllDrivers()[pos].GetCarInputs().GetInstanceID());
+			changeTarget(statistics.GetAllDrivers()[pos].GetCarInputs().GetInstanceID());
 		}
 	}
 	//allow following the previous car on the position list
 	public void changeTargetbyPositionBackwards(){
 		if(targetCars.Count>0){
-			IRDSStatistics eS = FindObjectOfType(typeof(IRDSStatistics)) as IRDSStatistics;
-			int pos = eS.GetCurrentCarPosition()-2;
+			IRDSStatistics statistics = FindObjectOfType(typeof(IRDSStatistics)) as IRDSStatistics;
+			int pos = statistics.GetCurrentCarPosition()-2;
 			if(pos < 0)
-				pos = eS.GetAllDrivers().Length-1;
-			changeTarget(eS.GetAllDrivers()[pos].GetCarInputs().GetInstanceID());
+				pos = statistics.GetAllDrivers().Length-1;
+			changeTarget(statistics.GetAllDrivers()[pos].GetCarInputs().GetInstanceID());
 		}
 	}
 	//fill the array containing the points where the road camera should look at
@@ -510,13 +510,13 @@ public class IRDSCarCamera : MonoBehaviour {
 	//choose the closest roadpoint in the array
 	void NavigateToRoadpoints(){
 		float dist = 0;
-		float tmp = float.MaxValue;
+		float closestDist = float.MaxValue;
 		if(roadPoints == null)
 			return;
 		for(int counter=0;counter < roadPoints.Count;counter++){
 			dist = Target.InverseTransformPoint(roadPoints[counter].position).magnitude;
-			if(dist < tmp){
-				tmp = dist;
+			if(dist < closestDist){
+				closestDist = dist;
 				pointIndex = counter;	
 			}
 		}
@@ -631,28 +631,28 @@ public class IRDSCarCamera : MonoBehaviour {
 	}
 	//fill the container for camera views, ordering cameras correctly
 	void initializeViews(){
-		int tmp =0;
-		int tmp2 = 0;
-		int tmp3 = 0;
+		int carIndex =0;
+		int viewCount = 0;
+		int maxViews = 0;
 		foreach(IRDSCarControllInput C in targetCars){
-			tmp2 = 0;
+			viewCount = 0;
 			foreach(IRDSCameraPosition pos in C.transform.GetComponentsInChildren<IRDSCameraPosition>()){
-				tmp2 ++;
-				if(tmp2 > tmp3)
-					tmp3 = tmp2;
+				viewCount ++;
+				if(viewCount > maxViews)
+					maxViews = viewCount;
 			}
-			tmp ++;
+			carIndex ++;
 		}
-		cameraViews= new IRDSCameraPosition[targetCars.Count,tmp3];
-		tmp =0;
-		tmp2 = 0;
+		cameraViews= new IRDSCameraPosition[targetCars.Count,maxViews];
+		carIndex =0;
+		viewCount = 0;
 		foreach(IRDSCarControllInput C in targetCars){
-			tmp2 = 0;
+			viewCount = 0;
 			foreach(IRDSCameraPosition pos in C.transform.GetComponentsInChildren<IRDSCameraPosition>()){
-				cameraViews[tmp,tmp2] = pos;
-				tmp2 ++;							
+				cameraViews[carIndex,viewCount] = pos;
+				viewCount ++;							
 			}
-			tmp ++;
+			carIndex ++;
 		}
 	}
 	//find the target's index in the array
