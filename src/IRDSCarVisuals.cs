@@ -246,9 +246,9 @@ public class IRDSCarVisuals : MonoBehaviour
                 this.wheelOffsets[index] = (!IRDSWheel.isLeft && IRDSWheel.isFront) ? (this.FrontWheelOffset * base.transform.lossyScale.x) : ((IRDSWheel.isLeft && IRDSWheel.isFront) ? (this.FrontWheelOffset * -1f * base.transform.lossyScale.x) : ((IRDSWheel.isLeft && !IRDSWheel.isFront) ? (this.RearWheelOffset * -1f * base.transform.lossyScale.x) : (this.RearWheelOffset * base.transform.lossyScale.x)));
                 if (this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire != null && !this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].useLegacy)
                 {
-                    this.tireSmoke[index] = Instantiate(this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire) as ParticleSystem;
+                    this.tireSmoke[index] = Instantiate(this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire);
                     this.tireSmoke[index].transform.parent = IRDSWheel.TireModel.transform.parent;
-                    float tireWidth = (float)((IRDSWheel.isFront) ? (this.FrontTireWidth * base.transform.lossyScale.x) : (this.RearTireWidth * base.transform.lossyScale.x));
+                    float tireWidth = (IRDSWheel.isFront) ? (this.FrontTireWidth * base.transform.lossyScale.x) : (this.RearTireWidth * base.transform.lossyScale.x);
                     if (IRDSWheel.isLeft)
                     {
                         this.tireSmoke[index].transform.localEulerAngles = new Vector3(0f, -90f, 0f);
@@ -408,7 +408,7 @@ public class IRDSCarVisuals : MonoBehaviour
 
                 if (collider)
                 {
-                    float tireWidth = (float)((this.wheels[i].isFront) ? (this.FrontTireWidth * base.transform.lossyScale.x) : (this.RearTireWidth * base.transform.lossyScale.x));
+                    float tireWidth = (this.wheels[i].isFront) ? (this.FrontTireWidth * base.transform.lossyScale.x) : (this.RearTireWidth * base.transform.lossyScale.x);
                     if(collider.sharedMaterial == null && this.skidmarks.defaulNoPhysicMaterial.useTrackParticles ||
                         collider.sharedMaterial != null && collider.sharedMaterial.dynamicFriction == 1f)
                     {
@@ -591,7 +591,7 @@ public class IRDSCarVisuals : MonoBehaviour
             }
             Vector3 localPosition = Vector3.zero;
             bool isLeft = this.wheels[i].isLeft;
-            float camberAngle = (float)((!isLeft) ? (-(float)this.wheels[i].CurrentCamberAngle) : this.wheels[i].CurrentCamberAngle);
+            float camberAngle = (!isLeft) ? (-this.wheels[i].CurrentCamberAngle) : this.wheels[i].CurrentCamberAngle;
             if (this.wheels[i].TireModel != null)
             {
                 if(this.useTireSmoke)
@@ -608,7 +608,7 @@ public class IRDSCarVisuals : MonoBehaviour
                     }
                 }
 
-                this.wheels[i].TireModel.transform.localEulerAngles = new Vector3(57.29578f * this.wheels[i].AccumulatedRotation, this.wheels[i].MaxSteeringAngle * this.wheels[i].AccumulatedSteer, 0f);
+                this.wheels[i].TireModel.transform.localEulerAngles = new Vector3(Mathf.Rad2Deg * this.wheels[i].AccumulatedRotation, this.wheels[i].MaxSteeringAngle * this.wheels[i].AccumulatedSteer, 0f);
                 switch (this.wheels[i].suspensionType)
                 {
                     case IRDSWheel.SuspensionType.Old:
@@ -728,7 +728,7 @@ public class IRDSCarVisuals : MonoBehaviour
                     float backFireSize = 0f;
                     if (this.backFireParticleSystems[0].Length != 0)
                     {
-                        backFireSize = (float)((this.drivetrain.currentPower == 0f) ? (this.drivetrain.OriginalPower) * 0.002f : this.drivetrain.currentPower) / this.drivetrain.OriginalPower * 0.2f * 745.6999f;
+                        backFireSize = ((this.drivetrain.currentPower == 0f) ? (this.drivetrain.OriginalPower) * 0.002f : this.drivetrain.currentPower) / this.drivetrain.OriginalPower * 0.2f * 745.6999f;
                     }
                     float lightIntensity = backFireSize * this.lightMultiplier;
                     if (Time.time - Random.Range(0.001f, 1f) > this.lastBackFireTime)
@@ -783,7 +783,7 @@ public class IRDSCarVisuals : MonoBehaviour
                 }
                 if (this.activateNitroEffect && this.drivetrain.nitroFuel > 0f && this.drivetrain.useNitro && !this.useBackFireForNitro)
                 {
-                    float nitroSize = (float)((this.drivetrain.currentPower == 0f) ? (this.drivetrain.OriginalPower) * 0.002f : this.drivetrain.currentPower) / this.drivetrain.OriginalPower * 0.2f * 745.6999f;
+                    float nitroSize = ((this.drivetrain.currentPower == 0f) ? (this.drivetrain.OriginalPower) * 0.002f : this.drivetrain.currentPower) / this.drivetrain.OriginalPower * 0.2f * 745.6999f;
                     float nitroIntensity = nitroSize * this.nitroLightMultiplier;
                     if (Time.time - Random.Range(0.001f, 1f) > this.lastBackFireTime)
                     {
