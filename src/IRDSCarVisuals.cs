@@ -126,27 +126,27 @@ public class IRDSCarVisuals : MonoBehaviour
         this.nitroLights = new Light[components.Length];
         int index = 0;
         GameObject obj;
-        GameObject tob, nobj,tnobj;
+        GameObject lightObject, nobj,nitroLightObject;
         if (this.backFireParticleSystems.Count != 0)
         {
-            foreach (IRDSBackFireFinder IRDSBackFireFinder in components)
+            foreach (IRDSBackFireFinder finder in components)
             {
                 if (this.backfireSystem == null)
                 {
-                    obj = Instantiate(Resources.Load("Efectos/BackFireParticles"), IRDSBackFireFinder.transform.position,IRDSBackFireFinder.transform.rotation) as GameObject;
+                    obj = Instantiate(Resources.Load("Efectos/BackFireParticles"), finder.transform.position,finder.transform.rotation) as GameObject;
                 }
                 else
                 {
-                    obj = Instantiate(this.backfireSystem.transform.gameObject, IRDSBackFireFinder.transform.position, IRDSBackFireFinder.transform.rotation) as GameObject;
+                    obj = Instantiate(this.backfireSystem.transform.gameObject, finder.transform.position, finder.transform.rotation) as GameObject;
                 }
                 if (this.useBackFireLight)
                 {
-                    tob = new GameObject();
-                    tob.AddComponent<Light>();
-                    tob.transform.parent = obj.transform;
-                    tob.transform.localPosition = new Vector3(0f, 0f, .2f);
-                    tob.transform.localEulerAngles = Vector3.zero;
-                    this.backFireLights[index] = tob.GetComponent<Light>();
+                    lightObject = new GameObject();
+                    lightObject.AddComponent<Light>();
+                    lightObject.transform.parent = obj.transform;
+                    lightObject.transform.localPosition = new Vector3(0f, 0f, .2f);
+                    lightObject.transform.localEulerAngles = Vector3.zero;
+                    this.backFireLights[index] = lightObject.GetComponent<Light>();
                     this.backFireLights[index].type = LightType.Point;
                     this.backFireLights[index].range = this.lightRange;
                     this.backFireLights[index].color = this.backFireLightColor;
@@ -160,25 +160,25 @@ public class IRDSCarVisuals : MonoBehaviour
             if (!this.useBackFireForNitro)
             {
                 index = 0;
-                foreach (IRDSBackFireFinder IRDSBackFireFinder2 in components)
+                foreach (IRDSBackFireFinder finder in components)
                 {
                     if (this.nitroParticleSystem == null)
                     {
-                        nobj = Instantiate(Resources.Load("Efectos/BackFireParticles"), IRDSBackFireFinder2.transform.position, IRDSBackFireFinder2.transform.rotation) as GameObject;
+                        nobj = Instantiate(Resources.Load("Efectos/BackFireParticles"), finder.transform.position, finder.transform.rotation) as GameObject;
                     }
                     else
                     {
-                        nobj = Instantiate(this.nitroParticleSystem.transform.gameObject, IRDSBackFireFinder2.transform.position, IRDSBackFireFinder2.transform.rotation) as GameObject;
+                        nobj = Instantiate(this.nitroParticleSystem.transform.gameObject, finder.transform.position, finder.transform.rotation) as GameObject;
                     }
                     
                     if (this.useNitroLight)
                     {
-                        tnobj = new GameObject();
-                        tnobj.AddComponent<Light>();
-                        tnobj.transform.parent = nobj.transform;
-                        tnobj.transform.localPosition = new Vector3(0f, 0f, .2f);
-                        tnobj.transform.localEulerAngles = Vector3.zero;
-                        this.nitroLights[index] = tnobj.GetComponent<Light>();
+                        nitroLightObject = new GameObject();
+                        nitroLightObject.AddComponent<Light>();
+                        nitroLightObject.transform.parent = nobj.transform;
+                        nitroLightObject.transform.localPosition = new Vector3(0f, 0f, .2f);
+                        nitroLightObject.transform.localEulerAngles = Vector3.zero;
+                        this.nitroLights[index] = nitroLightObject.GetComponent<Light>();
                         this.nitroLights[index].type = LightType.Point;
                         this.nitroLights[index].range = this.nitroLightRange;
                         this.nitroLights[index].color = this.nitroLightColor;
@@ -241,15 +241,15 @@ public class IRDSCarVisuals : MonoBehaviour
             {
                 this.useTireSmoke = false;
             }
-            foreach (IRDSWheel IRDSWheel in this.carInput.GetIRDSWheels())
+            foreach (IRDSWheel wheel in this.carInput.GetIRDSWheels())
             {
-                this.wheelOffsets[index] = (!IRDSWheel.isLeft && IRDSWheel.isFront) ? (this.FrontWheelOffset * base.transform.lossyScale.x) : ((IRDSWheel.isLeft && IRDSWheel.isFront) ? (this.FrontWheelOffset * -1f * base.transform.lossyScale.x) : ((IRDSWheel.isLeft && !IRDSWheel.isFront) ? (this.RearWheelOffset * -1f * base.transform.lossyScale.x) : (this.RearWheelOffset * base.transform.lossyScale.x)));
+                this.wheelOffsets[index] = (!wheel.isLeft && wheel.isFront) ? (this.FrontWheelOffset * base.transform.lossyScale.x) : ((wheel.isLeft && wheel.isFront) ? (this.FrontWheelOffset * -1f * base.transform.lossyScale.x) : ((wheel.isLeft && !wheel.isFront) ? (this.RearWheelOffset * -1f * base.transform.lossyScale.x) : (this.RearWheelOffset * base.transform.lossyScale.x)));
                 if (this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire != null && !this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].useLegacy)
                 {
                     this.tireSmoke[index] = Instantiate(this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire);
-                    this.tireSmoke[index].transform.parent = IRDSWheel.TireModel.transform.parent;
-                    float tireWidth = (IRDSWheel.isFront) ? (this.FrontTireWidth * base.transform.lossyScale.x) : (this.RearTireWidth * base.transform.lossyScale.x);
-                    if (IRDSWheel.isLeft)
+                    this.tireSmoke[index].transform.parent = wheel.TireModel.transform.parent;
+                    float tireWidth = (wheel.isFront) ? (this.FrontTireWidth * base.transform.lossyScale.x) : (this.RearTireWidth * base.transform.lossyScale.x);
+                    if (wheel.isLeft)
                     {
                         this.tireSmoke[index].transform.localEulerAngles = new Vector3(0f, -90f, 0f);
                         this.tireSmoke[index].transform.localPosition = new Vector3(tireWidth / 2f, 0f, 0f);
@@ -259,7 +259,7 @@ public class IRDSCarVisuals : MonoBehaviour
                         this.tireSmoke[index].transform.localEulerAngles = new Vector3(0f, 90f, 0f);
                         this.tireSmoke[index].transform.localPosition = new Vector3(-(tireWidth / 2f), 0f, 0f);
                     }
-                    this.tireSmoke[index].transform.localScale = new Vector3(IRDSWheel.Radius, IRDSWheel.Radius, tireWidth);
+                    this.tireSmoke[index].transform.localScale = new Vector3(wheel.Radius, wheel.Radius, tireWidth);
                 }
                 index++;
             }
@@ -271,14 +271,14 @@ public class IRDSCarVisuals : MonoBehaviour
     {
         if (Time.timeScale != 0f)
         {
-            this.steeringIRDSWheelRotation();
+            this.steeringWheelRotation();
             this.brakeLight(this.carInput.GetBrakeInput());
             this.tireModelVisuals();
             this.BackFireVisual();
         }
     }
 
-    private void steeringIRDSWheelRotation()
+    private void steeringWheelRotation()
     {
         if (this.SteeringWheel != null)
         {
