@@ -236,9 +236,7 @@ public class IRDSCarDamage : MonoBehaviour {
 				
 				for (int i = 0; i < meshFilters.Length; i++)
 				{
-					bool tr = onMeshRepair(meshFilters[i].mesh, meshFilters[i].transform, meshSnapshots[i].OriginalVertices);
-
-					if (tr)
+					if (onMeshRepair(meshFilters[i].mesh, meshFilters[i].transform, meshSnapshots[i].OriginalVertices))
 					{
 						repaired = true;
 					}
@@ -250,9 +248,7 @@ public class IRDSCarDamage : MonoBehaviour {
 					Mesh mesh = new Mesh();
 					mesh.vertices = meshColliders[i].sharedMesh.vertices;
 					mesh.triangles = meshColliders[i].sharedMesh.triangles;
-					bool tr = onMeshRepair(mesh, meshColliders[i].transform, colliderSnapshots[i].OriginalVertices);
-
-					if (tr)
+					if (onMeshRepair(mesh, meshColliders[i].transform, colliderSnapshots[i].OriginalVertices))
 					{
 						repairedCollider = true;
 					}
@@ -264,9 +260,7 @@ public class IRDSCarDamage : MonoBehaviour {
 				
 				for (int i = 0; i < damageTransforms.Length; i++)
 				{
-					bool tr = onTransformRepair(damageTransforms[i], originalPositions[i], originalAngles[i]);
-
-					if (tr)
+					if (onTransformRepair(damageTransforms[i], originalPositions[i], originalAngles[i]))
 					{
 						repairedTransform = true;
 					}
@@ -476,8 +470,7 @@ public class IRDSCarDamage : MonoBehaviour {
 			{
 				float volume;
 				
-				Vector3 mainRelVel = collInfo.relativeVelocity;
-				volume = Mathf.Clamp01(mainRelVel.magnitude * 0.08f);
+				volume = Mathf.Clamp01(collInfo.relativeVelocity.magnitude * 0.08f);
 				
 				volume *= Mathf.Clamp01(0.3f + Mathf.Abs(Vector3.Dot(collInfo.relativeVelocity.normalized, collInfo.contacts[0].normal)));
 				

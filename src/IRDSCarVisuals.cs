@@ -638,8 +638,7 @@ public class IRDSCarVisuals : MonoBehaviour
             if (this.wheels[i].CaliperModel != null)
             {
                 this.wheels[i].CaliperModel.transform.localPosition = localPosition;
-                float tmpVal = this.wheels[i].MaxSteeringAngle * this.wheels[i].AccumulatedSteer;
-                this.wheels[i].CaliperModel.transform.localEulerAngles = new Vector3(this.wheels[i].CaliperModel.transform.localEulerAngles.x, tmpVal, camberAngle);
+                this.wheels[i].CaliperModel.transform.localEulerAngles = new Vector3(this.wheels[i].CaliperModel.transform.localEulerAngles.x, this.wheels[i].MaxSteeringAngle * this.wheels[i].AccumulatedSteer, camberAngle);
             }
         }
     }
