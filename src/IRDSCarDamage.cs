@@ -303,9 +303,9 @@ public class IRDSCarDamage : MonoBehaviour {
 						
 						float dotVelocity = 1 - Mathf.Abs(Vector3.Dot(sum.normalized, collision.contacts[i].normal));
 						
-						float vel = sum.sqrMagnitude;
+						float speedSqr = sum.sqrMagnitude;
 						
-						if (Mathf.Abs(dotVelocity) > 0.5f && vel > 3)
+						if (Mathf.Abs(dotVelocity) > 0.5f && speedSqr > 3)
 						{
 
 							if (soundController != null) soundController.scratchVolume += 0.11f;
@@ -322,9 +322,9 @@ public class IRDSCarDamage : MonoBehaviour {
 									if(sparksEmitter != null && sparksShuriken == null){
 										sparksEmitter.transform.position = sparksPosition;
 										sparksEmitter.transform.rotation = sparksRotation;
-										sparksEmitter.maxSize = Mathf.Clamp(vel/maxParticleSizeFactor, 0.001f, maxMaxSize );
-										sparksEmitter.maxEnergy = Mathf.Clamp(vel / maxParticleEnergyFactor, 0.001f, maxMaxEnergy );
-										sparksEmitter.rndVelocity = new Vector3 ((1 - Mathf.Abs(Vector3.Dot(cachedTransform.right, collision.contacts[i].normal))) * 3.0f , (1 - Mathf.Abs(Vector3.Dot(cachedTransform.up, collision.contacts[i].normal))) * 5.0f,Mathf.Clamp(vel / 1000, 0.001f, 10));
+										sparksEmitter.maxSize = Mathf.Clamp(speedSqr/maxParticleSizeFactor, 0.001f, maxMaxSize );
+										sparksEmitter.maxEnergy = Mathf.Clamp(speedSqr / maxParticleEnergyFactor, 0.001f, maxMaxEnergy );
+										sparksEmitter.rndVelocity = new Vector3 ((1 - Mathf.Abs(Vector3.Dot(cachedTransform.right, collision.contacts[i].normal))) * 3.0f , (1 - Mathf.Abs(Vector3.Dot(cachedTransform.up, collision.contacts[i].normal))) * 5.0f,Mathf.Clamp(speedSqr / 1000, 0.001f, 10));
 										sparksEmitter.Emit();
 										
 										lastSparksTime = Time.time;
@@ -402,13 +402,13 @@ public class IRDSCarDamage : MonoBehaviour {
 				
 
 
-				float vel = localForce.sqrMagnitude;
+				float forceSqr = localForce.sqrMagnitude;
 
 
 
-				if (!disableDamage && vel > minForce * minForce)
+				if (!disableDamage && forceSqr > minForce * minForce)
 				{
-					totalDamage += vel;
+					totalDamage += forceSqr;
 					
 					
 					
@@ -454,7 +454,7 @@ public class IRDSCarDamage : MonoBehaviour {
 				}
 				
 				
-				if (vel > 1.0f) CrashSound(collision);
+				if (forceSqr > 1.0f) CrashSound(collision);
 				
 
 			}
@@ -484,9 +484,9 @@ public class IRDSCarDamage : MonoBehaviour {
 	}
 	
 	
-	public void OnMeshForce(Mesh Meshes, Transform thisTransform, Vector3 originPos, Vector3 force, Vector3[] orgMesh)
+	public void OnMeshForce(Mesh mesh, Transform thisTransform, Vector3 originPos, Vector3 force, Vector3[] originalVertices)
 	{
-		Vector3[] myMesh = Meshes.vertices;
+		Vector3[] vertices = mesh.vertices;
 		Matrix4x4 invertedTransform = thisTransform.worldToLocalMatrix;
 
 		Vector3 origPos = invertedTransform.MultiplyPoint3x4(originPos);
@@ -494,26 +494,26 @@ public class IRDSCarDamage : MonoBehaviour {
 		
 		Vector3 noise = Random.onUnitSphere * maxNoiseDeform;
 		
-		for (int i = 0; i < myMesh.Length; i++)
+		for (int i = 0; i < vertices.Length; i++)
 		{
-			float dist = (origPos - myMesh[i]).sqrMagnitude;
+			float dist = (origPos - vertices[i]).sqrMagnitude;
 			
 			if (dist < demolitionRange * demolitionRange)
 			{
-				myMesh[i] += (((localForce * (demolitionRange - Mathf.Sqrt(dist)) / demolitionRange)) + noise);
+				vertices[i] += (((localForce * (demolitionRange - Mathf.Sqrt(dist)) / demolitionRange)) + noise);
 				
-				Vector3 maxDeformation = myMesh[i] - orgMesh[i];
+				Vector3 maxDeformation = vertices[i] - originalVertices[i];
 				
 				if (maxMoveDelta > 0 && maxDeformation.sqrMagnitude > maxMoveDelta * maxMoveDelta)
 				{
-					myMesh[i] = orgMesh[i] + (maxDeformation.normalized * maxMoveDelta) + noise;
+					vertices[i] = originalVertices[i] + (maxDeformation.normalized * maxMoveDelta) + noise;
 				}
 			}
 		}
 		
 		
-		Meshes.vertices = myMesh;		
-		Meshes.RecalculateBounds();
+		mesh.vertices = vertices;		
+		mesh.RecalculateBounds();
 	}
 	
 	
@@ -551,28 +551,28 @@ public class IRDSCarDamage : MonoBehaviour {
 	}
 	
 	
-	public void OnTransformForce(Transform thisTransform, ContactPoint[] originPos, Vector3 force, Vector3 orgTransformPosition, Vector3 orgTransformAngle)
+	public void OnTransformForce(Transform thisTransform, ContactPoint[] contacts, Vector3 force, Vector3 orgTransformPosition, Vector3 orgTransformAngle)
 	{
-		bool somethingRepared = false;
+		bool somethingMoved = false;
 		
-		if (!somethingRepared)
+		if (!somethingMoved)
 		{
 			
 			Vector3 localForce = thisTransform.InverseTransformDirection(force);
 			
 			
-			for (int i = 0; i < originPos.Length; i++){
+			for (int i = 0; i < contacts.Length; i++){
 
 
-				if(originPos[i].thisCollider.GetType() != typeof(WheelCollider)){
+				if(contacts[i].thisCollider.GetType() != typeof(WheelCollider)){
 
-					Vector3 localPoint = thisTransform.InverseTransformPoint(originPos[i].point);
+					Vector3 localPoint = thisTransform.InverseTransformPoint(contacts[i].point);
 					if (localPoint.magnitude < demolitionRange)
 					{
 
 
 
-						somethingRepared = true;
+						somethingMoved = true;
 						thisTransform.localPosition += (localForce * (demolitionRange - localPoint.magnitude) / demolitionRange);
 						
 						
@@ -614,27 +614,27 @@ public class IRDSCarDamage : MonoBehaviour {
 	}
 	
 	
-	public bool onMeshRepair(Mesh Meshes, Transform thisTransform, Vector3[] orgMesh)
+	public bool onMeshRepair(Mesh mesh, Transform thisTransform, Vector3[] originalVertices)
 	{
 		bool somethingRepaired = false;
-		Vector3[] tMesh = Meshes.vertices;
+		Vector3[] vertices = mesh.vertices;
 		
-		for (int i = 0; i < tMesh.Length; i++)
+		for (int i = 0; i < vertices.Length; i++)
 		{
-			tMesh[i] = Vector3.Slerp(tMesh[i], orgMesh[i], repairDelta);
+			vertices[i] = Vector3.Slerp(vertices[i], originalVertices[i], repairDelta);
 			
-			if ((tMesh[i] - orgMesh[i]).magnitude > repairDelta)
+			if ((vertices[i] - originalVertices[i]).magnitude > repairDelta)
 			{
 				somethingRepaired = true;
 			}
 			else
 			{
-				tMesh[i] = orgMesh[i];
+				vertices[i] = originalVertices[i];
 			}
 		}
 		
-		Meshes.vertices = tMesh;		
-		Meshes.RecalculateBounds();
+		mesh.vertices = vertices;		
+		mesh.RecalculateBounds();
 		
 		return somethingRepaired;
 	}
