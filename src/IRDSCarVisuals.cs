@@ -657,20 +657,20 @@ public class IRDSCarVisuals : MonoBehaviour
         LensFlare[] flares;
         LensFlare[,] flareGrid;
         int flareWidth = 0;
-        foreach (Transform transform in this.BrakeLightTransforms)
+        foreach (Transform lightTransform in this.BrakeLightTransforms)
         {
-            if (transform != null)
+            if (lightTransform != null)
             {
-                flareWidth = Mathf.Max(flareWidth, transform.GetComponentsInChildren<LensFlare>().Length);
+                flareWidth = Mathf.Max(flareWidth, lightTransform.GetComponentsInChildren<LensFlare>().Length);
             }
         }
         flareGrid = new LensFlare[this.BrakeLightTransforms.Length, flareWidth];
-        foreach (Transform transform in this.BrakeLightTransforms)
+        foreach (Transform lightTransform in this.BrakeLightTransforms)
         {
-            if (transform != null)
+            if (lightTransform != null)
             {
-                this.brakeLightRenderers[lightIndex] = transform.GetComponent<Renderer>();
-                flares = transform.GetComponentsInChildren<LensFlare>();
+                this.brakeLightRenderers[lightIndex] = lightTransform.GetComponent<Renderer>();
+                flares = lightTransform.GetComponentsInChildren<LensFlare>();
                 flareCount += flares.Length;
                 for (int j = 0; j < flares.Length; j++)
                 {
