@@ -327,7 +327,7 @@ public class IRDSDrivetrain : MonoBehaviour
         }
         else
         {
-            float peakPowerTorque = MaxPower / (PowerRpm * 2f * 3.14159274f / 60f);
+            float peakPowerTorque = MaxPower / (PowerRpm * 2f * Mathf.PI / 60f);
             float falloff = Mathf.Max(MaxTorque - peakPowerTorque, 0f) / (2f * TorqueRpm * PowerRpm - Sqr(PowerRpm) - Sqr(TorqueRpm));
             float torqueAfterPeak = MaxTorque - Mathf.Abs(falloff) * Sqr(Rpm - TorqueRpm);
             if (torqueAfterPeak > 0f)
@@ -361,7 +361,7 @@ public class IRDSDrivetrain : MonoBehaviour
             nitroFuel -= result * puleRPMPower * Time.fixedDeltaTime * Mathf.Clamp(nitroBoostDurability, 0.1f, float.MaxValue) * 10;
 
         }
-        currentPower = (result * 2f * 3.14159274f * Rpm) / 60f / 745.69987f;
+        currentPower = (result * 2f * Mathf.PI * Rpm) / 60f / 745.69987f;
 
 
 
@@ -410,7 +410,7 @@ public class IRDSDrivetrain : MonoBehaviour
         gearSpeed = new float[GearRatios.Length];
         for (int i = 0; i < GearRatios.Length; i++)
         {
-            gearSpeed[i] = ((MaxRpm / (FinalDriveRatio * GearRatios[i])) * Wheels[0].Radius * 2f * 3.14159274f * 60f / 1000f / 3.6f);
+            gearSpeed[i] = ((MaxRpm / (FinalDriveRatio * GearRatios[i])) * Wheels[0].Radius * 2f * Mathf.PI * 60f / 1000f / 3.6f);
             if (float.IsNaN(gearSpeed[i])|| float.IsInfinity(gearSpeed[i]))
             {
                 gearSpeed[i] = float.MaxValue;
