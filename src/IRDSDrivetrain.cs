@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class IRDSDrivetrain : MonoBehaviour
 {
-    const float puleRPMPower = 6.9298829E-05f;
-    const float puleRPMTorque = 3.7854118168f;
+    const float fuelPerHpSecond = 6.9298829E-05f;
+    const float litersPerGallon = 3.7854118168f;
 
 
     public bool ConsumesFuel = true;
@@ -358,7 +358,7 @@ public class IRDSDrivetrain : MonoBehaviour
         if (useNitro && nitroFuel>0)
         {
             result *= Mathf.Clamp(3*nitroBoostDurability, 1.1f, float.MaxValue);
-            nitroFuel -= result * puleRPMPower * Time.fixedDeltaTime * Mathf.Clamp(nitroBoostDurability, 0.1f, float.MaxValue) * 10;
+            nitroFuel -= result * fuelPerHpSecond * Time.fixedDeltaTime * Mathf.Clamp(nitroBoostDurability, 0.1f, float.MaxValue) * 10;
 
         }
         currentPower = (result * 2f * Mathf.PI * Rpm) / 60f / 745.69987f;
@@ -370,7 +370,7 @@ public class IRDSDrivetrain : MonoBehaviour
 
             if (ConsumesFuel)
             {
-                fuelTankBody.mass = Mathf.Clamp(fuelTankBody.mass - (currentPower * puleRPMPower * Time.fixedDeltaTime) * fuelConsumptionMultiplier, 0.0001f, float.MaxValue);
+                fuelTankBody.mass = Mathf.Clamp(fuelTankBody.mass - (currentPower * fuelPerHpSecond * Time.fixedDeltaTime) * fuelConsumptionMultiplier, 0.0001f, float.MaxValue);
 
             }
         }
@@ -531,10 +531,10 @@ public class IRDSDrivetrain : MonoBehaviour
                     Wheels[j].UnusedCoefficient = 0f;
                     Wheels[j].MaterialSlipOffset = 0f;
                 }
-                Vector3 vector = -EngineOrientation * engineTorque;
-                if (!float.IsNaN(vector.sqrMagnitude))
+                Vector3 reactionTorque = -EngineOrientation * engineTorque;
+                if (!float.IsNaN(reactionTorque.sqrMagnitude))
                 {
-                    carBody.AddTorque(engineRevUpToqrueMultiplier * vector);
+                    carBody.AddTorque(engineRevUpToqrueMultiplier * reactionTorque);
                 }
             }
             else
@@ -840,12 +840,12 @@ public class IRDSDrivetrain : MonoBehaviour
 		string result = "Not Asigned!";
 		int rearCount = 0;
 		int frontCount = 0;
-		IRDSCarControllInput component = base.GetComponent<IRDSCarControllInput>();
-		if (!component)
+		IRDSCarControllInput carInput = base.GetComponent<IRDSCarControllInput>();
+		if (!carInput)
 		{
 			return result;
 		}
-        foreach(IRDSWheel ws in component.Wheels)
+        foreach(IRDSWheel ws in carInput.Wheels)
         {
             if (ws.WheelPosition == "FR" || ws.WheelPosition == "FL")
             {
@@ -875,7 +875,7 @@ public class IRDSDrivetrain : MonoBehaviour
                 break;
 		}
         int index = 0;
-        foreach (IRDSWheel ws in component.Wheels)
+        foreach (IRDSWheel ws in carInput.Wheels)
         {
             switch (pos)
             {
