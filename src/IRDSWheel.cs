@@ -722,15 +722,15 @@ public class IRDSWheel : MonoBehaviour
 
 		float resultantSlip = Mathf.Sqrt((slipRatioClamped * slipRatioClamped) + (slipAngleClamped * slipAngleClamped));
 
-		float resultantSlip1 = Mathf.Clamp(resultantSlip, 0.0f, slipRatioClamp);
-		float resultantSlip2 = Mathf.Clamp(resultantSlip, 0.0f, slipAngleClamp);
+		float resultantSlipRatio = Mathf.Clamp(resultantSlip, 0.0f, slipRatioClamp);
+		float resultantSlipAngle = Mathf.Clamp(resultantSlip, 0.0f, slipAngleClamp);
 
 		if (resultantSlip > float.Epsilon)
 		{
 			//Pacejka magic formula to get the longitudinal and lateral forces (f stands for force):
 			Vector2 fPacejka = new Vector2(
-				slipAngleClamped / resultantSlip2 * multiplierFY * CalcLateralForceUnit(Fz, resultantSlip2),
-				slipRatioClamped / resultantSlip1 * multiplierFX * CalcLongitudinalForceUnit(Fz, resultantSlip1));
+				slipAngleClamped / resultantSlipAngle * multiplierFY * CalcLateralForceUnit(Fz, resultantSlipAngle),
+				slipRatioClamped / resultantSlipRatio * multiplierFX * CalcLongitudinalForceUnit(Fz, resultantSlipRatio));
 
 			Vector3 dir = -localVelocity.normalized;
 
@@ -764,15 +764,15 @@ public class IRDSWheel : MonoBehaviour
 	{
 		slipR = new float[100];
 		slipA = new float[100];
-		var newton = maxForce / 100;
-		var newtonAdder = 0.0f;
+		var loadStep = maxForce / 100;
+		var load = 0.0f;
 
 		for (var i = 0; i < 100; i++)
 		{
-			newtonAdder += newton;
-			Vector2 calculations = CalcMaxLongitudinalLateralSlips(newtonAdder);
-			slipR[i] = calculations.y;
-			slipA[i] = calculations.x;
+			load += loadStep;
+			Vector2 maxSlips = CalcMaxLongitudinalLateralSlips(load);
+			slipR[i] = maxSlips.y;
+			slipA[i] = maxSlips.x;
 		}
 	}
 
@@ -1837,67 +1837,66 @@ public class IRDSWheel : MonoBehaviour
 
 
 	//CALCULATE MAX SLIPS
-	Vector2 CalcMaxLongitudinalLateralSlips(float Fn1)
+	Vector2 CalcMaxLongitudinalLateralSlips(float Fz)
 	{
-		var tmpFz = Fn1;
-		var maxLat = 0.0f;
-		Vector2 val1 = Vector2.zero;
+		var peakForce = 0.0f;
+		Vector2 maxSlips = Vector2.zero;
 
 		var sA = 0.001f;
 
-		float sARange;
+		float lateralForce;
 		while (sA < Mathf.PI / 2)
 		{
-			sARange = CalcLateralForce(tmpFz, sA, CurrentCamberAngle);
-			if (maxLat < sARange)
+			lateralForce = CalcLateralForce(Fz, sA, CurrentCamberAngle);
+			if (peakForce < lateralForce)
 			{
-				maxLat = sARange;
+				peakForce = lateralForce;
 			}
-			else if (maxLat > 0)
+			else if (peakForce > 0)
 			{
-				val1.x = sA - 0.001f;
+				maxSlips.x = sA - 0.001f;
 				break;
 			}
 			sA += 0.001f;
 		}
-		maxLat = 0.0f;
+		peakForce = 0.0f;
 		var sR = 0.001f;
 		while (true)
 		{
-			var sRratio = CalcLongitudinalForce(tmpFz, sR);
-			if (maxLat < sRratio)
+			var longitudinalForce = CalcLongitudinalForce(Fz, sR);
+			if (peakForce < longitudinalForce)
 			{
-				maxLat = sRratio;
+				peakForce = longitudinalForce;
 			}
 			else
 			{
-				val1.y = sR - 0.001f;
+				maxSlips.y = sR - 0.001f;
 				break;
 			}
 			sR += 0.001f;
 		}
-		return val1;
+		return maxSlips;
 	}
 
 
 	void UpdateMaxSlips()
 	{
-		int intAxis = (int)(normalForce * slipA.Length / maxForce);
+		int loadIndex = (int)(normalForce * slipA.Length / maxForce);
 
-		if (intAxis == 0)
+		if (loadIndex == 0)
 		{
 			MaxSlipRatio = slipR[0];
 			MaxSlipAngle = slipA[0];
 		}
-		else if (intAxis > slipA.Length - 2)
+		else if (loadIndex > slipA.Length - 2)
 		{
 			MaxSlipRatio = slipR[slipA.Length - 1];
 			MaxSlipAngle = slipA[slipA.Length - 1];
 		}
 		else
 		{
-			MaxSlipRatio = Mathf.Lerp(slipR[intAxis], slipR[intAxis + 1], (normalForce - (intAxis * maxForce / slipA.Length)) / (((intAxis + 1) * maxForce / slipA.Length) - (intAxis * maxForce / slipA.Length)));
-			MaxSlipAngle = Mathf.Lerp(slipA[intAxis], slipA[intAxis + 1], (normalForce - (intAxis * maxForce / slipA.Length)) / (((intAxis + 1) * maxForce / slipA.Length) - (intAxis * maxForce / slipA.Length)));
+			MaxSlipRatio = Mathf.Lerp(slipR[loadIndex], slipR[loadIndex + 1], (normalForce - (loadIndex * maxForce / slipA.Length)) / (((loadIndex + 1) * maxForce / slipA.Length) - (loadIndex * maxForce / slipA.Length)));
+			MaxSlipAngle = Mathf.Lerp(slipA[loadIndex], slipA[loadIndex + 1], (normalForce - (loadIndex * maxForce / slipA.Length)) / (((loadIndex + 1) * maxForce / slipA.Length) - (loadIndex * maxForce / slipA.Length)));
 		}
 
 		maxSlipLower = MaxSlipRatio;
