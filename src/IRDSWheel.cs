@@ -1231,9 +1231,9 @@ public class IRDSWheel : MonoBehaviour
 	}
 
 	//ROAD FORCE
-	Vector3 RoadForce(Vector3 pos1, float radius)
+	Vector3 RoadForce(Vector3 worldPosition, float radius)
 	{
-		WheelVelocity = rigidbody.GetPointVelocity(pos1);
+		WheelVelocity = rigidbody.GetPointVelocity(worldPosition);
 		var velPointMagnitud = WheelVelocity.magnitude;
 		var inertia_ = Inertia + ExtraInertia;
 
@@ -1253,9 +1253,7 @@ public class IRDSWheel : MonoBehaviour
 					   (handBrakeTorque * HandBrakeFactor) + //HAND BRAKE
 					   frictionTorque;
 
-		var torql = frTorque * Time.deltaTime;
-
-		var angAccel = torql / inertia_;
+		var angAccel = frTorque * Time.deltaTime / inertia_;
 
 		if (isLeft && MaxSteeringAngle != 0.0f)
 		{
@@ -1307,9 +1305,9 @@ public class IRDSWheel : MonoBehaviour
 
 		var drive = false;
 
-		bool zeroIn = (BrakeFactor == 0 || BrakeFrictionTorque == 0) && (HandBrakeFactor == 0 || HandBrakeFrictionTorque == 0);
+		bool noBraking = (BrakeFactor == 0 || BrakeFrictionTorque == 0) && (HandBrakeFactor == 0 || HandBrakeFrictionTorque == 0);
 
-		if (m_carCtrl.inputTorque == 0 && velPointMagnitud < 11 && zeroIn || (!isPoweredWheel && zeroIn))
+		if (m_carCtrl.inputTorque == 0 && velPointMagnitud < 11 && noBraking || (!isPoweredWheel && noBraking))
 		{
 			drive = true;
 			AngularVelocity = (AngularVelocity + localVel.z / radius) / 2.0f;
@@ -1329,8 +1327,7 @@ public class IRDSWheel : MonoBehaviour
 
 		if (velPointMagnitud < 1.0f && m_carCtrl.inputTorque == 0.0f)
 		{
-			var ratio1 = velPointMagnitud / 5.0f;
-			localVelocity *= ratio1;
+			localVelocity *= velPointMagnitud / 5.0f;
 		}
 		//CALCULATE SLIP RATIO
 		var lastSlipRatio = CurrentSlipRatio;
@@ -1456,12 +1453,11 @@ public class IRDSWheel : MonoBehaviour
 
 			}
 
-			float rf = roadForce.x * torqueDist;
-			float dt = roadForce.x * (torqueDist + tempWheelRadius);
-			var tr = dt - rf;
-			var velPM = rigidbody.velocity;
-			var velPointMagnitud1 = velPM.sqrMagnitude;
-			if (velPointMagnitud1 > 0.2f ||
+			float hubTorque = roadForce.x * torqueDist;
+			float contactTorque = roadForce.x * (torqueDist + tempWheelRadius);
+			var rollTorque = contactTorque - hubTorque;
+			var bodySpeedSqr = rigidbody.velocity.sqrMagnitude;
+			if (bodySpeedSqr > 0.2f ||
 				m_carCtrl.inputTorque != 0.0f &&
 				(m_carCtrl.GetDrivetrain() == null ||
 				m_carCtrl.GetDrivetrain().driveLine != IRDSDrivetrain.DriveLine.TRANSMISSION) ||
@@ -1469,7 +1465,7 @@ public class IRDSWheel : MonoBehaviour
 			{
 				rigidbody.AddForceAtPosition(finalWorldForce, wheelT.position);
 				rigidbody.AddTorque(transform.right * -roadForce.z * Radius * wheelieMultiplier);
-				rigidbody.AddTorque(wheelT.forward * tr);
+				rigidbody.AddTorque(wheelT.forward * rollTorque);
 			}
 			else
 			{
@@ -1507,20 +1503,20 @@ public class IRDSWheel : MonoBehaviour
 
 			}
 
-			if (velPointMagnitud1 <= 0.2f)
+			if (bodySpeedSqr <= 0.2f)
 			{
 				float slopeAngle = Vector3.Angle(normalVec, Vector3.up) * Mathf.Deg2Rad;
-				float stan = Mathf.Tan(slopeAngle);
-				var mas = rigidbody.mass * MassFraction * -Physics.gravity.y;
+				float slopeTan = Mathf.Tan(slopeAngle);
+				var wheelWeight = rigidbody.mass * MassFraction * -Physics.gravity.y;
 
 
 				var vector_x1 = normalVec;
 				var vector_y1 = Vector3.Cross(normalVec, Vector3.up);
 				var vector_z1 = Vector3.Cross(vector_x1, vector_y1.normalized);
 
-				var up = -vector_z1.normalized.normalized * Mathf.Sin(slopeAngle) * mas;
+				var up = -vector_z1.normalized.normalized * Mathf.Sin(slopeAngle) * wheelWeight;
 
-				if (velPointMagnitud1 > 3 || HandBrakeFactor == 0 || BrakeFactor == 0 || MaterialSlipOffset != 0)
+				if (bodySpeedSqr > 3 || HandBrakeFactor == 0 || BrakeFactor == 0 || MaterialSlipOffset != 0)
 				{
 					Vector3 localUp = wheelT.InverseTransformDirection(up);
 
@@ -1529,7 +1525,7 @@ public class IRDSWheel : MonoBehaviour
 					up = wheelT.TransformDirection(localUp);
 				}
 
-				if (staticFrictionCoefficient > stan)
+				if (staticFrictionCoefficient > slopeTan)
 				{
 					rigidbody.AddForceAtPosition(up, transform.position);
 				}
