@@ -806,7 +806,7 @@ public class IRDSWheel : MonoBehaviour
 		//HINGE RADIUS
 		float hinge_radius;
 		//UP HINGE POINT
-		Vector3 hinge_anchor1;
+		Vector3 hinge_pivot;
 
 		//LOCAL ROTATION TO ROTATE WHEEL
 		public Vector3 GetWheelPosition(float displacement_fraction, float suspensionTravel)
@@ -814,19 +814,18 @@ public class IRDSWheel : MonoBehaviour
 
 			var point = hinge_arm + Vector3.up * displacement_fraction * suspensionTravel;
 			point = point.normalized * hinge_radius;
-			var final_point = hinge_anchor1 + point;
-			return final_point;
+			return hinge_pivot + point;
 		}
 
 		//INIT FUNCTION
 		public void Init(Vector3 localPos)
 		{
-			hinge_anchor1 = hinge_anchor;
-			hinge_arm = wheel_hub - hinge_anchor1;
+			hinge_pivot = hinge_anchor;
+			hinge_arm = wheel_hub - hinge_pivot;
 
 			hinge_radius = hinge_arm.magnitude;
 
-			hinge_anchor1 += localPos - wheel_hub;
+			hinge_pivot += localPos - wheel_hub;
 		}
 	}
 
@@ -870,8 +869,8 @@ public class IRDSWheel : MonoBehaviour
 
 			rotaxis = Vector3.Cross(-hinge_end, end_top).normalized;
 
-			var axys = top - tempEnd;
-			float angle = Mathf.Atan2(axys.x, axys.y) * Mathf.Rad2Deg;
+			var strut = top - tempEnd;
+			float angle = Mathf.Atan2(strut.x, strut.y) * Mathf.Rad2Deg;
 
 			localwheelpos = RotatePointAroundPivot(wheelLocalPosition, hinge, rotaxis * alpha * Mathf.Rad2Deg);
 			localwheelpos.y = (displacement_fraction - 1) * suspensionTravel;
