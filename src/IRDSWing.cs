@@ -41,9 +41,9 @@ public class IRDSWing : MonoBehaviour
 			Vector3 localVelocity = parentRigidbody.transform.InverseTransformDirection (parentRigidbody.velocity);
 
 			//Compute magnitudes
-			var velocityMagnitude1 = parentRigidbody.velocity.sqrMagnitude;
-			float dragMagnitude = 0.5f * area * airDensity * dragCoefficient * velocityMagnitude1;
-			float liftMagnitude = angle * 0.5f * area * airDensity * liftCoefficient * velocityMagnitude1;
+			var sqrSpeed = parentRigidbody.velocity.sqrMagnitude;
+			float dragMagnitude = 0.5f * area * airDensity * dragCoefficient * sqrSpeed;
+			float liftMagnitude = angle * 0.5f * area * airDensity * liftCoefficient * sqrSpeed;
 
 			//Apply forces
 			if (!parentRigidbody.isKinematic) {
