@@ -1794,15 +1794,15 @@ public class IRDSWheel : MonoBehaviour
 			var alpha = CurrentSlipAngle * Mathf.Rad2Deg;
 			var gamma = calcCamberAngle;
 
-			var mF = fz * fz;
+			var fzSquared = fz * fz;
 
 			float B = cCoefficients[0];
-			float C = (cCoefficients[1] * mF + cCoefficients[2] * fz) * Grip;
-			float D = (cCoefficients[7] * mF + cCoefficients[8] * fz + cCoefficients[9]) * (1 - cCoefficients[10] * Mathf.Abs(gamma));
-			float E = (cCoefficients[3] * mF + cCoefficients[4] * fz) * (1 - cCoefficients[6] * Mathf.Abs(gamma)) * Mathf.Exp(-cCoefficients[5] * fz) / (B * C);
+			float C = (cCoefficients[1] * fzSquared + cCoefficients[2] * fz) * Grip;
+			float D = (cCoefficients[7] * fzSquared + cCoefficients[8] * fz + cCoefficients[9]) * (1 - cCoefficients[10] * Mathf.Abs(gamma));
+			float E = (cCoefficients[3] * fzSquared + cCoefficients[4] * fz) * (1 - cCoefficients[6] * Mathf.Abs(gamma)) * Mathf.Exp(-cCoefficients[5] * fz) / (B * C);
 
 			float Gky_gamma0 = cCoefficients[11] * gamma + cCoefficients[12] * fz + cCoefficients[13];
-			float Gamma = (cCoefficients[14] * mF + cCoefficients[15] * fz) * gamma + cCoefficients[16] * fz + cCoefficients[17];
+			float Gamma = (cCoefficients[14] * fzSquared + cCoefficients[15] * fz) * gamma + cCoefficients[16] * fz + cCoefficients[17];
 
 			var temp = C * Mathf.Sin(B * PseudoAtan(E * (1 - D) * (alpha + Gky_gamma0) + D * PseudoAtan(E * (alpha + Gky_gamma0)))) + Gamma;
 
