@@ -722,15 +722,15 @@ public class IRDSWheel : MonoBehaviour
 
 		float resultantSlip = Mathf.Sqrt((slipRatioClamped * slipRatioClamped) + (slipAngleClamped * slipAngleClamped));
 
-		float resultantSlip1 = Mathf.Clamp(resultantSlip, 0.0f, slipRatioClamp);
-		float resultantSlip2 = Mathf.Clamp(resultantSlip, 0.0f, slipAngleClamp);
+		float resultantSlipRatio = Mathf.Clamp(resultantSlip, 0.0f, slipRatioClamp);
+		float resultantSlipAngle = Mathf.Clamp(resultantSlip, 0.0f, slipAngleClamp);
 
 		if (resultantSlip > float.Epsilon)
 		{
 			//Pacejka magic formula to get the longitudinal and lateral forces (f stands for force):
 			Vector2 fPacejka = new Vector2(
-				slipAngleClamped / resultantSlip2 * multiplierFY * CalcLateralForceUnit(Fz, resultantSlip2),
-				slipRatioClamped / resultantSlip1 * multiplierFX * CalcLongitudinalForceUnit(Fz, resultantSlip1));
+				slipAngleClamped / resultantSlipAngle * multiplierFY * CalcLateralForceUnit(Fz, resultantSlipAngle),
+				slipRatioClamped / resultantSlipRatio * multiplierFX * CalcLongitudinalForceUnit(Fz, resultantSlipRatio));
 
 			Vector3 dir = -localVelocity.normalized;
 
@@ -764,15 +764,15 @@ public class IRDSWheel : MonoBehaviour
 	{
 		slipR = new float[100];
 		slipA = new float[100];
-		var newton = maxForce / 100;
-		var newtonAdder = 0.0f;
+		var loadStep = maxForce / 100;
+		var load = 0.0f;
 
 		for (var i = 0; i < 100; i++)
 		{
-			newtonAdder += newton;
-			Vector2 calculations = CalcMaxLongitudinalLateralSlips(newtonAdder);
-			slipR[i] = calculations.y;
-			slipA[i] = calculations.x;
+			load += loadStep;
+			Vector2 maxSlips = CalcMaxLongitudinalLateralSlips(load);
+			slipR[i] = maxSlips.y;
+			slipA[i] = maxSlips.x;
 		}
 	}
 
@@ -806,7 +806,7 @@ public class IRDSWheel : MonoBehaviour
 		//HINGE RADIUS
 		float hinge_radius;
 		//UP HINGE POINT
-		Vector3 hinge_anchor1;
+		Vector3 hinge_pivot;
 
 		//LOCAL ROTATION TO ROTATE WHEEL
 		public Vector3 GetWheelPosition(float displacement_fraction, float suspensionTravel)
@@ -814,19 +814,18 @@ public class IRDSWheel : MonoBehaviour
 
 			var point = hinge_arm + Vector3.up * displacement_fraction * suspensionTravel;
 			point = point.normalized * hinge_radius;
-			var final_point = hinge_anchor1 + point;
-			return final_point;
+			return hinge_pivot + point;
 		}
 
 		//INIT FUNCTION
 		public void Init(Vector3 localPos)
 		{
-			hinge_anchor1 = hinge_anchor;
-			hinge_arm = wheel_hub - hinge_anchor1;
+			hinge_pivot = hinge_anchor;
+			hinge_arm = wheel_hub - hinge_pivot;
 
 			hinge_radius = hinge_arm.magnitude;
 
-			hinge_anchor1 += localPos - wheel_hub;
+			hinge_pivot += localPos - wheel_hub;
 		}
 	}
 
@@ -870,8 +869,8 @@ public class IRDSWheel : MonoBehaviour
 
 			rotaxis = Vector3.Cross(-hinge_end, end_top).normalized;
 
-			var axys = top - tempEnd;
-			float angle = Mathf.Atan2(axys.x, axys.y) * Mathf.Rad2Deg;
+			var strut = top - tempEnd;
+			float angle = Mathf.Atan2(strut.x, strut.y) * Mathf.Rad2Deg;
 
 			localwheelpos = RotatePointAroundPivot(wheelLocalPosition, hinge, rotaxis * alpha * Mathf.Rad2Deg);
 			localwheelpos.y = (displacement_fraction - 1) * suspensionTravel;
@@ -1231,9 +1230,9 @@ public class IRDSWheel : MonoBehaviour
 	}
 
 	//ROAD FORCE
-	Vector3 RoadForce(Vector3 pos1, float radius)
+	Vector3 RoadForce(Vector3 worldPosition, float radius)
 	{
-		WheelVelocity = rigidbody.GetPointVelocity(pos1);
+		WheelVelocity = rigidbody.GetPointVelocity(worldPosition);
 		var velPointMagnitud = WheelVelocity.magnitude;
 		var inertia_ = Inertia + ExtraInertia;
 
@@ -1253,9 +1252,7 @@ public class IRDSWheel : MonoBehaviour
 					   (handBrakeTorque * HandBrakeFactor) + //HAND BRAKE
 					   frictionTorque;
 
-		var torql = frTorque * Time.deltaTime;
-
-		var angAccel = torql / inertia_;
+		var angAccel = frTorque * Time.deltaTime / inertia_;
 
 		if (isLeft && MaxSteeringAngle != 0.0f)
 		{
@@ -1307,9 +1304,9 @@ public class IRDSWheel : MonoBehaviour
 
 		var drive = false;
 
-		bool zeroIn = (BrakeFactor == 0 || BrakeFrictionTorque == 0) && (HandBrakeFactor == 0 || HandBrakeFrictionTorque == 0);
+		bool noBraking = (BrakeFactor == 0 || BrakeFrictionTorque == 0) && (HandBrakeFactor == 0 || HandBrakeFrictionTorque == 0);
 
-		if (m_carCtrl.inputTorque == 0 && velPointMagnitud < 11 && zeroIn || (!isPoweredWheel && zeroIn))
+		if (m_carCtrl.inputTorque == 0 && velPointMagnitud < 11 && noBraking || (!isPoweredWheel && noBraking))
 		{
 			drive = true;
 			AngularVelocity = (AngularVelocity + localVel.z / radius) / 2.0f;
@@ -1329,8 +1326,7 @@ public class IRDSWheel : MonoBehaviour
 
 		if (velPointMagnitud < 1.0f && m_carCtrl.inputTorque == 0.0f)
 		{
-			var ratio1 = velPointMagnitud / 5.0f;
-			localVelocity *= ratio1;
+			localVelocity *= velPointMagnitud / 5.0f;
 		}
 		//CALCULATE SLIP RATIO
 		var lastSlipRatio = CurrentSlipRatio;
@@ -1456,12 +1452,11 @@ public class IRDSWheel : MonoBehaviour
 
 			}
 
-			float rf = roadForce.x * torqueDist;
-			float dt = roadForce.x * (torqueDist + tempWheelRadius);
-			var tr = dt - rf;
-			var velPM = rigidbody.velocity;
-			var velPointMagnitud1 = velPM.sqrMagnitude;
-			if (velPointMagnitud1 > 0.2f ||
+			float hubTorque = roadForce.x * torqueDist;
+			float contactTorque = roadForce.x * (torqueDist + tempWheelRadius);
+			var rollTorque = contactTorque - hubTorque;
+			var bodySpeedSqr = rigidbody.velocity.sqrMagnitude;
+			if (bodySpeedSqr > 0.2f ||
 				m_carCtrl.inputTorque != 0.0f &&
 				(m_carCtrl.GetDrivetrain() == null ||
 				m_carCtrl.GetDrivetrain().driveLine != IRDSDrivetrain.DriveLine.TRANSMISSION) ||
@@ -1469,7 +1464,7 @@ public class IRDSWheel : MonoBehaviour
 			{
 				rigidbody.AddForceAtPosition(finalWorldForce, wheelT.position);
 				rigidbody.AddTorque(transform.right * -roadForce.z * Radius * wheelieMultiplier);
-				rigidbody.AddTorque(wheelT.forward * tr);
+				rigidbody.AddTorque(wheelT.forward * rollTorque);
 			}
 			else
 			{
@@ -1507,20 +1502,20 @@ public class IRDSWheel : MonoBehaviour
 
 			}
 
-			if (velPointMagnitud1 <= 0.2f)
+			if (bodySpeedSqr <= 0.2f)
 			{
 				float slopeAngle = Vector3.Angle(normalVec, Vector3.up) * Mathf.Deg2Rad;
-				float stan = Mathf.Tan(slopeAngle);
-				var mas = rigidbody.mass * MassFraction * -Physics.gravity.y;
+				float slopeTan = Mathf.Tan(slopeAngle);
+				var wheelWeight = rigidbody.mass * MassFraction * -Physics.gravity.y;
 
 
 				var vector_x1 = normalVec;
 				var vector_y1 = Vector3.Cross(normalVec, Vector3.up);
 				var vector_z1 = Vector3.Cross(vector_x1, vector_y1.normalized);
 
-				var up = -vector_z1.normalized.normalized * Mathf.Sin(slopeAngle) * mas;
+				var up = -vector_z1.normalized.normalized * Mathf.Sin(slopeAngle) * wheelWeight;
 
-				if (velPointMagnitud1 > 3 || HandBrakeFactor == 0 || BrakeFactor == 0 || MaterialSlipOffset != 0)
+				if (bodySpeedSqr > 3 || HandBrakeFactor == 0 || BrakeFactor == 0 || MaterialSlipOffset != 0)
 				{
 					Vector3 localUp = wheelT.InverseTransformDirection(up);
 
@@ -1529,7 +1524,7 @@ public class IRDSWheel : MonoBehaviour
 					up = wheelT.TransformDirection(localUp);
 				}
 
-				if (staticFrictionCoefficient > stan)
+				if (staticFrictionCoefficient > slopeTan)
 				{
 					rigidbody.AddForceAtPosition(up, transform.position);
 				}
@@ -1799,15 +1794,15 @@ public class IRDSWheel : MonoBehaviour
 			var alpha = CurrentSlipAngle * Mathf.Rad2Deg;
 			var gamma = calcCamberAngle;
 
-			var mF = fz * fz;
+			var fzSquared = fz * fz;
 
 			float B = cCoefficients[0];
-			float C = (cCoefficients[1] * mF + cCoefficients[2] * fz) * Grip;
-			float D = (cCoefficients[7] * mF + cCoefficients[8] * fz + cCoefficients[9]) * (1 - cCoefficients[10] * Mathf.Abs(gamma));
-			float E = (cCoefficients[3] * mF + cCoefficients[4] * fz) * (1 - cCoefficients[6] * Mathf.Abs(gamma)) * Mathf.Exp(-cCoefficients[5] * fz) / (B * C);
+			float C = (cCoefficients[1] * fzSquared + cCoefficients[2] * fz) * Grip;
+			float D = (cCoefficients[7] * fzSquared + cCoefficients[8] * fz + cCoefficients[9]) * (1 - cCoefficients[10] * Mathf.Abs(gamma));
+			float E = (cCoefficients[3] * fzSquared + cCoefficients[4] * fz) * (1 - cCoefficients[6] * Mathf.Abs(gamma)) * Mathf.Exp(-cCoefficients[5] * fz) / (B * C);
 
 			float Gky_gamma0 = cCoefficients[11] * gamma + cCoefficients[12] * fz + cCoefficients[13];
-			float Gamma = (cCoefficients[14] * mF + cCoefficients[15] * fz) * gamma + cCoefficients[16] * fz + cCoefficients[17];
+			float Gamma = (cCoefficients[14] * fzSquared + cCoefficients[15] * fz) * gamma + cCoefficients[16] * fz + cCoefficients[17];
 
 			var temp = C * Mathf.Sin(B * PseudoAtan(E * (1 - D) * (alpha + Gky_gamma0) + D * PseudoAtan(E * (alpha + Gky_gamma0)))) + Gamma;
 
@@ -1837,67 +1832,66 @@ public class IRDSWheel : MonoBehaviour
 
 
 	//CALCULATE MAX SLIPS
-	Vector2 CalcMaxLongitudinalLateralSlips(float Fn1)
+	Vector2 CalcMaxLongitudinalLateralSlips(float Fz)
 	{
-		var tmpFz = Fn1;
-		var maxLat = 0.0f;
-		Vector2 val1 = Vector2.zero;
+		var peakForce = 0.0f;
+		Vector2 maxSlips = Vector2.zero;
 
 		var sA = 0.001f;
 
-		float sARange;
+		float lateralForce;
 		while (sA < Mathf.PI / 2)
 		{
-			sARange = CalcLateralForce(tmpFz, sA, CurrentCamberAngle);
-			if (maxLat < sARange)
+			lateralForce = CalcLateralForce(Fz, sA, CurrentCamberAngle);
+			if (peakForce < lateralForce)
 			{
-				maxLat = sARange;
+				peakForce = lateralForce;
 			}
-			else if (maxLat > 0)
+			else if (peakForce > 0)
 			{
-				val1.x = sA - 0.001f;
+				maxSlips.x = sA - 0.001f;
 				break;
 			}
 			sA += 0.001f;
 		}
-		maxLat = 0.0f;
+		peakForce = 0.0f;
 		var sR = 0.001f;
 		while (true)
 		{
-			var sRratio = CalcLongitudinalForce(tmpFz, sR);
-			if (maxLat < sRratio)
+			var longitudinalForce = CalcLongitudinalForce(Fz, sR);
+			if (peakForce < longitudinalForce)
 			{
-				maxLat = sRratio;
+				peakForce = longitudinalForce;
 			}
 			else
 			{
-				val1.y = sR - 0.001f;
+				maxSlips.y = sR - 0.001f;
 				break;
 			}
 			sR += 0.001f;
 		}
-		return val1;
+		return maxSlips;
 	}
 
 
 	void UpdateMaxSlips()
 	{
-		int intAxis = (int)(normalForce * slipA.Length / maxForce);
+		int loadIndex = (int)(normalForce * slipA.Length / maxForce);
 
-		if (intAxis == 0)
+		if (loadIndex == 0)
 		{
 			MaxSlipRatio = slipR[0];
 			MaxSlipAngle = slipA[0];
 		}
-		else if (intAxis > slipA.Length - 2)
+		else if (loadIndex > slipA.Length - 2)
 		{
 			MaxSlipRatio = slipR[slipA.Length - 1];
 			MaxSlipAngle = slipA[slipA.Length - 1];
 		}
 		else
 		{
-			MaxSlipRatio = Mathf.Lerp(slipR[intAxis], slipR[intAxis + 1], (normalForce - (intAxis * maxForce / slipA.Length)) / (((intAxis + 1) * maxForce / slipA.Length) - (intAxis * maxForce / slipA.Length)));
-			MaxSlipAngle = Mathf.Lerp(slipA[intAxis], slipA[intAxis + 1], (normalForce - (intAxis * maxForce / slipA.Length)) / (((intAxis + 1) * maxForce / slipA.Length) - (intAxis * maxForce / slipA.Length)));
+			MaxSlipRatio = Mathf.Lerp(slipR[loadIndex], slipR[loadIndex + 1], (normalForce - (loadIndex * maxForce / slipA.Length)) / (((loadIndex + 1) * maxForce / slipA.Length) - (loadIndex * maxForce / slipA.Length)));
+			MaxSlipAngle = Mathf.Lerp(slipA[loadIndex], slipA[loadIndex + 1], (normalForce - (loadIndex * maxForce / slipA.Length)) / (((loadIndex + 1) * maxForce / slipA.Length) - (loadIndex * maxForce / slipA.Length)));
 		}
 
 		maxSlipLower = MaxSlipRatio;
