@@ -517,8 +517,7 @@ public class IRDSStatistics : MonoBehaviour
     {
         this.CarCamera.HintText.enabled = true;
 
-        float ellapsedTime = this.getEllapsedTime(IRDSStatistics.countdownStartTime);
-        int sec = Mathf.RoundToInt(ellapsedTime) % 60;
+        int sec = Mathf.RoundToInt(this.getEllapsedTime(IRDSStatistics.countdownStartTime)) % 60;
         if (this.reverseCountDown)
         {
             this.CarCamera.HintText.text = (1 + this.startCounterTime - sec).ToString();
@@ -1285,7 +1284,7 @@ public class IRDSStatistics : MonoBehaviour
 
     public void EditorUpdate(Vector2 sceneScreen)
     {
-        this.screenScale = (float)sceneScreen.x / 1500f;
+        this.screenScale = sceneScreen.x / 1500f;
         this.screenWidth = sceneScreen.x;
         this.screenHeight = sceneScreen.y;
         this.minimapX = sceneScreen.x - MinimapWidth * screenScale;
