@@ -412,23 +412,23 @@ public class IRDSStatistics : MonoBehaviour
 
         for (int i = 0; i < newTextures.Length; i++)
         {
-            bool check = IRDSStatistics.GetCurrentCar() && IRDSStatistics.GetCurrentCar().GetEndRace();
-            if (newTextures[i].useForFinalStandings && check != false && newTextures[i].guiTexture.enabled == false)
+            bool currentCarEnded = IRDSStatistics.GetCurrentCar() && IRDSStatistics.GetCurrentCar().GetEndRace();
+            if (newTextures[i].useForFinalStandings && currentCarEnded != false && newTextures[i].guiTexture.enabled == false)
             {
                 newTextures[i].guiTexture.enabled = true;
             }
-            else if (newTextures[i].useForFinalStandings && !check && newTextures[i].guiTexture.enabled == true)
+            else if (newTextures[i].useForFinalStandings && !currentCarEnded && newTextures[i].guiTexture.enabled == true)
             {
                 newTextures[i].guiTexture.enabled = false;
             }
 
-            if (newTextures[i].useForInGameStandings && !check && newTextures[i].guiTexture.enabled == false)
+            if (newTextures[i].useForInGameStandings && !currentCarEnded && newTextures[i].guiTexture.enabled == false)
             {
                 newTextures[i].guiTexture.enabled = true;
             }
             else if (newTextures[i].useForInGameStandings)
             {
-                if (check)
+                if (currentCarEnded)
                 {
                     if (newTextures[i].guiTexture.enabled == true)
                     {
@@ -449,10 +449,10 @@ public class IRDSStatistics : MonoBehaviour
 
         for (int i = 0; i < newLabels.Length; i++)
         {
-            bool check = IRDSStatistics.GetCurrentCar();
+            bool hasCurrentCar = IRDSStatistics.GetCurrentCar();
 
 
-            if (this.manager.raceModes == IRDSManager.RaceModes.LastManStanding && newLabels[i].displayLastManTimer && check != false && this.manager.lastManStandingIsByTime)
+            if (this.manager.raceModes == IRDSManager.RaceModes.LastManStanding && newLabels[i].displayLastManTimer && hasCurrentCar != false && this.manager.lastManStandingIsByTime)
             {
                 newLabels[i].guitext.enabled = true;
                 timeFormat(IRDSStatistics.GetCurrentCar().lastManStandingTimeLeft, out formattedTime);
@@ -464,7 +464,7 @@ public class IRDSStatistics : MonoBehaviour
                 newLabels[i].guitext.enabled = false;
             }
 
-            if (this.manager.raceModes == IRDSManager.RaceModes.CheckPoints && newLabels[i].displayCheckPointTimer && check != false && this.manager.checkPointStartTime != -1)
+            if (this.manager.raceModes == IRDSManager.RaceModes.CheckPoints && newLabels[i].displayCheckPointTimer && hasCurrentCar != false && this.manager.checkPointStartTime != -1)
             {
                 newLabels[i].guitext.enabled = true;
                 timeFormat(IRDSStatistics.GetCurrentCar().checkPointTimeLeft, out formattedTime);
@@ -477,7 +477,7 @@ public class IRDSStatistics : MonoBehaviour
             }
 
 
-            if (newLabels[i].displayOnWrangway && check != false && GetCurrentCar().wrongWay)
+            if (newLabels[i].displayOnWrangway && hasCurrentCar != false && GetCurrentCar().wrongWay)
             {
                 newLabels[i].guitext.enabled = true;
                 continue;
@@ -488,7 +488,7 @@ public class IRDSStatistics : MonoBehaviour
             }
 
             if (this.manager.raceModes == IRDSManager.RaceModes.SpeedTrap && newLabels[i].displaySpeedTrap
-                && check != false)
+                && hasCurrentCar != false)
             {
                 newLabels[i].guitext.enabled = true;
 
@@ -816,7 +816,7 @@ public class IRDSStatistics : MonoBehaviour
 
     private void drawPlayersStats()
     {
-        int num3 = 0;
+        int lineOffset = 0;
         for (int j = 0; j < drivers.Count; j++)
         {
             if (drivers[j] == null)
@@ -865,8 +865,8 @@ public class IRDSStatistics : MonoBehaviour
                     x = this.GetMapPos(drivers[j].transform.position.x, MinimapWidth * screenScale, terrainSize.x) - mapIconsOffset.x * screenScale;
                     y = this.GetMapPos(drivers[j].transform.position.z, MinimapHeight * screenScale, terrainSize.y) - mapIconsOffset.y * screenScale;
                 }
-                float x2 = x - halfIconSize * screenScale + minimapX * MinimapLeftScale;
-                float y2 = y - halfIconSize * screenScale + minimapY * (MinimapTopScale * ((stickTogether[6]) ? screenScale * 1000f / minimapY : 1f));
+                float iconX = x - halfIconSize * screenScale + minimapX * MinimapLeftScale;
+                float iconY = y - halfIconSize * screenScale + minimapY * (MinimapTopScale * ((stickTogether[6]) ? screenScale * 1000f / minimapY : 1f));
 
 
                 if (drivers[j].myIcon != null)
@@ -891,11 +891,11 @@ public class IRDSStatistics : MonoBehaviour
 
                 if (drivers[j] == IRDSStatistics.CurrentCar)
                 {
-                    driverObjects[j].GetComponent<GUITexture>().pixelInset = new Rect(x2, y2, currentCarIconSize * screenScale, currentCarIconSize * screenScale);
+                    driverObjects[j].GetComponent<GUITexture>().pixelInset = new Rect(iconX, iconY, currentCarIconSize * screenScale, currentCarIconSize * screenScale);
                 }
                 else
                 {
-                    driverObjects[j].GetComponent<GUITexture>().pixelInset = new Rect(x2, y2, IconSize * screenScale, IconSize * screenScale);
+                    driverObjects[j].GetComponent<GUITexture>().pixelInset = new Rect(iconX, iconY, IconSize * screenScale, IconSize * screenScale);
                 }
             }
             if (IRDSStatistics.CurrentCar && IRDSStatistics.CurrentCar.GetEndRace() && this.enableEndRaceStandings)
@@ -928,7 +928,7 @@ public class IRDSStatistics : MonoBehaviour
                     driverObjects[j].GetComponent<GUIText>().material.color = statsEndColor;
                 }
 
-                driverObjects[j].GetComponent<GUIText>().pixelOffset = new Vector2(statsX * statsEndOffSetX * 0.5f, statsY * (statsEndOffSetY * ((this.stickTogether[5]) ? screenScale * 1000f / statsY : 1f)) + num3);
+                driverObjects[j].GetComponent<GUIText>().pixelOffset = new Vector2(statsX * statsEndOffSetX * 0.5f, statsY * (statsEndOffSetY * ((this.stickTogether[5]) ? screenScale * 1000f / statsY : 1f)) + lineOffset);
                 if (drivers[j].GetCarInputs().GetGoPits())
                 {
                     this.displayedText.Insert(0, ".  ");
@@ -964,7 +964,7 @@ public class IRDSStatistics : MonoBehaviour
 
                     driverObjects[j].GetComponent<GUIText>().text = this.displayedText.ToString();
                 }
-                num3 -= Mathf.FloorToInt(this.statsEndFontSize * screenScale) + this.statsEndLineSpace;
+                lineOffset -= Mathf.FloorToInt(this.statsEndFontSize * screenScale) + this.statsEndLineSpace;
             }
             else
             {
@@ -996,7 +996,7 @@ public class IRDSStatistics : MonoBehaviour
                         driverObjects[j].GetComponent<GUIText>().material.color = this.StatsColor;
                     }
 
-                    driverObjects[j].GetComponent<GUIText>().pixelOffset = new Vector2(statsX * StatsEndScaleX, statsY * (StatsEndScaleY * ((this.stickTogether[5]) ? screenScale * 1000f / statsY : 1f)) + num3);
+                    driverObjects[j].GetComponent<GUIText>().pixelOffset = new Vector2(statsX * StatsEndScaleX, statsY * (StatsEndScaleY * ((this.stickTogether[5]) ? screenScale * 1000f / statsY : 1f)) + lineOffset);
                     if (drivers[j].GetCarInputs().GetGoPits())
                     {
                         this.displayedText.Insert(0, ".  ");
@@ -1031,7 +1031,7 @@ public class IRDSStatistics : MonoBehaviour
 
                         driverObjects[j].GetComponent<GUIText>().text = this.displayedText.ToString();
                     }
-                    num3 -= Mathf.FloorToInt(StatsFontSize * screenScale) + this.statsLineSpace;
+                    lineOffset -= Mathf.FloorToInt(StatsFontSize * screenScale) + this.statsLineSpace;
                 }
 
             }
