@@ -1243,9 +1243,9 @@ public class IRDSStatistics : MonoBehaviour
         return Time.time;
     }
 
-    private float getEllapsedTime(float startTime1)
+    private float getEllapsedTime(float startTime)
     {
-        return Time.time - startTime1;
+        return Time.time - startTime;
     }
 
     private void searchMyPosition()
@@ -1262,24 +1262,24 @@ public class IRDSStatistics : MonoBehaviour
 
     private AudioSource CreateAudioSource(AudioClip clip, bool loop, float volume, bool play)
     {
-        GameObject obj1 = new GameObject("audio");
-        obj1.transform.parent = base.transform;
-        obj1.transform.localPosition = Vector3.zero;
-        obj1.transform.localRotation = Quaternion.identity;
-        obj1.AddComponent(typeof(AudioSource));
-        obj1.GetComponent<AudioSource>().clip = clip;
-        obj1.GetComponent<AudioSource>().loop = loop;
-        obj1.GetComponent<AudioSource>().volume = volume;
-        obj1.GetComponent<AudioSource>().maxDistance = 150000f;
+        GameObject audioObject = new GameObject("audio");
+        audioObject.transform.parent = base.transform;
+        audioObject.transform.localPosition = Vector3.zero;
+        audioObject.transform.localRotation = Quaternion.identity;
+        audioObject.AddComponent(typeof(AudioSource));
+        audioObject.GetComponent<AudioSource>().clip = clip;
+        audioObject.GetComponent<AudioSource>().loop = loop;
+        audioObject.GetComponent<AudioSource>().volume = volume;
+        audioObject.GetComponent<AudioSource>().maxDistance = 150000f;
         if (play)
         {
-            obj1.GetComponent<AudioSource>().Play();
+            audioObject.GetComponent<AudioSource>().Play();
         }
         else
         {
-            obj1.GetComponent<AudioSource>().Stop();
+            audioObject.GetComponent<AudioSource>().Stop();
         }
-        return obj1.GetComponent<AudioSource>();
+        return audioObject.GetComponent<AudioSource>();
     }
 
     public void EditorUpdate(Vector2 sceneScreen)
