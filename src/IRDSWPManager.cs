@@ -415,7 +415,7 @@ public class IRDSWPManager : MonoBehaviour {
             if (radius1 == null || radius1.Length != waypointsSerialized.Count)
                 radius1 = new float[waypointsSerialized.Count];
 
-            int minim = waypointsSerialized.Count >= allWaypointsHorizontal.Length - 1 ? waypointsSerialized.Count : allWaypointsHorizontal.Length - 1;
+            int longest = waypointsSerialized.Count >= allWaypointsHorizontal.Length - 1 ? waypointsSerialized.Count : allWaypointsHorizontal.Length - 1;
 
             bool isWaypointsNullorEmpty = waypointsSerialized != null && waypointsSerialized.Count > 1 && waypointsSerialized[0] != null ? false : true;
             Transform[] waypointsPits = new Transform[0];
@@ -428,13 +428,13 @@ public class IRDSWPManager : MonoBehaviour {
                     if (pitLine == null)
                         pitLine = GameObject.Find("PitLine_Track");
                     waypointsPits = pitLine.GetComponentsInChildren<Transform>();
-                    minim = minim >= waypointsPits.Length - 1 ? minim : waypointsPits.Length - 1;
+                    longest = longest >= waypointsPits.Length - 1 ? longest : waypointsPits.Length - 1;
                 }
             }
 
             if (editModeActive)
             {
-                for (i = 0; i < minim; i++)
+                for (i = 0; i < longest; i++)
                 {
                     Vector3 pos2 = Vector3.zero,
                     pos1 = Vector3.zero;
@@ -451,7 +451,7 @@ public class IRDSWPManager : MonoBehaviour {
                             pos3 = waypointsPits[i < waypointsPits.Length ? i : 0].position;
                     }
 
-                    if (!isWaypointsNullorEmpty && i > 1 && i < minim)
+                    if (!isWaypointsNullorEmpty && i > 1 && i < longest)
                     {
                         Vector3 pos4 = isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[i < waypointsSerialized.Count ? i : 0].position;
                         int waypIndex = i - 1 < waypointsSerialized.Count ? i - 1 : 0;
@@ -464,7 +464,7 @@ public class IRDSWPManager : MonoBehaviour {
                         Gizmos.DrawLine(pos5, pos4);
                     }
 
-                    if (i > 1 && i < minim)
+                    if (i > 1 && i < longest)
                     {
                         Vector3 prevPos2 = Vector3.zero, prevPos1 = Vector3.zero;
 
@@ -556,7 +556,7 @@ public class IRDSWPManager : MonoBehaviour {
                     Transform[] allWaypointsHorizontal = item.trackRightContainer.GetComponentsInChildren<Transform>();
                     Transform[] allWaypointsHorAdjust = item.trackLeftContainer.GetComponentsInChildren<Transform>();
 
-                    int minim = allWaypointsVertical.Length >= allWaypointsHorizontal.Length ? allWaypointsVertical.Length : allWaypointsHorizontal.Length;
+                    int longest = allWaypointsVertical.Length >= allWaypointsHorizontal.Length ? allWaypointsVertical.Length : allWaypointsHorizontal.Length;
 
                     bool isWaypointsVertical = allWaypointsVertical.Length > 1 && allWaypointsVertical != null && allWaypointsVertical[0] != null ? false : true;
                     bool isWaypointsHorizontal = allWaypointsHorizontal.Length > 1 && allWaypointsHorizontal != null && allWaypointsHorizontal[0] != null && allWaypointsHorAdjust.Length > 1 && allWaypointsHorAdjust != null && allWaypointsHorAdjust[0] != null ? false : true;
@@ -564,9 +564,9 @@ public class IRDSWPManager : MonoBehaviour {
                     if (editModeActive)
                     {
                         
-                        for (i = 0; i < minim; i++)
+                        for (i = 0; i < longest; i++)
                         {
-                            if (i > 1 && i < minim)
+                            if (i > 1 && i < longest)
                             {
                                 if (!isWaypointsVertical)
                                 {
@@ -652,7 +652,7 @@ public class IRDSWPManager : MonoBehaviour {
     public static int GetNearWaytpointTrackLimit(Transform waypoint, List<Transform> waypointTrackLimit, bool checkIfAreParallel)
     {
         float minDistMag = float.MaxValue;
-        float minDist = 0;
+        float distance = 0;
         int currIndex = 0;
 
         for (int i = 0; i < waypointTrackLimit.Count; i++)
@@ -662,10 +662,10 @@ public class IRDSWPManager : MonoBehaviour {
             if (!checkIfAreParallel)
                 angle = 1;
 
-            minDist = relativePoint.magnitude;
-            if (minDist < minDistMag && angle > 0.9f)
+            distance = relativePoint.magnitude;
+            if (distance < minDistMag && angle > 0.9f)
             {
-                minDistMag = minDist;
+                minDistMag = distance;
                 currIndex = i;
             }
         }
@@ -676,17 +676,17 @@ public class IRDSWPManager : MonoBehaviour {
     public static int GetNearWaytpointTrackLimit(Transform waypoint, List<IRDSMarker> waypointTrackLimit)
     {
         float minDistMag = float.MaxValue;
-        float minDist = 0;
+        float distance = 0;
         int currIndex = 0;
 
 
         for (int i = 0; i < waypointTrackLimit.Count; i++)
         {
             Vector3 relativePoint = waypoint.InverseTransformPoint(waypointTrackLimit[i].transform.position);
-            minDist = relativePoint.magnitude;
-            if (minDist < minDistMag)
+            distance = relativePoint.magnitude;
+            if (distance < minDistMag)
             {
-                minDistMag = minDist;
+                minDistMag = distance;
                 currIndex = i;
             }
         }
@@ -760,7 +760,7 @@ public class IRDSWPManager : MonoBehaviour {
         {
             j2 = 0;
         }
-        int oldRect = 0;
+        int steps = 0;
 
         if (segmentTypes[j2] == "DOWN")
         {
@@ -779,7 +779,7 @@ public class IRDSWPManager : MonoBehaviour {
 
                 if (i >= mainWaypoints.Count)
                     i = 0;
-                oldRect++;
+                steps++;
             }
 
             hillSegmentDistance[j1] = Vector2.Distance(new Vector2(mainWaypoints[j1].transform.position.z, mainWaypoints[j1].transform.position.y),
@@ -805,14 +805,14 @@ public class IRDSWPManager : MonoBehaviour {
         }
     }
 
-    private float[] GetRadius(List<Transform> Waypoints, int numsegment, float[] segmentDistance, float[] segmentDistanceC)
+    private float[] GetRadius(List<Transform> Waypoints, int numsegment, float[] segmentDistance, float[] chordDistance)
     {
-        float[] radius1 = new float[numsegment];
+        float[] radii = new float[numsegment];
 
         for (int e = 0; e < Waypoints.Count; e++)
         {
             float dist = segmentDistance[e];
-            float d = segmentDistanceC[e] / dist;
+            float d = chordDistance[e] / dist;
             float theta = 0;
 
             float[] theta2 = new float[7];
@@ -834,14 +834,14 @@ public class IRDSWPManager : MonoBehaviour {
 
             if (float.IsNaN(r1) && e > 0)
             {
-                radius1[e] = radius1[e - 1];
+                radii[e] = radii[e - 1];
             }
             else
             {
-                radius1[e] = dist / theta;
+                radii[e] = dist / theta;
             }
         }
-        radius1[0] = radius1[1];  //initialize value because code generate an error for 0
+        radii[0] = radii[1];  //initialize value because code generate an error for 0
 
         for (int e = 0; e < Waypoints.Count; e++)  //and now smoothen extreme values and we have the correct radius and quantazation segments for left and right
         {
@@ -852,15 +852,15 @@ public class IRDSWPManager : MonoBehaviour {
                 int p = e;
                 int ctd = 0;
                 int j2 = 0;
-                int j3 = 0;
+                int smallestIndex = 0;
                 float smallValue = float.MaxValue;
                 while ((Waypoints[e].tag == Waypoints[p].tag) && ctd < numsegment)
                 {
                     ctd++;
-                    if (radius1[p] < smallValue)   //if a value is smaller than the last, mark it
+                    if (radii[p] < smallValue)   //if a value is smaller than the last, mark it
                     {
-                        smallValue = radius1[p];
-                        j3 = p;
+                        smallValue = radii[p];
+                        smallestIndex = p;
                         j2++;
                     }
 
@@ -872,17 +872,17 @@ public class IRDSWPManager : MonoBehaviour {
                     }
                 }
 
-                if (j3 < e)
+                if (smallestIndex < e)
                 {
                     int j4 = 0;
                     for (int j = e; j < Waypoints.Count; j++)
                     {
-                        radius1[j] -= (radius1[j] - radius1[j3]) * 0.5f;
+                        radii[j] -= (radii[j] - radii[smallestIndex]) * 0.5f;
                         j4++;
                     }
-                    for (int j = 0; j < j3; j++)
+                    for (int j = 0; j < smallestIndex; j++)
                     {
-                        radius1[j] -= (radius1[j] - radius1[j3]) * 0.5f;
+                        radii[j] -= (radii[j] - radii[smallestIndex]) * 0.5f;
                         j4++;
                     }
                 }
@@ -890,9 +890,9 @@ public class IRDSWPManager : MonoBehaviour {
                 else
                 {
                     int j4 = 0;
-                    for (int j = e; j < j3; j++)
+                    for (int j = e; j < smallestIndex; j++)
                     {
-                        radius1[j] -= (radius1[j] - radius1[j3]) * 0.5f;
+                        radii[j] -= (radii[j] - radii[smallestIndex]) * 0.5f;
                         j4++;
                     }
                 }
@@ -901,19 +901,19 @@ public class IRDSWPManager : MonoBehaviour {
 
         }
 
-        return radius1;
+        return radii;
     }
 
-    private void GetRadiusHill(ref float[] radiusHill1, List<Transform> waypoints)
+    private void GetRadiusHill(ref float[] radiusHill, List<Transform> waypoints)
     {
-        radiusHill1 = new float[waypoints.Count];
+        radiusHill = new float[waypoints.Count];
         int e = 0;
         foreach (var item in waypoints)
         {
-            radiusHill1[e] = item.GetComponent<IRDSSpeedLimits>().HillRadius;
+            radiusHill[e] = item.GetComponent<IRDSSpeedLimits>().HillRadius;
             e++;
         }
-        radiusHill1[0] = radiusHill1[1];  //initialize value because code generate an error for 0
+        radiusHill[0] = radiusHill[1];  //initialize value because code generate an error for 0
     }
 
     private float GetForwardAngle(Transform waypointFirst, Transform waypointSecond)
