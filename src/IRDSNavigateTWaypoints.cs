@@ -295,9 +295,9 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 					if(IRDSWPManager.maxSpeedLimitStatic < IRDSWPManager.segmentTotalStatic)
 					{
 						
-						int wpNumberDistanceFToStartWPNumberToEnd = (iRDSManager.WaypointManager.waypointsSerialized.Count-1) - IRDSWPManager.segmentTotalStatic;
+						int wpNumberDistanceFromPitsToEnd = (iRDSManager.WaypointManager.waypointsSerialized.Count-1) - IRDSWPManager.segmentTotalStatic;
 						int wpNumberDistanceFromStartToPits = IRDSWPManager.maxSpeedLimitStatic;
-						float percentFromPitsToStart = (float)wpNumberDistanceFToStartWPNumberToEnd / (wpNumberDistanceFToStartWPNumberToEnd + wpNumberDistanceFromStartToPits);
+						float percentFromPitsToStart = (float)wpNumberDistanceFromPitsToEnd / (wpNumberDistanceFromPitsToEnd + wpNumberDistanceFromStartToPits);
 						
 						int pitsPositionPercentFromPitsToStart = Mathf.RoundToInt(IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart);
 						
@@ -308,11 +308,11 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 						}else
 						{
 							int spot = NextWaypoint - pitsPositionPercentFromPitsToStart;
-							int _posNumber = PreviousNextWaypoint - pitsPositionPercentFromPitsToStart;
+							int previousSpot = PreviousNextWaypoint - pitsPositionPercentFromPitsToStart;
 							
-							percentFromPitsToStart = (float)wpNumberDistanceFromStartToPits / (wpNumberDistanceFToStartWPNumberToEnd + wpNumberDistanceFromStartToPits);
+							percentFromPitsToStart = (float)wpNumberDistanceFromStartToPits / (wpNumberDistanceFromPitsToEnd + wpNumberDistanceFromStartToPits);
 							nextWaypointMod = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.maxSpeedLimitStatic, spot / (IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart)));
-							previousNextWaypointMod = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.maxSpeedLimitStatic, Mathf.Clamp(_posNumber, 0, IRDSWPManager.minSpeedLimitStatic-1) / (IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart)));
+							previousNextWaypointMod = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.maxSpeedLimitStatic, Mathf.Clamp(previousSpot, 0, IRDSWPManager.minSpeedLimitStatic-1) / (IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart)));
 							
 						}
 						
@@ -404,9 +404,9 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 						PreviousNextWaypoint = IRDSWPManager.maxSpeedLimitStatic;
 					}
 					
-					int wpNumberDistanceFToStartWPNumberToEnd = (waypoints.Count-1) - IRDSWPManager.segmentTotalStatic;
+					int wpNumberDistanceFromPitsToEnd = (waypoints.Count-1) - IRDSWPManager.segmentTotalStatic;
 					int wpNumberDistanceFromStartToPits = IRDSWPManager.maxSpeedLimitStatic;
-					float percentFromPitsToStart = (float)wpNumberDistanceFToStartWPNumberToEnd / (wpNumberDistanceFToStartWPNumberToEnd + wpNumberDistanceFromStartToPits);
+					float percentFromPitsToStart = (float)wpNumberDistanceFromPitsToEnd / (wpNumberDistanceFromPitsToEnd + wpNumberDistanceFromStartToPits);
 					
 					int pitsPositionPercentFromPitsToStart = Mathf.RoundToInt(IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart);
 					
@@ -760,13 +760,13 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 		
 		
 		int currentIndex = NextWaypoint;
-		int currentIndex2 = PreviousNextWaypoint;
+		int previousIndex = PreviousNextWaypoint;
 		float posZ = 0;
 		
 		if(currentTrack != 0)
 		{
 			currentIndex = Mathf.RoundToInt(Mathf.Lerp(iRDSManager.mainManager[currentTrack-1].mainTrackInitialWaypoint, iRDSManager.mainManager[currentTrack-1].mainTrackEndWaypoint, (float)NextWaypoint / iRDSManager.mainManager[currentTrack-1].numSegments));
-			currentIndex2 = Mathf.RoundToInt(Mathf.Lerp(iRDSManager.mainManager[currentTrack-1].mainTrackInitialWaypoint, iRDSManager.mainManager[currentTrack-1].mainTrackEndWaypoint, (float)PreviousNextWaypoint / iRDSManager.mainManager[currentTrack-1].numSegments));
+			previousIndex = Mathf.RoundToInt(Mathf.Lerp(iRDSManager.mainManager[currentTrack-1].mainTrackInitialWaypoint, iRDSManager.mainManager[currentTrack-1].mainTrackEndWaypoint, (float)PreviousNextWaypoint / iRDSManager.mainManager[currentTrack-1].numSegments));
 			
 			if(NextWaypoint == 0)
 			{
@@ -782,16 +782,16 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 		{
 			if(IRDSWPManager.maxSpeedLimitStatic < IRDSWPManager.segmentTotalStatic) 
 			{
-				int wpNumberDistanceFToStartWPNumberToEnd = (waypoints.Count-1) - IRDSWPManager.segmentTotalStatic;
+				int wpNumberDistanceFromPitsToEnd = (waypoints.Count-1) - IRDSWPManager.segmentTotalStatic;
 				int wpNumberDistanceFromStartToPits = IRDSWPManager.maxSpeedLimitStatic;
-				float percentFromPitsToStart = (float)wpNumberDistanceFToStartWPNumberToEnd / (wpNumberDistanceFToStartWPNumberToEnd + wpNumberDistanceFromStartToPits);
+				float percentFromPitsToStart = (float)wpNumberDistanceFromPitsToEnd / (wpNumberDistanceFromPitsToEnd + wpNumberDistanceFromStartToPits);
 				
 				int pitsPositionPercentFromPitsToStart = Mathf.RoundToInt(IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart);
 				
 				if(NextWaypoint < pitsPositionPercentFromPitsToStart)
 				{
 					currentIndex = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.segmentTotalStatic, (iRDSManager.WaypointManager.waypointsSerialized.Count-1), (float)NextWaypoint / (IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart)));
-					currentIndex2 = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.segmentTotalStatic, (iRDSManager.WaypointManager.waypointsSerialized.Count-1), (float)Mathf.Clamp(PreviousNextWaypoint, 0, IRDSWPManager.minSpeedLimitStatic-1) / (IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart)));
+					previousIndex = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.segmentTotalStatic, (iRDSManager.WaypointManager.waypointsSerialized.Count-1), (float)Mathf.Clamp(PreviousNextWaypoint, 0, IRDSWPManager.minSpeedLimitStatic-1) / (IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart)));
 					
 					if(NextWaypoint == 0)
 					{
@@ -800,12 +800,12 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 				}else
 				{
 					int spot = NextWaypoint - pitsPositionPercentFromPitsToStart;
-					int _posNumber = PreviousNextWaypoint - pitsPositionPercentFromPitsToStart;
+					int previousSpot = PreviousNextWaypoint - pitsPositionPercentFromPitsToStart;
 					
-					percentFromPitsToStart = (float)wpNumberDistanceFromStartToPits / (wpNumberDistanceFToStartWPNumberToEnd + wpNumberDistanceFromStartToPits);
+					percentFromPitsToStart = (float)wpNumberDistanceFromStartToPits / (wpNumberDistanceFromPitsToEnd + wpNumberDistanceFromStartToPits);
 					
 					currentIndex = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.maxSpeedLimitStatic, spot / (IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart)));
-					currentIndex2 = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.maxSpeedLimitStatic, Mathf.Clamp(_posNumber, 0, IRDSWPManager.minSpeedLimitStatic-1) / (IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart)));
+					previousIndex = Mathf.RoundToInt(Mathf.Lerp(0, IRDSWPManager.maxSpeedLimitStatic, Mathf.Clamp(previousSpot, 0, IRDSWPManager.minSpeedLimitStatic-1) / (IRDSWPManager.minSpeedLimitStatic*percentFromPitsToStart)));
 					
 					if(NextWaypoint == 0)
 					{
@@ -816,7 +816,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 			}else
 			{	
 				currentIndex = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.segmentTotalStatic, IRDSWPManager.maxSpeedLimitStatic, (float)PitWaypoint / IRDSWPManager.minSpeedLimitStatic));
-				currentIndex2 = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.segmentTotalStatic, IRDSWPManager.maxSpeedLimitStatic, (float)Mathf.Clamp(PitWaypoint, 0, IRDSWPManager.minSpeedLimitStatic-1) / IRDSWPManager.minSpeedLimitStatic));
+				previousIndex = Mathf.RoundToInt(Mathf.Lerp(IRDSWPManager.segmentTotalStatic, IRDSWPManager.maxSpeedLimitStatic, (float)Mathf.Clamp(PitWaypoint, 0, IRDSWPManager.minSpeedLimitStatic-1) / IRDSWPManager.minSpeedLimitStatic));
 				
 				if(PitWaypoint == 0)
 				{
@@ -826,9 +826,9 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 			
 		}
 		
-		if(currentIndex2 < currentIndex)
+		if(previousIndex < currentIndex)
 		{
-			controllerAI.BA = -iRDSManager.WaypointManager.SegmentDistanceFromStart1[currentIndex] + ((iRDSManager.WaypointManager.SegmentDistanceFromStart1[currentIndex] - iRDSManager.WaypointManager.SegmentDistanceFromStart1[currentIndex2]) * ratio) + posZ;
+			controllerAI.BA = -iRDSManager.WaypointManager.SegmentDistanceFromStart1[currentIndex] + ((iRDSManager.WaypointManager.SegmentDistanceFromStart1[currentIndex] - iRDSManager.WaypointManager.SegmentDistanceFromStart1[previousIndex]) * ratio) + posZ;
 		}else
 		{
 			controllerAI.BA = -iRDSManager.WaypointManager.SegmentDistanceFromStart1[currentIndex] + posZ;
