@@ -552,14 +552,14 @@ public class IRDSWPManager : MonoBehaviour {
                     Gizmos.color = Color.red;
 
                     Transform[] allWaypoints = item.waypointContainer.GetComponentsInChildren<Transform>();                    
-                    Transform[] allWaypointsVertical = item.racingLine.GetComponentsInChildren<Transform>();
-                    Transform[] allWaypointsHorizontal = item.trackRightContainer.GetComponentsInChildren<Transform>();
-                    Transform[] allWaypointsHorAdjust = item.trackLeftContainer.GetComponentsInChildren<Transform>();
+                    Transform[] racingLinePoints = item.racingLine.GetComponentsInChildren<Transform>();
+                    Transform[] rightLimitPoints = item.trackRightContainer.GetComponentsInChildren<Transform>();
+                    Transform[] leftLimitPoints = item.trackLeftContainer.GetComponentsInChildren<Transform>();
 
-                    int longest = allWaypointsVertical.Length >= allWaypointsHorizontal.Length ? allWaypointsVertical.Length : allWaypointsHorizontal.Length;
+                    int longest = racingLinePoints.Length >= rightLimitPoints.Length ? racingLinePoints.Length : rightLimitPoints.Length;
 
-                    bool isWaypointsVertical = allWaypointsVertical.Length > 1 && allWaypointsVertical != null && allWaypointsVertical[0] != null ? false : true;
-                    bool isWaypointsHorizontal = allWaypointsHorizontal.Length > 1 && allWaypointsHorizontal != null && allWaypointsHorizontal[0] != null && allWaypointsHorAdjust.Length > 1 && allWaypointsHorAdjust != null && allWaypointsHorAdjust[0] != null ? false : true;
+                    bool racingLineEmpty = racingLinePoints.Length > 1 && racingLinePoints != null && racingLinePoints[0] != null ? false : true;
+                    bool trackLimitsEmpty = rightLimitPoints.Length > 1 && rightLimitPoints != null && rightLimitPoints[0] != null && leftLimitPoints.Length > 1 && leftLimitPoints != null && leftLimitPoints[0] != null ? false : true;
 
                     if (editModeActive)
                     {
@@ -568,19 +568,19 @@ public class IRDSWPManager : MonoBehaviour {
                         {
                             if (i > 1 && i < longest)
                             {
-                                if (!isWaypointsVertical)
+                                if (!racingLineEmpty)
                                 {
                                     Gizmos.color = item.redLineColor;
-                                    Vector3 pos3 = allWaypointsVertical[i < allWaypointsVertical.Length ? i : 0].position;
-                                    Vector3 prevPos = allWaypointsVertical[i - 1 < allWaypointsVertical.Length ? i - 1 : 0].position;
+                                    Vector3 pos3 = racingLinePoints[i < racingLinePoints.Length ? i : 0].position;
+                                    Vector3 prevPos = racingLinePoints[i - 1 < racingLinePoints.Length ? i - 1 : 0].position;
                                     Gizmos.DrawLine(prevPos, pos3);
                                 }
-                                if (!isWaypointsHorizontal)
+                                if (!trackLimitsEmpty)
                                 {
-                                    Vector3 prevPos1 = allWaypointsHorAdjust[i < allWaypointsHorAdjust.Length ? i : 0].position;
-                                    Vector3 pos1 = allWaypointsHorizontal[i < allWaypointsHorizontal.Length ? i : 0].position;
-                                    Vector3 prevPos = allWaypointsHorizontal[i - 1 < allWaypointsHorizontal.Length ? i - 1 : 0].position;
-                                    Vector3 pos2 = allWaypointsHorAdjust[i - 1 < allWaypointsHorAdjust.Length ? i - 1 : 0].position;
+                                    Vector3 prevPos1 = leftLimitPoints[i < leftLimitPoints.Length ? i : 0].position;
+                                    Vector3 pos1 = rightLimitPoints[i < rightLimitPoints.Length ? i : 0].position;
+                                    Vector3 prevPos = rightLimitPoints[i - 1 < rightLimitPoints.Length ? i - 1 : 0].position;
+                                    Vector3 pos2 = leftLimitPoints[i - 1 < leftLimitPoints.Length ? i - 1 : 0].position;
                                     Gizmos.color = item.trackLimitsColor;
                                     Gizmos.DrawLine(prevPos, pos1);
                                     Gizmos.DrawLine(pos2, prevPos1);
