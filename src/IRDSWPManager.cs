@@ -460,8 +460,7 @@ public class IRDSWPManager : MonoBehaviour {
                         float h = ((radiusHill1[waypIndex] != float.MaxValue && radiusHill1[waypIndex] < float.MaxValue) ? radiusHill1[waypIndex] : radius1[waypIndex]) / 300;
                         float w = 300f / ((radiusHill1[waypIndex] != float.MaxValue && radiusHill1[waypIndex] < float.MaxValue) ? radiusHill1[waypIndex] : radius1[waypIndex]);
                         Gizmos.color = new Color(w, h, 0f, 1f);
-                        Vector3 pos5 = waypointsSerialized[waypIndex].position;
-                        Gizmos.DrawLine(pos5, pos4);
+                        Gizmos.DrawLine(waypointsSerialized[waypIndex].position, pos4);
                     }
 
                     if (i > 1 && i < longest)
@@ -920,9 +919,7 @@ public class IRDSWPManager : MonoBehaviour {
 
     {
         Vector3 localTarget = waypointFirst.InverseTransformPoint(waypointSecond.position);
-        float openingAngle = Mathf.Atan2(localTarget.x, localTarget.z) * Mathf.Rad2Deg - 90;
-
-        return openingAngle;
+        return Mathf.Atan2(localTarget.x, localTarget.z) * Mathf.Rad2Deg - 90;
     }
 
 }
