@@ -415,7 +415,7 @@ public class IRDSWPManager : MonoBehaviour {
             if (radius1 == null || radius1.Length != waypointsSerialized.Count)
                 radius1 = new float[waypointsSerialized.Count];
 
-            int minim = waypointsSerialized.Count >= allWaypointsHorizontal.Length - 1 ? waypointsSerialized.Count : allWaypointsHorizontal.Length - 1;
+            int longest = waypointsSerialized.Count >= allWaypointsHorizontal.Length - 1 ? waypointsSerialized.Count : allWaypointsHorizontal.Length - 1;
 
             bool isWaypointsNullorEmpty = waypointsSerialized != null && waypointsSerialized.Count > 1 && waypointsSerialized[0] != null ? false : true;
             Transform[] waypointsPits = new Transform[0];
@@ -428,13 +428,13 @@ public class IRDSWPManager : MonoBehaviour {
                     if (pitLine == null)
                         pitLine = GameObject.Find("PitLine_Track");
                     waypointsPits = pitLine.GetComponentsInChildren<Transform>();
-                    minim = minim >= waypointsPits.Length - 1 ? minim : waypointsPits.Length - 1;
+                    longest = longest >= waypointsPits.Length - 1 ? longest : waypointsPits.Length - 1;
                 }
             }
 
             if (editModeActive)
             {
-                for (i = 0; i < minim; i++)
+                for (i = 0; i < longest; i++)
                 {
                     Vector3 pos2 = Vector3.zero,
                     pos1 = Vector3.zero;
@@ -451,7 +451,7 @@ public class IRDSWPManager : MonoBehaviour {
                             pos3 = waypointsPits[i < waypointsPits.Length ? i : 0].position;
                     }
 
-                    if (!isWaypointsNullorEmpty && i > 1 && i < minim)
+                    if (!isWaypointsNullorEmpty && i > 1 && i < longest)
                     {
                         Vector3 pos4 = isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[i < waypointsSerialized.Count ? i : 0].position;
                         int waypIndex = i - 1 < waypointsSerialized.Count ? i - 1 : 0;
@@ -460,11 +460,10 @@ public class IRDSWPManager : MonoBehaviour {
                         float h = ((radiusHill1[waypIndex] != float.MaxValue && radiusHill1[waypIndex] < float.MaxValue) ? radiusHill1[waypIndex] : radius1[waypIndex]) / 300;
                         float w = 300f / ((radiusHill1[waypIndex] != float.MaxValue && radiusHill1[waypIndex] < float.MaxValue) ? radiusHill1[waypIndex] : radius1[waypIndex]);
                         Gizmos.color = new Color(w, h, 0f, 1f);
-                        Vector3 pos5 = waypointsSerialized[waypIndex].position;
-                        Gizmos.DrawLine(pos5, pos4);
+                        Gizmos.DrawLine(waypointsSerialized[waypIndex].position, pos4);
                     }
 
-                    if (i > 1 && i < minim)
+                    if (i > 1 && i < longest)
                     {
                         Vector3 prevPos2 = Vector3.zero, prevPos1 = Vector3.zero;
 
@@ -552,35 +551,35 @@ public class IRDSWPManager : MonoBehaviour {
                     Gizmos.color = Color.red;
 
                     Transform[] allWaypoints = item.waypointContainer.GetComponentsInChildren<Transform>();                    
-                    Transform[] allWaypointsVertical = item.racingLine.GetComponentsInChildren<Transform>();
-                    Transform[] allWaypointsHorizontal = item.trackRightContainer.GetComponentsInChildren<Transform>();
-                    Transform[] allWaypointsHorAdjust = item.trackLeftContainer.GetComponentsInChildren<Transform>();
+                    Transform[] racingLinePoints = item.racingLine.GetComponentsInChildren<Transform>();
+                    Transform[] rightLimitPoints = item.trackRightContainer.GetComponentsInChildren<Transform>();
+                    Transform[] leftLimitPoints = item.trackLeftContainer.GetComponentsInChildren<Transform>();
 
-                    int minim = allWaypointsVertical.Length >= allWaypointsHorizontal.Length ? allWaypointsVertical.Length : allWaypointsHorizontal.Length;
+                    int longest = racingLinePoints.Length >= rightLimitPoints.Length ? racingLinePoints.Length : rightLimitPoints.Length;
 
-                    bool isWaypointsVertical = allWaypointsVertical.Length > 1 && allWaypointsVertical != null && allWaypointsVertical[0] != null ? false : true;
-                    bool isWaypointsHorizontal = allWaypointsHorizontal.Length > 1 && allWaypointsHorizontal != null && allWaypointsHorizontal[0] != null && allWaypointsHorAdjust.Length > 1 && allWaypointsHorAdjust != null && allWaypointsHorAdjust[0] != null ? false : true;
+                    bool racingLineEmpty = racingLinePoints.Length > 1 && racingLinePoints != null && racingLinePoints[0] != null ? false : true;
+                    bool trackLimitsEmpty = rightLimitPoints.Length > 1 && rightLimitPoints != null && rightLimitPoints[0] != null && leftLimitPoints.Length > 1 && leftLimitPoints != null && leftLimitPoints[0] != null ? false : true;
 
                     if (editModeActive)
                     {
                         
-                        for (i = 0; i < minim; i++)
+                        for (i = 0; i < longest; i++)
                         {
-                            if (i > 1 && i < minim)
+                            if (i > 1 && i < longest)
                             {
-                                if (!isWaypointsVertical)
+                                if (!racingLineEmpty)
                                 {
                                     Gizmos.color = item.redLineColor;
-                                    Vector3 pos3 = allWaypointsVertical[i < allWaypointsVertical.Length ? i : 0].position;
-                                    Vector3 prevPos = allWaypointsVertical[i - 1 < allWaypointsVertical.Length ? i - 1 : 0].position;
+                                    Vector3 pos3 = racingLinePoints[i < racingLinePoints.Length ? i : 0].position;
+                                    Vector3 prevPos = racingLinePoints[i - 1 < racingLinePoints.Length ? i - 1 : 0].position;
                                     Gizmos.DrawLine(prevPos, pos3);
                                 }
-                                if (!isWaypointsHorizontal)
+                                if (!trackLimitsEmpty)
                                 {
-                                    Vector3 prevPos1 = allWaypointsHorAdjust[i < allWaypointsHorAdjust.Length ? i : 0].position;
-                                    Vector3 pos1 = allWaypointsHorizontal[i < allWaypointsHorizontal.Length ? i : 0].position;
-                                    Vector3 prevPos = allWaypointsHorizontal[i - 1 < allWaypointsHorizontal.Length ? i - 1 : 0].position;
-                                    Vector3 pos2 = allWaypointsHorAdjust[i - 1 < allWaypointsHorAdjust.Length ? i - 1 : 0].position;
+                                    Vector3 prevPos1 = leftLimitPoints[i < leftLimitPoints.Length ? i : 0].position;
+                                    Vector3 pos1 = rightLimitPoints[i < rightLimitPoints.Length ? i : 0].position;
+                                    Vector3 prevPos = rightLimitPoints[i - 1 < rightLimitPoints.Length ? i - 1 : 0].position;
+                                    Vector3 pos2 = leftLimitPoints[i - 1 < leftLimitPoints.Length ? i - 1 : 0].position;
                                     Gizmos.color = item.trackLimitsColor;
                                     Gizmos.DrawLine(prevPos, pos1);
                                     Gizmos.DrawLine(pos2, prevPos1);
@@ -652,7 +651,7 @@ public class IRDSWPManager : MonoBehaviour {
     public static int GetNearWaytpointTrackLimit(Transform waypoint, List<Transform> waypointTrackLimit, bool checkIfAreParallel)
     {
         float minDistMag = float.MaxValue;
-        float minDist = 0;
+        float distance = 0;
         int currIndex = 0;
 
         for (int i = 0; i < waypointTrackLimit.Count; i++)
@@ -662,10 +661,10 @@ public class IRDSWPManager : MonoBehaviour {
             if (!checkIfAreParallel)
                 angle = 1;
 
-            minDist = relativePoint.magnitude;
-            if (minDist < minDistMag && angle > 0.9f)
+            distance = relativePoint.magnitude;
+            if (distance < minDistMag && angle > 0.9f)
             {
-                minDistMag = minDist;
+                minDistMag = distance;
                 currIndex = i;
             }
         }
@@ -676,17 +675,17 @@ public class IRDSWPManager : MonoBehaviour {
     public static int GetNearWaytpointTrackLimit(Transform waypoint, List<IRDSMarker> waypointTrackLimit)
     {
         float minDistMag = float.MaxValue;
-        float minDist = 0;
+        float distance = 0;
         int currIndex = 0;
 
 
         for (int i = 0; i < waypointTrackLimit.Count; i++)
         {
             Vector3 relativePoint = waypoint.InverseTransformPoint(waypointTrackLimit[i].transform.position);
-            minDist = relativePoint.magnitude;
-            if (minDist < minDistMag)
+            distance = relativePoint.magnitude;
+            if (distance < minDistMag)
             {
-                minDistMag = minDist;
+                minDistMag = distance;
                 currIndex = i;
             }
         }
@@ -760,7 +759,7 @@ public class IRDSWPManager : MonoBehaviour {
         {
             j2 = 0;
         }
-        int oldRect = 0;
+        int steps = 0;
 
         if (segmentTypes[j2] == "DOWN")
         {
@@ -779,7 +778,7 @@ public class IRDSWPManager : MonoBehaviour {
 
                 if (i >= mainWaypoints.Count)
                     i = 0;
-                oldRect++;
+                steps++;
             }
 
             hillSegmentDistance[j1] = Vector2.Distance(new Vector2(mainWaypoints[j1].transform.position.z, mainWaypoints[j1].transform.position.y),
@@ -805,14 +804,14 @@ public class IRDSWPManager : MonoBehaviour {
         }
     }
 
-    private float[] GetRadius(List<Transform> Waypoints, int numsegment, float[] segmentDistance, float[] segmentDistanceC)
+    private float[] GetRadius(List<Transform> Waypoints, int numsegment, float[] segmentDistance, float[] chordDistance)
     {
-        float[] radius1 = new float[numsegment];
+        float[] radii = new float[numsegment];
 
         for (int e = 0; e < Waypoints.Count; e++)
         {
             float dist = segmentDistance[e];
-            float d = segmentDistanceC[e] / dist;
+            float d = chordDistance[e] / dist;
             float theta = 0;
 
             float[] theta2 = new float[7];
@@ -834,14 +833,14 @@ public class IRDSWPManager : MonoBehaviour {
 
             if (float.IsNaN(r1) && e > 0)
             {
-                radius1[e] = radius1[e - 1];
+                radii[e] = radii[e - 1];
             }
             else
             {
-                radius1[e] = dist / theta;
+                radii[e] = dist / theta;
             }
         }
-        radius1[0] = radius1[1];  //initialize value because code generate an error for 0
+        radii[0] = radii[1];  //initialize value because code generate an error for 0
 
         for (int e = 0; e < Waypoints.Count; e++)  //and now smoothen extreme values and we have the correct radius and quantazation segments for left and right
         {
@@ -852,15 +851,15 @@ public class IRDSWPManager : MonoBehaviour {
                 int p = e;
                 int ctd = 0;
                 int j2 = 0;
-                int j3 = 0;
+                int smallestIndex = 0;
                 float smallValue = float.MaxValue;
                 while ((Waypoints[e].tag == Waypoints[p].tag) && ctd < numsegment)
                 {
                     ctd++;
-                    if (radius1[p] < smallValue)   //if a value is smaller than the last, mark it
+                    if (radii[p] < smallValue)   //if a value is smaller than the last, mark it
                     {
-                        smallValue = radius1[p];
-                        j3 = p;
+                        smallValue = radii[p];
+                        smallestIndex = p;
                         j2++;
                     }
 
@@ -872,17 +871,17 @@ public class IRDSWPManager : MonoBehaviour {
                     }
                 }
 
-                if (j3 < e)
+                if (smallestIndex < e)
                 {
                     int j4 = 0;
                     for (int j = e; j < Waypoints.Count; j++)
                     {
-                        radius1[j] -= (radius1[j] - radius1[j3]) * 0.5f;
+                        radii[j] -= (radii[j] - radii[smallestIndex]) * 0.5f;
                         j4++;
                     }
-                    for (int j = 0; j < j3; j++)
+                    for (int j = 0; j < smallestIndex; j++)
                     {
-                        radius1[j] -= (radius1[j] - radius1[j3]) * 0.5f;
+                        radii[j] -= (radii[j] - radii[smallestIndex]) * 0.5f;
                         j4++;
                     }
                 }
@@ -890,9 +889,9 @@ public class IRDSWPManager : MonoBehaviour {
                 else
                 {
                     int j4 = 0;
-                    for (int j = e; j < j3; j++)
+                    for (int j = e; j < smallestIndex; j++)
                     {
-                        radius1[j] -= (radius1[j] - radius1[j3]) * 0.5f;
+                        radii[j] -= (radii[j] - radii[smallestIndex]) * 0.5f;
                         j4++;
                     }
                 }
@@ -901,28 +900,26 @@ public class IRDSWPManager : MonoBehaviour {
 
         }
 
-        return radius1;
+        return radii;
     }
 
-    private void GetRadiusHill(ref float[] radiusHill1, List<Transform> waypoints)
+    private void GetRadiusHill(ref float[] radiusHill, List<Transform> waypoints)
     {
-        radiusHill1 = new float[waypoints.Count];
+        radiusHill = new float[waypoints.Count];
         int e = 0;
         foreach (var item in waypoints)
         {
-            radiusHill1[e] = item.GetComponent<IRDSSpeedLimits>().HillRadius;
+            radiusHill[e] = item.GetComponent<IRDSSpeedLimits>().HillRadius;
             e++;
         }
-        radiusHill1[0] = radiusHill1[1];  //initialize value because code generate an error for 0
+        radiusHill[0] = radiusHill[1];  //initialize value because code generate an error for 0
     }
 
     private float GetForwardAngle(Transform waypointFirst, Transform waypointSecond)
 
     {
         Vector3 localTarget = waypointFirst.InverseTransformPoint(waypointSecond.position);
-        float openingAngle = Mathf.Atan2(localTarget.x, localTarget.z) * Mathf.Rad2Deg - 90;
-
-        return openingAngle;
+        return Mathf.Atan2(localTarget.x, localTarget.z) * Mathf.Rad2Deg - 90;
     }
 
 }
