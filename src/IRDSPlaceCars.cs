@@ -2070,13 +2070,13 @@ public class IRDSPlaceCars : MonoBehaviour
 
         IRDSCarControllerAI[] tempAIArray = raceManager.OpponentsVar.ToArray();//get all the cari inside the array
 
-        bool hasCarAtTaht = false;
+        bool removedFromOpponents = false;
 
         foreach (IRDSCarControllerAI data in tempAIArray)//get all the race manager cars and remove the neighbor
         {
             if (car.GetInstanceID() != data.GetInstanceID())
             {
-                hasCarAtTaht |= data.opponentCars.Remove(car);
+                removedFromOpponents |= data.opponentCars.Remove(car);
                 data.UpdateOppQuantity();//update the racing line for the cars, so they know about the removed neighbors
             }
         }
@@ -2095,7 +2095,7 @@ public class IRDSPlaceCars : MonoBehaviour
             statistics.RemoveOpponent(car);//remove the opponent from the statistics
         }
 
-        if (hasCarAtTaht)//if the car has been removed
+        if (removedFromOpponents)//if the car has been removed
         {
             lastGridPosition -= 1;//remove a grid position from the last grid position registered
             pitNumber -= 1;//remove a pot slot from the ones used
@@ -2118,13 +2118,13 @@ public class IRDSPlaceCars : MonoBehaviour
 
         IRDSCarControllerAI[] tempAIArray = raceManager.OpponentsVar.ToArray();//get all the cari inside the array
 
-        bool hasCarAtTaht = false;
+        bool removedFromOpponents = false;
 
         foreach (IRDSCarControllerAI data in tempAIArray)//get all the race manager cars and remove the neighbor
         {
             if (car.GetInstanceID() != data.GetInstanceID())
             {
-                hasCarAtTaht |= data.opponentCars.Remove(car);
+                removedFromOpponents |= data.opponentCars.Remove(car);
                 data.UpdateOppQuantity();//update the racing line for the cars, so they know about the removed neighbors
             }
         }
@@ -2143,7 +2143,7 @@ public class IRDSPlaceCars : MonoBehaviour
             statistics.RemoveOpponent(car);//remove the opponent from the statistics
         }
 
-        if (hasCarAtTaht)//if the car has been removed
+        if (removedFromOpponents)//if the car has been removed
         {
             lastGridPosition -= 1;//remove a grid position from the last grid position registered
             pitNumber -= 1;//remove a pot slot from the ones used
