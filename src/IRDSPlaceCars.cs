@@ -982,7 +982,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 
     /*Get the grid positions of the players and the AI cars*/
-    private void GetOtherPlayersPositions(ref List<int> randomPos1, int numberOfPlayers, int maxCars, bool flag)//add the index for the other players
+    private void GetOtherPlayersPositions(ref List<int> carGridPositions, int numberOfPlayers, int maxCars, bool randomGrid)//add the index for the other players
     {
         int carsAIForRace = 0;
 
@@ -1010,10 +1010,10 @@ public class IRDSPlaceCars : MonoBehaviour
             maxPosNumberTemp -= myLevelLoadVariables.numberOfCops;
         }
 
-        if (flag == true)
+        if (randomGrid == true)
         {
             int j = 0;
-            bool[] pos1 = new bool[(maxPosNumberTemp)];
+            bool[] usedPositions = new bool[(maxPosNumberTemp)];
             int copsPositionsTemp = 0;
             if (spawnCopsAtRandomPosTemp)//positions for the copsS so that the AI car wont use it
             {
@@ -1032,7 +1032,7 @@ public class IRDSPlaceCars : MonoBehaviour
                 {
                     if (myLevelLoadVariables.randomGridAI == false && myLevelLoadVariables.assignCarsToAIDrivers)//if this is set up for AI cars
                     {
-                        pos1[myLevelLoadVariables.carsDrivers[copsPositionsTemp].gridPosNumber] = true;
+                        usedPositions[myLevelLoadVariables.carsDrivers[copsPositionsTemp].gridPosNumber] = true;
                         positionArray[i] = myLevelLoadVariables.carsDrivers[copsPositionsTemp].gridPosNumber;//get the position number
                         copsPositionsTemp += 1;
                     }
@@ -1040,10 +1040,10 @@ public class IRDSPlaceCars : MonoBehaviour
                     {
                         int random = UnityEngine.Random.Range(0, maxPosNumberTemp);
 
-                        if (!pos1[random])
+                        if (!usedPositions[random])
                         {
                             positionArray[i] = random;
-                            pos1[random] = true;
+                            usedPositions[random] = true;
                             copsPositionsTemp += 1;
                         }
                         else
@@ -1057,19 +1057,17 @@ public class IRDSPlaceCars : MonoBehaviour
             while (j < numberOfPlayersAdded)
             {
                 int random = UnityEngine.Random.Range(0, maxPosNumberTemp);
-                if (!pos1[random])
+                if (!usedPositions[random])
                 {
                     positionArray[j] = random;
-                    pos1[random] = true;
+                    usedPositions[random] = true;
                     j++;
                 }
             }
 
-            foreach (int randomPosval in positionArray)
+            foreach (int randomPos in positionArray)
             {
-                int randomPos = randomPosval;
-
-                randomPos1.Add(randomPos);
+                carGridPositions.Add(randomPos);
             }
         }
         else
@@ -1077,39 +1075,39 @@ public class IRDSPlaceCars : MonoBehaviour
             int j = 0;
             int aiIndex = 0;
 
-            bool[] pos1 = new bool[maxPosNumberTemp];
+            bool[] usedPositions = new bool[maxPosNumberTemp];
 
             if (myLevelLoadVariables.gridPosNumber >= maxPosNumberTemp)
             {
                 myLevelLoadVariables.gridPosNumber = 0;
             }
 
-            pos1[myLevelLoadVariables.gridPosNumber] = true;
-            randomPos1.Add(myLevelLoadVariables.gridPosNumber);
+            usedPositions[myLevelLoadVariables.gridPosNumber] = true;
+            carGridPositions.Add(myLevelLoadVariables.gridPosNumber);
 
             while (j < numberOfPlayers - 1)
             {
                 if (j < myLevelLoadVariables.otherPlayers.Length)
                 {
-                    randomPos1.Add(myLevelLoadVariables.otherPlayers[j].gridPosNumber);
-                    pos1[myLevelLoadVariables.otherPlayers[j].gridPosNumber] = true;
+                    carGridPositions.Add(myLevelLoadVariables.otherPlayers[j].gridPosNumber);
+                    usedPositions[myLevelLoadVariables.otherPlayers[j].gridPosNumber] = true;
                     j++;
                 }
                 else if (myLevelLoadVariables.randomGridAI || (aiIndex >= myLevelLoadVariables.carsDrivers.Count))
                 {
                     int random = UnityEngine.Random.Range(0, maxPosNumberTemp);
-                    if (!pos1[random])
+                    if (!usedPositions[random])
                     {
                         if (myLevelLoadVariables.activateCopMode && !myLevelLoadVariables.dontAddCops)
                         {
-                            pos1[random] = true;
+                            usedPositions[random] = true;
                         }
                         else if (j >= ((!spawnCopsAtRandomPosTemp) ? numberOfPlayersAdded : maxPosNumberTemp) - 1)
                         {
-                            pos1[random] = true;//mark the position as used
+                            usedPositions[random] = true;//mark the position as used
                         }
 
-                        randomPos1.Add(random);
+                        carGridPositions.Add(random);
                         j++;
                     }
                 }
@@ -1117,7 +1115,7 @@ public class IRDSPlaceCars : MonoBehaviour
                 {
                     if (aiIndex < myLevelLoadVariables.carsDrivers.Count)
                     {
-                        randomPos1.Add(myLevelLoadVariables.carsDrivers[aiIndex].gridPosNumber);
+                        carGridPositions.Add(myLevelLoadVariables.carsDrivers[aiIndex].gridPosNumber);
                     }
 
                     aiIndex++;//new position has been taken, aka, a car has been placed
