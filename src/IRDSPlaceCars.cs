@@ -201,29 +201,29 @@ public class IRDSPlaceCars : MonoBehaviour
             }
         }
 
-        List<UnityEngine.Object> allCarsObj2 = new List<UnityEngine.Object>();//list with the cars for AI on the grid
+        List<UnityEngine.Object> allAICarsObj = new List<UnityEngine.Object>();//list with the cars for AI on the grid
         if (!myLevelLoadVariables.preloadCarsEnabled)
         {
             for (int i = 0; i < rawCars.Length; i++)
             {
-                allCarsObj2.Add(rawCars[i]);
+                allAICarsObj.Add(rawCars[i]);
                 allCarsObj.Add(rawCars[i]);
             }
 
             if ((myLevelLoadVariables.carsFolders.Length != 0) || (myLevelLoadVariables.CarsForRace.Length != 0))//if the other cars folders has been array has something
             {
-                allCarsObj2.Clear();//clear the list (remove default cars)
+                allAICarsObj.Clear();//clear the list (remove default cars)
 
                 if (myLevelLoadVariables.carsFolders.Length != 0)//for each item on the array, add it to the list
                 {
-                    foreach (string tempArrayCopCarsFolders in myLevelLoadVariables.carsFolders)
+                    foreach (string tempArrayCarsFolders in myLevelLoadVariables.carsFolders)
                     {
-                        UnityEngine.Object[] tempRawCopCars = UnityEngine.Resources.LoadAll(tempArrayCopCarsFolders, typeof(UnityEngine.GameObject));
+                        UnityEngine.Object[] tempRawCars = UnityEngine.Resources.LoadAll(tempArrayCarsFolders, typeof(UnityEngine.GameObject));
 
-                        for (int i = 0; i < tempRawCopCars.Length; i++)
+                        for (int i = 0; i < tempRawCars.Length; i++)
                         {
-                            allCarsObj2.Add(tempRawCopCars[i]);
-                            allCarsObj.Add(tempRawCopCars[i]);
+                            allAICarsObj.Add(tempRawCars[i]);
+                            allCarsObj.Add(tempRawCars[i]);
                         }
                     }
                 }
@@ -232,7 +232,7 @@ public class IRDSPlaceCars : MonoBehaviour
                 {
                     for (int i = 0; i < myLevelLoadVariables.CarsForRace.Length; i++)
                     {
-                        allCarsObj2.Add(myLevelLoadVariables.CarsForRace[i]);
+                        allAICarsObj.Add(myLevelLoadVariables.CarsForRace[i]);
                         allCarsObj.Add(myLevelLoadVariables.CarsForRace[i]);
                     }
                 }
@@ -242,7 +242,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
         if (myLevelLoadVariables.instantiateCarsManually)
         {
-            allCarsObj2.Clear();
+            allAICarsObj.Clear();
             allCarsObj.Clear();
             allCopCarsObj.Clear();
         }
@@ -351,7 +351,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
                             if (myLevelLoadVariables.uniquePlayersCars)
                             {
-                                allCarsObj2.Remove(GetCar(myLevelLoadVariables.selectedCar, allCarsObj));//dont allow the AI to use the same car
+                                allAICarsObj.Remove(GetCar(myLevelLoadVariables.selectedCar, allCarsObj));//dont allow the AI to use the same car
                             }
                         }
                     }
@@ -374,7 +374,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
                             if (myLevelLoadVariables.uniquePlayersCars)
                             {
-                                allCarsObj2.Remove(GetCar(myLevelLoadVariables.otherPlayers[playerCounts - 1].selectedCar, allCarsObj));//dont allow the AI to use the same car
+                                allAICarsObj.Remove(GetCar(myLevelLoadVariables.otherPlayers[playerCounts - 1].selectedCar, allCarsObj));//dont allow the AI to use the same car
                             }
                         }
                     }
@@ -652,13 +652,13 @@ public class IRDSPlaceCars : MonoBehaviour
                 }
                 else
                 {
-                    int tempIndex = UnityEngine.Random.Range(0, allCarsObj2.Count);//random car index
-                    int tempIndex2 = UnityEngine.Random.Range(0, allCopCarsObj.Count);//random cop car index
+                    int randomCarIndex = UnityEngine.Random.Range(0, allAICarsObj.Count);//random car index
+                    int randomCopCarIndex = UnityEngine.Random.Range(0, allCopCarsObj.Count);//random cop car index
 
                     if (myLevelLoadVariables.preloadCarsEnabled)//random cars if preloaded
                     {
-                        tempIndex2 = UnityEngine.Random.Range(0, carsCopList.Count);
-                        tempIndex = UnityEngine.Random.Range(0, carsAIList.Count);
+                        randomCopCarIndex = UnityEngine.Random.Range(0, carsCopList.Count);
+                        randomCarIndex = UnityEngine.Random.Range(0, carsAIList.Count);
                     }
 
                     if (!myLevelLoadVariables.spawnCopsAtRandomPos || !(manager.copModeActive && copIndex < myLevelLoadVariables.numberOfCops))//if the cops are placed on the grid normaly, or this is a regular car
@@ -694,26 +694,26 @@ public class IRDSPlaceCars : MonoBehaviour
                             {
                                 if (myLevelLoadVariables.preloadCarsEnabled)//is theu are preloaded
                                 {
-                                    tempObj = Instantiate(Resources.Load(carsCopList[tempIndex2].Replace("\\", "/")), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//spawn it
+                                    tempObj = Instantiate(Resources.Load(carsCopList[randomCopCarIndex].Replace("\\", "/")), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//spawn it
                                 }
                                 else
                                 {
-                                    tempObj = Instantiate(allCopCarsObj[tempIndex2], gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//spawn it
+                                    tempObj = Instantiate(allCopCarsObj[randomCopCarIndex], gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//spawn it
                                 }
                             }
                         }
                         else//cops on random positions
                         {
-                            int idAI = copIndex * (raceLine.Length / (myLevelLoadVariables.numberOfCops * 2));//position on the racing line for the cop
+                            int raceLineIndex = copIndex * (raceLine.Length / (myLevelLoadVariables.numberOfCops * 2));//position on the racing line for the cop
                             if (myLevelLoadVariables.assignCarsToAIDrivers)
                             {
                                 if (myLevelLoadVariables.preloadCarsEnabled)//preloaded
                                 {
-                                    tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[indexAI].car, carsCopList), raceLine[idAI].position, raceLine[idAI].rotation) as GameObject;
+                                    tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[indexAI].car, carsCopList), raceLine[raceLineIndex].position, raceLine[raceLineIndex].rotation) as GameObject;
                                 }
                                 else
                                 {
-                                    tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[indexAI].car, allCopCarsObj), raceLine[idAI].position, raceLine[idAI].rotation) as GameObject;
+                                    tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[indexAI].car, allCopCarsObj), raceLine[raceLineIndex].position, raceLine[raceLineIndex].rotation) as GameObject;
                                 }
 
                                 indexAI++;
@@ -722,11 +722,11 @@ public class IRDSPlaceCars : MonoBehaviour
                             {
                                 if (myLevelLoadVariables.preloadCarsEnabled)
                                 {
-                                    tempObj = Instantiate(Resources.Load(carsCopList[tempIndex2].Replace("\\", "/")), raceLine[idAI].position, raceLine[idAI].rotation) as GameObject;//spawn it
+                                    tempObj = Instantiate(Resources.Load(carsCopList[randomCopCarIndex].Replace("\\", "/")), raceLine[raceLineIndex].position, raceLine[raceLineIndex].rotation) as GameObject;//spawn it
                                 }
                                 else
                                 {
-                                    tempObj = Instantiate(allCopCarsObj[tempIndex2], raceLine[idAI].position, raceLine[idAI].rotation) as GameObject;//spawn it
+                                    tempObj = Instantiate(allCopCarsObj[randomCopCarIndex], raceLine[raceLineIndex].position, raceLine[raceLineIndex].rotation) as GameObject;//spawn it
                                 }
                             }
                         }
@@ -754,29 +754,29 @@ public class IRDSPlaceCars : MonoBehaviour
                             }
                             else
                             {
-                                tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[myIndexNumber].car, allCarsObj2), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
+                                tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[myIndexNumber].car, allAICarsObj), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
                             }
                         }
                         else//not assigned
                         {
-                            if (allCarsObj2.Count > 0 || (myLevelLoadVariables.preloadCarsEnabled && carsAIList.Count > 0))//you cant place a car if there are not cars in Resources or in the preloaded list
+                            if (allAICarsObj.Count > 0 || (myLevelLoadVariables.preloadCarsEnabled && carsAIList.Count > 0))//you cant place a car if there are not cars in Resources or in the preloaded list
                             {
                                 if (myLevelLoadVariables.preloadCarsEnabled)//preloaded if enabled
                                 {
-                                    tempObj = Instantiate(Resources.Load(carsAIList[tempIndex].Replace("\\", "/")), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
+                                    tempObj = Instantiate(Resources.Load(carsAIList[randomCarIndex].Replace("\\", "/")), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
 
                                     if (myLevelLoadVariables.uniqueAICars)//if uique cars for AI
                                     {
-                                        carsAIList.Remove(carsAIList[tempIndex]);//dont allow to use the same car
+                                        carsAIList.Remove(carsAIList[randomCarIndex]);//dont allow to use the same car
                                     }
                                 }
                                 else
                                 {
-                                    tempObj = Instantiate(allCarsObj2[tempIndex], gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
+                                    tempObj = Instantiate(allAICarsObj[randomCarIndex], gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
 
                                     if (myLevelLoadVariables.uniqueAICars)//if uique cars for AI
                                     {
-                                        allCarsObj2.Remove(allCarsObj2[tempIndex]);//dont allow to use the same car
+                                        allAICarsObj.Remove(allAICarsObj[randomCarIndex]);//dont allow to use the same car
                                     }
                                 }
                             }
