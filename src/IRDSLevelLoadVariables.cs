@@ -49,12 +49,12 @@ public class IRDSLevelLoadVariables : MonoBehaviour
     public float lastManStandingCounterTime = 25f;
     void Awake()
     {
-        getDestroyed(destroy);
+        setDestroyOnLoad(destroy);
     }
 
-    private void getDestroyed(bool destroyOBJ)
+    private void setDestroyOnLoad(bool destroyOnLoad)
     {
-        if (!destroyOBJ)
+        if (!destroyOnLoad)
         {
             DontDestroyOnLoad(transform.gameObject);
         }

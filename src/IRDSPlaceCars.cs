@@ -1213,19 +1213,19 @@ public class IRDSPlaceCars : MonoBehaviour
     }
 
     /*Set the values for each car AI, this is so that every car has an different style of driving*/
-    private void loadAI(ref IRDSCarControllerAI AIDriver, string name, DriversSettings driverSettings)
+    private void loadAI(ref IRDSCarControllerAI AIDriver, string driverName, DriversSettings driverSettings)
     {
         DriversSettings[] tempDriverSettings = new DriversSettings[1];
         tempDriverSettings[0] = driverSettings;
 
-        loadAI(ref AIDriver, name, tempDriverSettings);
+        loadAI(ref AIDriver, driverName, tempDriverSettings);
     }
 
-    private void loadAI(ref IRDSCarControllerAI AIDriver, string name, DriversSettings[] driverSettings)
+    private void loadAI(ref IRDSCarControllerAI AIDriver, string driverName, DriversSettings[] driverSettings)
     {
         //ONLY THE NAME
 
-        AIDriver.driverName = name;
+        AIDriver.driverName = driverName;
 
         //RANDOM SELECTION
 
