@@ -132,9 +132,7 @@ public class IRDSPlaceCars : MonoBehaviour
                 //if it is Last man standing
                 if (myLevelLoadVariables.raceModes == IRDSManager.RaceModes.LastManStanding)
                 {
-                    bool dontAddCopsTemp = myLevelLoadVariables.activateCopMode && myLevelLoadVariables.dontAddCops;//temporally argument
-
-                    statistics.DefaultTotalLaps = (myLevelLoadVariables.numberOfAiCars - ((dontAddCopsTemp) ? myLevelLoadVariables.numberOfCops : 0)) + myLevelLoadVariables.otherPlayers.Length;//get one less position for the last place racer
+                    statistics.DefaultTotalLaps = (myLevelLoadVariables.numberOfAiCars - ((myLevelLoadVariables.activateCopMode && myLevelLoadVariables.dontAddCops) ? myLevelLoadVariables.numberOfCops : 0)) + myLevelLoadVariables.otherPlayers.Length;//get one less position for the last place racer
                 }
             }
             else//if it is sprint
@@ -1962,9 +1960,7 @@ public class IRDSPlaceCars : MonoBehaviour
             tempAI = tempObj.AddComponent<IRDSCarControllerAI>();//add it then
         }
 
-        IRDSWPManager tempManager = transform.root.GetComponentInChildren<IRDSWPManager>();//load the manager
-
-        tempManager.manager.OpponentsVar.Add(tempAI);//add the ai
+        transform.root.GetComponentInChildren<IRDSWPManager>().manager.OpponentsVar.Add(tempAI);//add the ai
 
         foreach (IRDSCarControllerAI data in tempAIArray)//reload the destination of the cars
         {
