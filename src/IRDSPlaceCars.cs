@@ -132,9 +132,7 @@ public class IRDSPlaceCars : MonoBehaviour
                 //if it is Last man standing
                 if (myLevelLoadVariables.raceModes == IRDSManager.RaceModes.LastManStanding)
                 {
-                    bool dontAddCopsTemp = myLevelLoadVariables.activateCopMode && myLevelLoadVariables.dontAddCops;//temporally argument
-
-                    statistics.DefaultTotalLaps = (myLevelLoadVariables.numberOfAiCars - ((dontAddCopsTemp) ? myLevelLoadVariables.numberOfCops : 0)) + myLevelLoadVariables.otherPlayers.Length;//get one less position for the last place racer
+                    statistics.DefaultTotalLaps = (myLevelLoadVariables.numberOfAiCars - ((myLevelLoadVariables.activateCopMode && myLevelLoadVariables.dontAddCops) ? myLevelLoadVariables.numberOfCops : 0)) + myLevelLoadVariables.otherPlayers.Length;//get one less position for the last place racer
                 }
             }
             else//if it is sprint
@@ -201,29 +199,29 @@ public class IRDSPlaceCars : MonoBehaviour
             }
         }
 
-        List<UnityEngine.Object> allCarsObj2 = new List<UnityEngine.Object>();//list with the cars for AI on the grid
+        List<UnityEngine.Object> allAICarsObj = new List<UnityEngine.Object>();//list with the cars for AI on the grid
         if (!myLevelLoadVariables.preloadCarsEnabled)
         {
             for (int i = 0; i < rawCars.Length; i++)
             {
-                allCarsObj2.Add(rawCars[i]);
+                allAICarsObj.Add(rawCars[i]);
                 allCarsObj.Add(rawCars[i]);
             }
 
             if ((myLevelLoadVariables.carsFolders.Length != 0) || (myLevelLoadVariables.CarsForRace.Length != 0))//if the other cars folders has been array has something
             {
-                allCarsObj2.Clear();//clear the list (remove default cars)
+                allAICarsObj.Clear();//clear the list (remove default cars)
 
                 if (myLevelLoadVariables.carsFolders.Length != 0)//for each item on the array, add it to the list
                 {
-                    foreach (string tempArrayCopCarsFolders in myLevelLoadVariables.carsFolders)
+                    foreach (string tempArrayCarsFolders in myLevelLoadVariables.carsFolders)
                     {
-                        UnityEngine.Object[] tempRawCopCars = UnityEngine.Resources.LoadAll(tempArrayCopCarsFolders, typeof(UnityEngine.GameObject));
+                        UnityEngine.Object[] tempRawCars = UnityEngine.Resources.LoadAll(tempArrayCarsFolders, typeof(UnityEngine.GameObject));
 
-                        for (int i = 0; i < tempRawCopCars.Length; i++)
+                        for (int i = 0; i < tempRawCars.Length; i++)
                         {
-                            allCarsObj2.Add(tempRawCopCars[i]);
-                            allCarsObj.Add(tempRawCopCars[i]);
+                            allAICarsObj.Add(tempRawCars[i]);
+                            allCarsObj.Add(tempRawCars[i]);
                         }
                     }
                 }
@@ -232,7 +230,7 @@ public class IRDSPlaceCars : MonoBehaviour
                 {
                     for (int i = 0; i < myLevelLoadVariables.CarsForRace.Length; i++)
                     {
-                        allCarsObj2.Add(myLevelLoadVariables.CarsForRace[i]);
+                        allAICarsObj.Add(myLevelLoadVariables.CarsForRace[i]);
                         allCarsObj.Add(myLevelLoadVariables.CarsForRace[i]);
                     }
                 }
@@ -242,7 +240,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
         if (myLevelLoadVariables.instantiateCarsManually)
         {
-            allCarsObj2.Clear();
+            allAICarsObj.Clear();
             allCarsObj.Clear();
             allCopCarsObj.Clear();
         }
@@ -351,7 +349,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
                             if (myLevelLoadVariables.uniquePlayersCars)
                             {
-                                allCarsObj2.Remove(GetCar(myLevelLoadVariables.selectedCar, allCarsObj));//dont allow the AI to use the same car
+                                allAICarsObj.Remove(GetCar(myLevelLoadVariables.selectedCar, allCarsObj));//dont allow the AI to use the same car
                             }
                         }
                     }
@@ -374,7 +372,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
                             if (myLevelLoadVariables.uniquePlayersCars)
                             {
-                                allCarsObj2.Remove(GetCar(myLevelLoadVariables.otherPlayers[playerCounts - 1].selectedCar, allCarsObj));//dont allow the AI to use the same car
+                                allAICarsObj.Remove(GetCar(myLevelLoadVariables.otherPlayers[playerCounts - 1].selectedCar, allCarsObj));//dont allow the AI to use the same car
                             }
                         }
                     }
@@ -652,13 +650,13 @@ public class IRDSPlaceCars : MonoBehaviour
                 }
                 else
                 {
-                    int tempIndex = UnityEngine.Random.Range(0, allCarsObj2.Count);//random car index
-                    int tempIndex2 = UnityEngine.Random.Range(0, allCopCarsObj.Count);//random cop car index
+                    int randomCarIndex = UnityEngine.Random.Range(0, allAICarsObj.Count);//random car index
+                    int randomCopCarIndex = UnityEngine.Random.Range(0, allCopCarsObj.Count);//random cop car index
 
                     if (myLevelLoadVariables.preloadCarsEnabled)//random cars if preloaded
                     {
-                        tempIndex2 = UnityEngine.Random.Range(0, carsCopList.Count);
-                        tempIndex = UnityEngine.Random.Range(0, carsAIList.Count);
+                        randomCopCarIndex = UnityEngine.Random.Range(0, carsCopList.Count);
+                        randomCarIndex = UnityEngine.Random.Range(0, carsAIList.Count);
                     }
 
                     if (!myLevelLoadVariables.spawnCopsAtRandomPos || !(manager.copModeActive && copIndex < myLevelLoadVariables.numberOfCops))//if the cops are placed on the grid normaly, or this is a regular car
@@ -694,26 +692,26 @@ public class IRDSPlaceCars : MonoBehaviour
                             {
                                 if (myLevelLoadVariables.preloadCarsEnabled)//is theu are preloaded
                                 {
-                                    tempObj = Instantiate(Resources.Load(carsCopList[tempIndex2].Replace("\\", "/")), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//spawn it
+                                    tempObj = Instantiate(Resources.Load(carsCopList[randomCopCarIndex].Replace("\\", "/")), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//spawn it
                                 }
                                 else
                                 {
-                                    tempObj = Instantiate(allCopCarsObj[tempIndex2], gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//spawn it
+                                    tempObj = Instantiate(allCopCarsObj[randomCopCarIndex], gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//spawn it
                                 }
                             }
                         }
                         else//cops on random positions
                         {
-                            int idAI = copIndex * (raceLine.Length / (myLevelLoadVariables.numberOfCops * 2));//position on the racing line for the cop
+                            int raceLineIndex = copIndex * (raceLine.Length / (myLevelLoadVariables.numberOfCops * 2));//position on the racing line for the cop
                             if (myLevelLoadVariables.assignCarsToAIDrivers)
                             {
                                 if (myLevelLoadVariables.preloadCarsEnabled)//preloaded
                                 {
-                                    tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[indexAI].car, carsCopList), raceLine[idAI].position, raceLine[idAI].rotation) as GameObject;
+                                    tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[indexAI].car, carsCopList), raceLine[raceLineIndex].position, raceLine[raceLineIndex].rotation) as GameObject;
                                 }
                                 else
                                 {
-                                    tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[indexAI].car, allCopCarsObj), raceLine[idAI].position, raceLine[idAI].rotation) as GameObject;
+                                    tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[indexAI].car, allCopCarsObj), raceLine[raceLineIndex].position, raceLine[raceLineIndex].rotation) as GameObject;
                                 }
 
                                 indexAI++;
@@ -722,11 +720,11 @@ public class IRDSPlaceCars : MonoBehaviour
                             {
                                 if (myLevelLoadVariables.preloadCarsEnabled)
                                 {
-                                    tempObj = Instantiate(Resources.Load(carsCopList[tempIndex2].Replace("\\", "/")), raceLine[idAI].position, raceLine[idAI].rotation) as GameObject;//spawn it
+                                    tempObj = Instantiate(Resources.Load(carsCopList[randomCopCarIndex].Replace("\\", "/")), raceLine[raceLineIndex].position, raceLine[raceLineIndex].rotation) as GameObject;//spawn it
                                 }
                                 else
                                 {
-                                    tempObj = Instantiate(allCopCarsObj[tempIndex2], raceLine[idAI].position, raceLine[idAI].rotation) as GameObject;//spawn it
+                                    tempObj = Instantiate(allCopCarsObj[randomCopCarIndex], raceLine[raceLineIndex].position, raceLine[raceLineIndex].rotation) as GameObject;//spawn it
                                 }
                             }
                         }
@@ -754,29 +752,29 @@ public class IRDSPlaceCars : MonoBehaviour
                             }
                             else
                             {
-                                tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[myIndexNumber].car, allCarsObj2), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
+                                tempObj = Instantiate(GetCar(myLevelLoadVariables.carsDrivers[myIndexNumber].car, allAICarsObj), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
                             }
                         }
                         else//not assigned
                         {
-                            if (allCarsObj2.Count > 0 || (myLevelLoadVariables.preloadCarsEnabled && carsAIList.Count > 0))//you cant place a car if there are not cars in Resources or in the preloaded list
+                            if (allAICarsObj.Count > 0 || (myLevelLoadVariables.preloadCarsEnabled && carsAIList.Count > 0))//you cant place a car if there are not cars in Resources or in the preloaded list
                             {
                                 if (myLevelLoadVariables.preloadCarsEnabled)//preloaded if enabled
                                 {
-                                    tempObj = Instantiate(Resources.Load(carsAIList[tempIndex].Replace("\\", "/")), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
+                                    tempObj = Instantiate(Resources.Load(carsAIList[randomCarIndex].Replace("\\", "/")), gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
 
                                     if (myLevelLoadVariables.uniqueAICars)//if uique cars for AI
                                     {
-                                        carsAIList.Remove(carsAIList[tempIndex]);//dont allow to use the same car
+                                        carsAIList.Remove(carsAIList[randomCarIndex]);//dont allow to use the same car
                                     }
                                 }
                                 else
                                 {
-                                    tempObj = Instantiate(allCarsObj2[tempIndex], gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
+                                    tempObj = Instantiate(allAICarsObj[randomCarIndex], gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].position, gridPositions[randomGridList[myLevelLoadVariables.otherPlayers.Length + 1 + myIndexNumber] + 1].rotation) as GameObject;//instantiate it
 
                                     if (myLevelLoadVariables.uniqueAICars)//if uique cars for AI
                                     {
-                                        allCarsObj2.Remove(allCarsObj2[tempIndex]);//dont allow to use the same car
+                                        allAICarsObj.Remove(allAICarsObj[randomCarIndex]);//dont allow to use the same car
                                     }
                                 }
                             }
@@ -982,7 +980,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 
     /*Get the grid positions of the players and the AI cars*/
-    private void GetOtherPlayersPositions(ref List<int> randomPos1, int numberOfPlayers, int maxCars, bool flag)//add the index for the other players
+    private void GetOtherPlayersPositions(ref List<int> carGridPositions, int numberOfPlayers, int maxCars, bool randomGrid)//add the index for the other players
     {
         int carsAIForRace = 0;
 
@@ -1010,10 +1008,10 @@ public class IRDSPlaceCars : MonoBehaviour
             maxPosNumberTemp -= myLevelLoadVariables.numberOfCops;
         }
 
-        if (flag == true)
+        if (randomGrid == true)
         {
             int j = 0;
-            bool[] pos1 = new bool[(maxPosNumberTemp)];
+            bool[] usedPositions = new bool[(maxPosNumberTemp)];
             int copsPositionsTemp = 0;
             if (spawnCopsAtRandomPosTemp)//positions for the copsS so that the AI car wont use it
             {
@@ -1032,7 +1030,7 @@ public class IRDSPlaceCars : MonoBehaviour
                 {
                     if (myLevelLoadVariables.randomGridAI == false && myLevelLoadVariables.assignCarsToAIDrivers)//if this is set up for AI cars
                     {
-                        pos1[myLevelLoadVariables.carsDrivers[copsPositionsTemp].gridPosNumber] = true;
+                        usedPositions[myLevelLoadVariables.carsDrivers[copsPositionsTemp].gridPosNumber] = true;
                         positionArray[i] = myLevelLoadVariables.carsDrivers[copsPositionsTemp].gridPosNumber;//get the position number
                         copsPositionsTemp += 1;
                     }
@@ -1040,10 +1038,10 @@ public class IRDSPlaceCars : MonoBehaviour
                     {
                         int random = UnityEngine.Random.Range(0, maxPosNumberTemp);
 
-                        if (!pos1[random])
+                        if (!usedPositions[random])
                         {
                             positionArray[i] = random;
-                            pos1[random] = true;
+                            usedPositions[random] = true;
                             copsPositionsTemp += 1;
                         }
                         else
@@ -1057,19 +1055,17 @@ public class IRDSPlaceCars : MonoBehaviour
             while (j < numberOfPlayersAdded)
             {
                 int random = UnityEngine.Random.Range(0, maxPosNumberTemp);
-                if (!pos1[random])
+                if (!usedPositions[random])
                 {
                     positionArray[j] = random;
-                    pos1[random] = true;
+                    usedPositions[random] = true;
                     j++;
                 }
             }
 
-            foreach (int randomPosval in positionArray)
+            foreach (int randomPos in positionArray)
             {
-                int randomPos = randomPosval;
-
-                randomPos1.Add(randomPos);
+                carGridPositions.Add(randomPos);
             }
         }
         else
@@ -1077,39 +1073,39 @@ public class IRDSPlaceCars : MonoBehaviour
             int j = 0;
             int aiIndex = 0;
 
-            bool[] pos1 = new bool[maxPosNumberTemp];
+            bool[] usedPositions = new bool[maxPosNumberTemp];
 
             if (myLevelLoadVariables.gridPosNumber >= maxPosNumberTemp)
             {
                 myLevelLoadVariables.gridPosNumber = 0;
             }
 
-            pos1[myLevelLoadVariables.gridPosNumber] = true;
-            randomPos1.Add(myLevelLoadVariables.gridPosNumber);
+            usedPositions[myLevelLoadVariables.gridPosNumber] = true;
+            carGridPositions.Add(myLevelLoadVariables.gridPosNumber);
 
             while (j < numberOfPlayers - 1)
             {
                 if (j < myLevelLoadVariables.otherPlayers.Length)
                 {
-                    randomPos1.Add(myLevelLoadVariables.otherPlayers[j].gridPosNumber);
-                    pos1[myLevelLoadVariables.otherPlayers[j].gridPosNumber] = true;
+                    carGridPositions.Add(myLevelLoadVariables.otherPlayers[j].gridPosNumber);
+                    usedPositions[myLevelLoadVariables.otherPlayers[j].gridPosNumber] = true;
                     j++;
                 }
                 else if (myLevelLoadVariables.randomGridAI || (aiIndex >= myLevelLoadVariables.carsDrivers.Count))
                 {
                     int random = UnityEngine.Random.Range(0, maxPosNumberTemp);
-                    if (!pos1[random])
+                    if (!usedPositions[random])
                     {
                         if (myLevelLoadVariables.activateCopMode && !myLevelLoadVariables.dontAddCops)
                         {
-                            pos1[random] = true;
+                            usedPositions[random] = true;
                         }
                         else if (j >= ((!spawnCopsAtRandomPosTemp) ? numberOfPlayersAdded : maxPosNumberTemp) - 1)
                         {
-                            pos1[random] = true;//mark the position as used
+                            usedPositions[random] = true;//mark the position as used
                         }
 
-                        randomPos1.Add(random);
+                        carGridPositions.Add(random);
                         j++;
                     }
                 }
@@ -1117,7 +1113,7 @@ public class IRDSPlaceCars : MonoBehaviour
                 {
                     if (aiIndex < myLevelLoadVariables.carsDrivers.Count)
                     {
-                        randomPos1.Add(myLevelLoadVariables.carsDrivers[aiIndex].gridPosNumber);
+                        carGridPositions.Add(myLevelLoadVariables.carsDrivers[aiIndex].gridPosNumber);
                     }
 
                     aiIndex++;//new position has been taken, aka, a car has been placed
@@ -1215,19 +1211,19 @@ public class IRDSPlaceCars : MonoBehaviour
     }
 
     /*Set the values for each car AI, this is so that every car has an different style of driving*/
-    private void loadAI(ref IRDSCarControllerAI AIDriver, string name, DriversSettings driverSettings)
+    private void loadAI(ref IRDSCarControllerAI AIDriver, string driverName, DriversSettings driverSettings)
     {
         DriversSettings[] tempDriverSettings = new DriversSettings[1];
         tempDriverSettings[0] = driverSettings;
 
-        loadAI(ref AIDriver, name, tempDriverSettings);
+        loadAI(ref AIDriver, driverName, tempDriverSettings);
     }
 
-    private void loadAI(ref IRDSCarControllerAI AIDriver, string name, DriversSettings[] driverSettings)
+    private void loadAI(ref IRDSCarControllerAI AIDriver, string driverName, DriversSettings[] driverSettings)
     {
         //ONLY THE NAME
 
-        AIDriver.driverName = name;
+        AIDriver.driverName = driverName;
 
         //RANDOM SELECTION
 
@@ -1964,9 +1960,7 @@ public class IRDSPlaceCars : MonoBehaviour
             tempAI = tempObj.AddComponent<IRDSCarControllerAI>();//add it then
         }
 
-        IRDSWPManager tempManager = transform.root.GetComponentInChildren<IRDSWPManager>();//load the manager
-
-        tempManager.manager.OpponentsVar.Add(tempAI);//add the ai
+        transform.root.GetComponentInChildren<IRDSWPManager>().manager.OpponentsVar.Add(tempAI);//add the ai
 
         foreach (IRDSCarControllerAI data in tempAIArray)//reload the destination of the cars
         {
@@ -2070,13 +2064,13 @@ public class IRDSPlaceCars : MonoBehaviour
 
         IRDSCarControllerAI[] tempAIArray = raceManager.OpponentsVar.ToArray();//get all the cari inside the array
 
-        bool hasCarAtTaht = false;
+        bool removedFromOpponents = false;
 
         foreach (IRDSCarControllerAI data in tempAIArray)//get all the race manager cars and remove the neighbor
         {
             if (car.GetInstanceID() != data.GetInstanceID())
             {
-                hasCarAtTaht |= data.opponentCars.Remove(car);
+                removedFromOpponents |= data.opponentCars.Remove(car);
                 data.UpdateOppQuantity();//update the racing line for the cars, so they know about the removed neighbors
             }
         }
@@ -2095,7 +2089,7 @@ public class IRDSPlaceCars : MonoBehaviour
             statistics.RemoveOpponent(car);//remove the opponent from the statistics
         }
 
-        if (hasCarAtTaht)//if the car has been removed
+        if (removedFromOpponents)//if the car has been removed
         {
             lastGridPosition -= 1;//remove a grid position from the last grid position registered
             pitNumber -= 1;//remove a pot slot from the ones used
@@ -2118,13 +2112,13 @@ public class IRDSPlaceCars : MonoBehaviour
 
         IRDSCarControllerAI[] tempAIArray = raceManager.OpponentsVar.ToArray();//get all the cari inside the array
 
-        bool hasCarAtTaht = false;
+        bool removedFromOpponents = false;
 
         foreach (IRDSCarControllerAI data in tempAIArray)//get all the race manager cars and remove the neighbor
         {
             if (car.GetInstanceID() != data.GetInstanceID())
             {
-                hasCarAtTaht |= data.opponentCars.Remove(car);
+                removedFromOpponents |= data.opponentCars.Remove(car);
                 data.UpdateOppQuantity();//update the racing line for the cars, so they know about the removed neighbors
             }
         }
@@ -2143,7 +2137,7 @@ public class IRDSPlaceCars : MonoBehaviour
             statistics.RemoveOpponent(car);//remove the opponent from the statistics
         }
 
-        if (hasCarAtTaht)//if the car has been removed
+        if (removedFromOpponents)//if the car has been removed
         {
             lastGridPosition -= 1;//remove a grid position from the last grid position registered
             pitNumber -= 1;//remove a pot slot from the ones used
