@@ -24,97 +24,81 @@ public class IRDSPlayerControls : MonoBehaviour
 
 		private float nitro;
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Brake()
 		{
 			return brake;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Brake(float value)
 		{
 			brake = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Throttle()
 		{
 			return throttle;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Throttle(float value)
 		{
 			throttle = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float ThrottleAxis()
 		{
 			return throttleAxis;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void ThrottleAxis(float value)
 		{
 			throttleAxis = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float BrakeAxis()
 		{
 			return brakeAxis;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void BrakeAxis(float value)
 		{
 			brakeAxis = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Clutch()
 		{
 			return clutch;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Clutch(float value)
 		{
 			clutch = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Steer()
 		{
 			return steer;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Steer(float value)
 		{
 			steer = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Handbrake()
 		{
 			return handbrake;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Handbrake(float value)
 		{
 			handbrake = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Nitro()
 		{
 			return nitro;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Nitro(float value)
 		{
 			nitro = value;
