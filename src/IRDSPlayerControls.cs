@@ -1037,7 +1037,7 @@ public class IRDSPlayerControls : MonoBehaviour
 			float magnitude = body.velocity.magnitude;
 			Vector3 normalized = body.velocity * 1f / magnitude;
 			float slipAngle = 0f - Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
-			float slipSteer = slipAngle / (carInput.maxSteerAngle * ((float)Math.PI / 180f));
+			float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 			if (magnitude < 1f)
 			{
 				slipSteer = 0f;
@@ -1291,7 +1291,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		float magnitude = body.velocity.magnitude;
 		Vector3 normalized = body.velocity * 1f / magnitude;
 		float slipAngle = 0f - Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
-		float slipSteer = slipAngle / (carInput.maxSteerAngle * ((float)Math.PI / 180f));
+		float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 		if (magnitude < 1f)
 		{
 			slipSteer = 0f;
@@ -1788,7 +1788,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		float magnitude = body.velocity.magnitude;
 		Vector3 normalized = body.velocity * 1f / magnitude;
 		float slipAngle = 0f - Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
-		float slipSteer = slipAngle / (carInput.maxSteerAngle * ((float)Math.PI / 180f));
+		float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 		if (magnitude < 1f)
 		{
 			slipSteer = 0f;
