@@ -362,7 +362,7 @@ public class IRDSPlayerControls : MonoBehaviour
 
 	public ControlType controlType;
 
-	public IRDSPlayerControls.CarInputState InputState;
+	public CarInputState InputState;
 
 	public float VeloSteerReleaseTime;
 
@@ -608,11 +608,11 @@ public class IRDSPlayerControls : MonoBehaviour
 	private void Start()
 	{
 		body = GetComponent<Rigidbody>();
-		IRDSCarControllerAI iRDSCarControllerAI = GetComponent(typeof(IRDSCarControllerAI)) as IRDSCarControllerAI;
-		isAISystemActive = iRDSCarControllerAI != null && iRDSCarControllerAI.enabled;
-		carInput = base.gameObject.GetComponent<IRDSCarControllInput>();
+		IRDSCarControllerAI aiController = GetComponent(typeof(IRDSCarControllerAI)) as IRDSCarControllerAI;
+		isAISystemActive = aiController != null && aiController.enabled;
+		carInput = gameObject.GetComponent<IRDSCarControllInput>();
 		drivetrain = GetComponent(typeof(IRDSDrivetrain)) as IRDSDrivetrain;
-		InputState = default(IRDSPlayerControls.CarInputState);
+		InputState = default(CarInputState);
 		carTransform = transform;
 		InitializeInputs();
 		if (handbrakeTime == 0f)
@@ -1033,7 +1033,7 @@ public class IRDSPlayerControls : MonoBehaviour
 	{
 		if (!steerRawInput.analogRawInputs)
 		{
-			Vector3 forward = base.transform.forward;
+			Vector3 forward = transform.forward;
 			float magnitude = body.velocity.magnitude;
 			Vector3 normalized = body.velocity * 1f / magnitude;
 			float slipAngle = 0f - Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
