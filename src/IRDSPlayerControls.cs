@@ -469,13 +469,13 @@ public class IRDSPlayerControls : MonoBehaviour
 
 	private bool throttle;
 
-	private bool upB;
+	private bool shiftUpTouched;
 
-	private bool lastUpB;
+	private bool wasShiftUpTouched;
 
-	private bool downB;
+	private bool shiftDownTouched;
 
-	private bool lastDownB;
+	private bool wasShiftDownTouched;
 
 	private bool handBrake;
 
@@ -1441,8 +1441,8 @@ public class IRDSPlayerControls : MonoBehaviour
 		float steerValue = 0f;
 		brake = false;
 		throttle = false;
-		upB = false;
-		downB = false;
+		shiftUpTouched = false;
+		shiftDownTouched = false;
 		handBrake = false;
 		rSteer = false;
 		lSteer = false;
@@ -1503,14 +1503,14 @@ public class IRDSPlayerControls : MonoBehaviour
 					}
 					if (mobileControls[mobileControlSelected].gt_shiftUp != null && mobileControls[mobileControlSelected].gt_shiftUp.HitTest(position))
 					{
-						upB = true;
+						shiftUpTouched = true;
 						Color color = mobileControls[mobileControlSelected].gt_shiftUp.color;
 						color.a = mobileControls[mobileControlSelected].shiftUpAlphaDown;
 						mobileControls[mobileControlSelected].gt_shiftUp.color = color;
 					}
 					if (mobileControls[mobileControlSelected].gt_shiftDwn != null && mobileControls[mobileControlSelected].gt_shiftDwn.HitTest(position))
 					{
-						downB = true;
+						shiftDownTouched = true;
 						Color color = mobileControls[mobileControlSelected].gt_shiftDwn.color;
 						color.a = mobileControls[mobileControlSelected].shiftDownAlphaDown;
 						mobileControls[mobileControlSelected].gt_shiftDwn.color = color;
@@ -1578,13 +1578,13 @@ public class IRDSPlayerControls : MonoBehaviour
 					}
 				}
 			}
-			if (!upB)
+			if (!shiftUpTouched)
 			{
-				lastUpB = false;
+				wasShiftUpTouched = false;
 			}
-			if (!downB)
+			if (!shiftDownTouched)
 			{
-				lastDownB = false;
+				wasShiftDownTouched = false;
 			}
 			if (!touchSteerActive && mobileControls[mobileControlSelected].mobileType == MobileType.TouchSteering)
 			{
@@ -1600,16 +1600,16 @@ public class IRDSPlayerControls : MonoBehaviour
 			InputState.Brake(0f);
 			InputState.Throttle(0f);
 			InputState.Handbrake(0f);
-			lastDownB = false;
-			lastUpB = false;
+			wasShiftDownTouched = false;
+			wasShiftUpTouched = false;
 		}
-		if (mobileControls[mobileControlSelected].gt_shiftUp != null && !upB)
+		if (mobileControls[mobileControlSelected].gt_shiftUp != null && !shiftUpTouched)
 		{
 			Color color = mobileControls[mobileControlSelected].gt_shiftUp.color;
 			color.a = mobileControls[mobileControlSelected].shiftUpAlpha;
 			mobileControls[mobileControlSelected].gt_shiftUp.color = color;
 		}
-		if (mobileControls[mobileControlSelected].gt_shiftDwn != null && !downB)
+		if (mobileControls[mobileControlSelected].gt_shiftDwn != null && !shiftDownTouched)
 		{
 			Color color = mobileControls[mobileControlSelected].gt_shiftDwn.color;
 			color.a = mobileControls[mobileControlSelected].shiftDownAlpha;
@@ -1714,15 +1714,15 @@ public class IRDSPlayerControls : MonoBehaviour
 			clutchInput += Time.deltaTime / clutchReleaseTime;
 		}
 		clutchInput = Mathf.Clamp01(clutchInput);
-		if (upB && !lastUpB)
+		if (shiftUpTouched && !wasShiftUpTouched)
 		{
 			carInput.shiftUp();
-			lastUpB = true;
+			wasShiftUpTouched = true;
 		}
-		if (downB && !lastDownB)
+		if (shiftDownTouched && !wasShiftDownTouched)
 		{
 			carInput.shiftDown();
-			lastDownB = true;
+			wasShiftDownTouched = true;
 		}
 		switch (mobileControls[mobileControlSelected].mobileType)
 		{
