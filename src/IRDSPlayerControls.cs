@@ -1338,8 +1338,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		bool clutchPressed = Input.GetKey(clutchKey);
 		if (!overrideNitroInput)
 		{
-			bool nitroPressed = Input.GetKey(nitroKey);
-			if (nitroPressed)
+			if (Input.GetKey(nitroKey))
 			{
 				carInput.activateNitro = true;
 			}
@@ -1668,9 +1667,7 @@ public class IRDSPlayerControls : MonoBehaviour
 				carInput.activateNitro = false;
 			}
 		}
-		bool throttlePressed = throttle;
-		bool brakePressed = brake;
-		if (throttlePressed)
+		if (throttle)
 		{
 			InputState.Throttle(InputState.Throttle() + Time.deltaTime / ThrottleTime);
 			if (InputState.ThrottleAxis() < 0f)
@@ -1684,7 +1681,7 @@ public class IRDSPlayerControls : MonoBehaviour
 			InputState.Throttle(InputState.Throttle() - Time.deltaTime / ThrottleReleaseTime);
 		}
 		InputState.Throttle(Mathf.Clamp01(InputState.Throttle()));
-		if (brakePressed)
+		if (brake)
 		{
 			if (drivetrain != null && drivetrain.wheelTorqueSum < 0.2f)
 			{
