@@ -1256,10 +1256,10 @@ public class IRDSPlayerControls : MonoBehaviour
 			carInput.inputTorque = InputState.Throttle();
 		}
 		carInput.handBrakeInput = InputState.Handbrake();
-		float value = 0f;
+		float clutchAxisInput = 0f;
 		if (!clutchRawInput.analogRawInputs)
 		{
-			value = Mathf.Clamp((Input.GetAxis(clutchAxis) + 1f) / 2f, -1f, 1f);
+			clutchAxisInput = Mathf.Clamp((Input.GetAxis(clutchAxis) + 1f) / 2f, -1f, 1f);
 		}
 		else
 		{
@@ -1268,10 +1268,10 @@ public class IRDSPlayerControls : MonoBehaviour
 			if (rawClutch > clutchRawInput.deadZone || rawClutch < 0f - clutchRawInput.deadZone)
 			{
 				rawClutch = Mathf.Sign(rawClutch) * (Mathf.Abs(rawClutch) - clutchRawInput.deadZone) / (1f - clutchRawInput.deadZone);
-				value = rawClutch * clutchRawInput.sensitivity;
+				clutchAxisInput = rawClutch * clutchRawInput.sensitivity;
 			}
 		}
-		carInput.inputClutch = Mathf.Clamp01(value * clutchInput);
+		carInput.inputClutch = Mathf.Clamp01(clutchAxisInput * clutchInput);
 		if (Input.GetButtonDown(activateSirenButton))
 		{
 			if (carInput.activatePoliceSiren)
