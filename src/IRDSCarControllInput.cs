@@ -240,7 +240,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 
 	void Start () {
 		if (Wheels == null)
-			Wheels = thisTransform.GetComponentsInChildren<IRDSWheel>() as IRDSWheel[];
+			Wheels = thisTransform.GetComponentsInChildren<IRDSWheel>();
 		if (soundController == null) {
 			soundController = GetComponent<IRDSSoundController>();
 		}
@@ -276,7 +276,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 				maxSteerAngle = wheel.MaxSteeringAngle != 0 ? wheel.MaxSteeringAngle : maxSteerAngle;
 			}
 
-			topSpeed = drivetrain.MaxRpm / (drivetrain.FinalDriveRatio * drivetrain.GearRatios [drivetrain.GearRatios.Length - 1]) * Wheels [0].Radius * 2 * 3.1415927f * 60 / 1000;
+			topSpeed = drivetrain.MaxRpm / (drivetrain.FinalDriveRatio * drivetrain.GearRatios [drivetrain.GearRatios.Length - 1]) * Wheels [0].Radius * 2 * Mathf.PI * 60 / 1000;
 		} else {
 			if (topSpeed == 0) {
 				topSpeed = 10;
@@ -512,7 +512,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 	void escFilter(){
 		escTriggered=false;
 		Vector3 velocity = bodyVelocity;	
-		angularVelocity= Mathf.Atan2(velocity.x,velocity.z)*57.29578f;
+		angularVelocity= Mathf.Atan2(velocity.x,velocity.z)*Mathf.Rad2Deg;
 		if(escFactor != 0 && escEnable){
 			if(carSpeed>8)
 			{
@@ -594,7 +594,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 				}
 				clampFactor = Mathf.Clamp (clampFactor, -1, 1);
 				Vector3 velocity = bodyVelocity;	
-				angularVelocity= Mathf.Atan2(velocity.x,velocity.z)*57.29578f;
+				angularVelocity= Mathf.Atan2(velocity.x,velocity.z)*Mathf.Rad2Deg;
 				steer += clampFactor;
 				if (Mathf.Abs (angularVelocity) > 1f && carSpeed>3 && velocity.z > 0) {
 					steer += Mathf.Clamp ((angularVelocity) / (maxSteerAngle * 2), -1, 1) * (1f-steerHelpFactor);
