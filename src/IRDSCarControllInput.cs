@@ -75,8 +75,8 @@ public class IRDSCarControllInput : MonoBehaviour {
 	private float lastTimeShift;
 	private float _inputTorque;
 	private float _brake;
-	private int leftWheelJ;
-	private int rightWheelJ;
+	private int rearLeftWheelIndex;
+	private int rearRightWheelIndex;
 
 	public bool GetOnGround(){return OnGround;}
 	public bool GetOnTrack(){return OnTrack;}
@@ -209,16 +209,16 @@ public class IRDSCarControllInput : MonoBehaviour {
 		if (drivetrain) {
 			frontAxleDist = 0;
 			rearAxleDist = 0;
-			int count1 = 0;
-			int count2 = 0;
+			int frontWheelCount = 0;
+			int rearWheelCount = 0;
 			foreach(IRDSWheel wheel in Wheels){
 				if(wheel.WheelPosition=="FR" || wheel.WheelPosition=="FL"){
 					frontAxleDist =  Mathf.Abs(centerOfMassTransform.InverseTransformPoint(wheel.transform.position).z);
-					count1++;
+					frontWheelCount++;
 				}
 				if(wheel.WheelPosition=="RR" || wheel.WheelPosition=="RL"){
 					rearAxleDist =  Mathf.Abs(centerOfMassTransform.InverseTransformPoint(wheel.transform.position).z);
-					count2++;
+					rearWheelCount++;
 				}
 			} 
 			float total = frontAxleDist + rearAxleDist;
@@ -227,10 +227,10 @@ public class IRDSCarControllInput : MonoBehaviour {
 			foreach(IRDSWheel wheel in Wheels)
 			{
 				if(wheel.WheelPosition=="FR" || wheel.WheelPosition=="FL"){
-					wheel.MassFraction = rearAxleDist/count1;
+					wheel.MassFraction = rearAxleDist/frontWheelCount;
 				}
 				if(wheel.WheelPosition=="RR" || wheel.WheelPosition=="RL"){
-					wheel.MassFraction = frontAxleDist/count2;
+					wheel.MassFraction = frontAxleDist/rearWheelCount;
 				}
 				//change Mass Fractions, so it have effect in ride height;
 				wheel.SetSuspension();
@@ -498,13 +498,13 @@ public class IRDSCarControllInput : MonoBehaviour {
 			else if(position_x<0 && position_z<0)
 			{
 				Wheels[i].WheelPosition="RL";
-				leftWheelJ=i;
+				rearLeftWheelIndex=i;
 			}
 			//rear right wheel
 			else if(position_x>0 && position_z<0)
 			{
 				Wheels[i].WheelPosition="RR";
-				rightWheelJ=i;
+				rearRightWheelIndex=i;
 			}
 			i++;
 		}
@@ -519,12 +519,12 @@ public class IRDSCarControllInput : MonoBehaviour {
 				//right escfilder
 				if(angularVelocity>3)
 				{
-					Wheels[rightWheelJ].BrakeFactor=Mathf.Clamp((1f*escFactor), 0f, 2000f/Wheels[rightWheelJ].BrakeFrictionTorque);
+					Wheels[rearRightWheelIndex].BrakeFactor=Mathf.Clamp((1f*escFactor), 0f, 2000f/Wheels[rearRightWheelIndex].BrakeFrictionTorque);
 					escTriggered=true;
 				}
 				if(angularVelocity<-3)
 				{
-					Wheels[leftWheelJ].BrakeFactor=Mathf.Clamp((1f*escFactor), 0f, 2000f/Wheels[leftWheelJ].BrakeFrictionTorque);
+					Wheels[rearLeftWheelIndex].BrakeFactor=Mathf.Clamp((1f*escFactor), 0f, 2000f/Wheels[rearLeftWheelIndex].BrakeFrictionTorque);
 					escTriggered=true;
 				}
 
