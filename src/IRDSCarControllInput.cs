@@ -298,11 +298,11 @@ public class IRDSCarControllInput : MonoBehaviour {
 
 		//inertia
 		float m=GetComponent<Rigidbody>().mass;
-		float x=(1f / 12f)*m*(carSize.size.x*carSize.size.x+carSize.size.z*carSize.size.z);
-		float z=(1f / 12f)*m*(carSize.size.y*carSize.size.y+carSize.size.z*carSize.size.z);
-		float y=(1f / 12f)*m*(carSize.size.y*carSize.size.y+carSize.size.x*carSize.size.x);
+		float inertiaY=(1f / 12f)*m*(carSize.size.x*carSize.size.x+carSize.size.z*carSize.size.z);
+		float inertiaX=(1f / 12f)*m*(carSize.size.y*carSize.size.y+carSize.size.z*carSize.size.z);
+		float inertiaZ=(1f / 12f)*m*(carSize.size.y*carSize.size.y+carSize.size.x*carSize.size.x);
 
-		GetComponent<Rigidbody>().inertiaTensor=new Vector3(z,x,y);
+		GetComponent<Rigidbody>().inertiaTensor=new Vector3(inertiaX,inertiaY,inertiaZ);
 		GetComponent<Rigidbody>().inertiaTensor *= inertiaMultiplier;
 		GetComponent<Rigidbody>().useConeFriction=false;
 
