@@ -66,11 +66,11 @@ public class IRDSCarControllInput : MonoBehaviour {
 	private bool isThirdPartyPhysics;	
 	private Transform thisTransform;	
 	private float slipvelo;
-	private float slipangle;
+	private float wheelSlip;
 	private float actualInputTorque;
 	private float actualBrake;
 	private float carSpeed;
-	private float angularVelocity;
+	private float driftAngle;
 	private IRDSDrivetrain drivetrain;
 	private float lastTimeShift;
 	private float _inputTorque;
@@ -431,11 +431,11 @@ public class IRDSCarControllInput : MonoBehaviour {
 			else if (brake!=0 || handBrakeInput != 0)
 				drivetrain.clutchInput = 0.3f;
 
-			bool[] skidding=new bool[Wheels.Length];
+			bool[] onTrackSurface=new bool[Wheels.Length];
 
 			float rotationDrift = 0f;
 
-			int groundedLengh=0;
+			int wheelIndex=0;
 
 			float helpedSteer=SteerHelp(steerInput);
 			bool isSkidding=false;
@@ -451,19 +451,19 @@ public class IRDSCarControllInput : MonoBehaviour {
 				slipvelo+=Wheels[i].SlipVelocity;
 				if(Wheels[i].materialFriction==1f)
 				{
-					skidding[groundedLengh]=true;
+					onTrackSurface[wheelIndex]=true;
 				}
 
 				rotationDrift=Mathf.Abs(Wheels[i].SlipVelocity)*0.07f-0.3f;
-				if(skidding[groundedLengh]==true)
+				if(onTrackSurface[wheelIndex]==true)
 					OnTrack=true;
-				if(rotationDrift>0.2f && skidding[groundedLengh]==true)
+				if(rotationDrift>0.2f && onTrackSurface[wheelIndex]==true)
 					isSkidding=true;
 				if (Wheels [i].Compression == 0)
 					OnGround = false;
 				else
 					allTiresOffGround = false;
-				groundedLengh++;
+				wheelIndex++;
 			}
 			escFilter();
 			slipvelo/=Wheels.Length;
@@ -512,17 +512,17 @@ public class IRDSCarControllInput : MonoBehaviour {
 	void escFilter(){
 		escTriggered=false;
 		Vector3 velocity = bodyVelocity;	
-		angularVelocity= Mathf.Atan2(velocity.x,velocity.z)*Mathf.Rad2Deg;
+		driftAngle= Mathf.Atan2(velocity.x,velocity.z)*Mathf.Rad2Deg;
 		if(escFactor != 0 && escEnable){
 			if(carSpeed>8)
 			{
 				//right escfilder
-				if(angularVelocity>3)
+				if(driftAngle>3)
 				{
 					Wheels[rearRightWheelIndex].BrakeFactor=Mathf.Clamp((1f*escFactor), 0f, 2000f/Wheels[rearRightWheelIndex].BrakeFrictionTorque);
 					escTriggered=true;
 				}
-				if(angularVelocity<-3)
+				if(driftAngle<-3)
 				{
 					Wheels[rearLeftWheelIndex].BrakeFactor=Mathf.Clamp((1f*escFactor), 0f, 2000f/Wheels[rearLeftWheelIndex].BrakeFrictionTorque);
 					escTriggered=true;
@@ -538,12 +538,12 @@ public class IRDSCarControllInput : MonoBehaviour {
 		if (carSpeed < tclMinSpeed)
 			return accel;
 		if (tclSlip != 0 && tclEnable && drivetrain.currentGear!=1) {			
-			slipangle = 0f;
+			wheelSlip = 0f;
 			float maxSlip = float.MinValue;
 			for (int i = 0; i < drivetrain.Wheels.Length; i++) {
-				slipangle = Mathf.Max(Mathf.Abs(drivetrain.Wheels[i].CurrentSlipRatio/drivetrain.Wheels[i].MaxSlipRatio),Mathf.Abs(drivetrain.Wheels[i].CurrentSlipAngle/drivetrain.Wheels[i].MaxSlipAngle));
-				if(slipangle>maxSlip )
-					maxSlip=slipangle;
+				wheelSlip = Mathf.Max(Mathf.Abs(drivetrain.Wheels[i].CurrentSlipRatio/drivetrain.Wheels[i].MaxSlipRatio),Mathf.Abs(drivetrain.Wheels[i].CurrentSlipAngle/drivetrain.Wheels[i].MaxSlipAngle));
+				if(wheelSlip>maxSlip )
+					maxSlip=wheelSlip;
 			}
 			float exceeding = maxSlip * (1 - tclSlip);
 			if (exceeding > 1) {			
@@ -594,10 +594,10 @@ public class IRDSCarControllInput : MonoBehaviour {
 				}
 				clampFactor = Mathf.Clamp (clampFactor, -1, 1);
 				Vector3 velocity = bodyVelocity;	
-				angularVelocity= Mathf.Atan2(velocity.x,velocity.z)*Mathf.Rad2Deg;
+				driftAngle= Mathf.Atan2(velocity.x,velocity.z)*Mathf.Rad2Deg;
 				steer += clampFactor;
-				if (Mathf.Abs (angularVelocity) > 1f && carSpeed>3 && velocity.z > 0) {
-					steer += Mathf.Clamp ((angularVelocity) / (maxSteerAngle * 2), -1, 1) * (1f-steerHelpFactor);
+				if (Mathf.Abs (driftAngle) > 1f && carSpeed>3 && velocity.z > 0) {
+					steer += Mathf.Clamp ((driftAngle) / (maxSteerAngle * 2), -1, 1) * (1f-steerHelpFactor);
 				}
 			}
 		}
