@@ -66,17 +66,17 @@ public class IRDSCarControllInput : MonoBehaviour {
 	private bool isThirdPartyPhysics;	
 	private Transform thisTransform;	
 	private float slipvelo;
-	private float slipangle;
+	private float wheelSlip;
 	private float actualInputTorque;
 	private float actualBrake;
 	private float carSpeed;
-	private float angularVelocity;
+	private float driftAngle;
 	private IRDSDrivetrain drivetrain;
 	private float lastTimeShift;
 	private float _inputTorque;
 	private float _brake;
-	private int leftWheelJ;
-	private int rightWheelJ;
+	private int rearLeftWheelIndex;
+	private int rearRightWheelIndex;
 
 	public bool GetOnGround(){return OnGround;}
 	public bool GetOnTrack(){return OnTrack;}
@@ -209,16 +209,16 @@ public class IRDSCarControllInput : MonoBehaviour {
 		if (drivetrain) {
 			frontAxleDist = 0;
 			rearAxleDist = 0;
-			int count1 = 0;
-			int count2 = 0;
+			int frontWheelCount = 0;
+			int rearWheelCount = 0;
 			foreach(IRDSWheel wheel in Wheels){
 				if(wheel.WheelPosition=="FR" || wheel.WheelPosition=="FL"){
 					frontAxleDist =  Mathf.Abs(centerOfMassTransform.InverseTransformPoint(wheel.transform.position).z);
-					count1++;
+					frontWheelCount++;
 				}
 				if(wheel.WheelPosition=="RR" || wheel.WheelPosition=="RL"){
 					rearAxleDist =  Mathf.Abs(centerOfMassTransform.InverseTransformPoint(wheel.transform.position).z);
-					count2++;
+					rearWheelCount++;
 				}
 			} 
 			float total = frontAxleDist + rearAxleDist;
@@ -227,10 +227,10 @@ public class IRDSCarControllInput : MonoBehaviour {
 			foreach(IRDSWheel wheel in Wheels)
 			{
 				if(wheel.WheelPosition=="FR" || wheel.WheelPosition=="FL"){
-					wheel.MassFraction = rearAxleDist/count1;
+					wheel.MassFraction = rearAxleDist/frontWheelCount;
 				}
 				if(wheel.WheelPosition=="RR" || wheel.WheelPosition=="RL"){
-					wheel.MassFraction = frontAxleDist/count2;
+					wheel.MassFraction = frontAxleDist/rearWheelCount;
 				}
 				//change Mass Fractions, so it have effect in ride height;
 				wheel.SetSuspension();
@@ -240,7 +240,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 
 	void Start () {
 		if (Wheels == null)
-			Wheels = thisTransform.GetComponentsInChildren<IRDSWheel>() as IRDSWheel[];
+			Wheels = thisTransform.GetComponentsInChildren<IRDSWheel>();
 		if (soundController == null) {
 			soundController = GetComponent<IRDSSoundController>();
 		}
@@ -276,7 +276,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 				maxSteerAngle = wheel.MaxSteeringAngle != 0 ? wheel.MaxSteeringAngle : maxSteerAngle;
 			}
 
-			topSpeed = drivetrain.MaxRpm / (drivetrain.FinalDriveRatio * drivetrain.GearRatios [drivetrain.GearRatios.Length - 1]) * Wheels [0].Radius * 2 * 3.1415927f * 60 / 1000;
+			topSpeed = drivetrain.MaxRpm / (drivetrain.FinalDriveRatio * drivetrain.GearRatios [drivetrain.GearRatios.Length - 1]) * Wheels [0].Radius * 2 * Mathf.PI * 60 / 1000;
 		} else {
 			if (topSpeed == 0) {
 				topSpeed = 10;
@@ -298,11 +298,11 @@ public class IRDSCarControllInput : MonoBehaviour {
 
 		//inertia
 		float m=GetComponent<Rigidbody>().mass;
-		float x=(1f / 12f)*m*(carSize.size.x*carSize.size.x+carSize.size.z*carSize.size.z);
-		float z=(1f / 12f)*m*(carSize.size.y*carSize.size.y+carSize.size.z*carSize.size.z);
-		float y=(1f / 12f)*m*(carSize.size.y*carSize.size.y+carSize.size.x*carSize.size.x);
+		float inertiaY=(1f / 12f)*m*(carSize.size.x*carSize.size.x+carSize.size.z*carSize.size.z);
+		float inertiaX=(1f / 12f)*m*(carSize.size.y*carSize.size.y+carSize.size.z*carSize.size.z);
+		float inertiaZ=(1f / 12f)*m*(carSize.size.y*carSize.size.y+carSize.size.x*carSize.size.x);
 
-		GetComponent<Rigidbody>().inertiaTensor=new Vector3(z,x,y);
+		GetComponent<Rigidbody>().inertiaTensor=new Vector3(inertiaX,inertiaY,inertiaZ);
 		GetComponent<Rigidbody>().inertiaTensor *= inertiaMultiplier;
 		GetComponent<Rigidbody>().useConeFriction=false;
 
@@ -431,11 +431,11 @@ public class IRDSCarControllInput : MonoBehaviour {
 			else if (brake!=0 || handBrakeInput != 0)
 				drivetrain.clutchInput = 0.3f;
 
-			bool[] skidding=new bool[Wheels.Length];
+			bool[] onTrackSurface=new bool[Wheels.Length];
 
 			float rotationDrift = 0f;
 
-			int groundedLengh=0;
+			int wheelIndex=0;
 
 			float helpedSteer=SteerHelp(steerInput);
 			bool isSkidding=false;
@@ -451,19 +451,19 @@ public class IRDSCarControllInput : MonoBehaviour {
 				slipvelo+=Wheels[i].SlipVelocity;
 				if(Wheels[i].materialFriction==1f)
 				{
-					skidding[groundedLengh]=true;
+					onTrackSurface[wheelIndex]=true;
 				}
 
 				rotationDrift=Mathf.Abs(Wheels[i].SlipVelocity)*0.07f-0.3f;
-				if(skidding[groundedLengh]==true)
+				if(onTrackSurface[wheelIndex]==true)
 					OnTrack=true;
-				if(rotationDrift>0.2f && skidding[groundedLengh]==true)
+				if(rotationDrift>0.2f && onTrackSurface[wheelIndex]==true)
 					isSkidding=true;
 				if (Wheels [i].Compression == 0)
 					OnGround = false;
 				else
 					allTiresOffGround = false;
-				groundedLengh++;
+				wheelIndex++;
 			}
 			escFilter();
 			slipvelo/=Wheels.Length;
@@ -498,13 +498,13 @@ public class IRDSCarControllInput : MonoBehaviour {
 			else if(position_x<0 && position_z<0)
 			{
 				Wheels[i].WheelPosition="RL";
-				leftWheelJ=i;
+				rearLeftWheelIndex=i;
 			}
 			//rear right wheel
 			else if(position_x>0 && position_z<0)
 			{
 				Wheels[i].WheelPosition="RR";
-				rightWheelJ=i;
+				rearRightWheelIndex=i;
 			}
 			i++;
 		}
@@ -512,19 +512,19 @@ public class IRDSCarControllInput : MonoBehaviour {
 	void escFilter(){
 		escTriggered=false;
 		Vector3 velocity = bodyVelocity;	
-		angularVelocity= Mathf.Atan2(velocity.x,velocity.z)*57.29578f;
+		driftAngle= Mathf.Atan2(velocity.x,velocity.z)*Mathf.Rad2Deg;
 		if(escFactor != 0 && escEnable){
 			if(carSpeed>8)
 			{
 				//right escfilder
-				if(angularVelocity>3)
+				if(driftAngle>3)
 				{
-					Wheels[rightWheelJ].BrakeFactor=Mathf.Clamp((1f*escFactor), 0f, 2000f/Wheels[rightWheelJ].BrakeFrictionTorque);
+					Wheels[rearRightWheelIndex].BrakeFactor=Mathf.Clamp((1f*escFactor), 0f, 2000f/Wheels[rearRightWheelIndex].BrakeFrictionTorque);
 					escTriggered=true;
 				}
-				if(angularVelocity<-3)
+				if(driftAngle<-3)
 				{
-					Wheels[leftWheelJ].BrakeFactor=Mathf.Clamp((1f*escFactor), 0f, 2000f/Wheels[leftWheelJ].BrakeFrictionTorque);
+					Wheels[rearLeftWheelIndex].BrakeFactor=Mathf.Clamp((1f*escFactor), 0f, 2000f/Wheels[rearLeftWheelIndex].BrakeFrictionTorque);
 					escTriggered=true;
 				}
 
@@ -538,12 +538,12 @@ public class IRDSCarControllInput : MonoBehaviour {
 		if (carSpeed < tclMinSpeed)
 			return accel;
 		if (tclSlip != 0 && tclEnable && drivetrain.currentGear!=1) {			
-			slipangle = 0f;
+			wheelSlip = 0f;
 			float maxSlip = float.MinValue;
 			for (int i = 0; i < drivetrain.Wheels.Length; i++) {
-				slipangle = Mathf.Max(Mathf.Abs(drivetrain.Wheels[i].CurrentSlipRatio/drivetrain.Wheels[i].MaxSlipRatio),Mathf.Abs(drivetrain.Wheels[i].CurrentSlipAngle/drivetrain.Wheels[i].MaxSlipAngle));
-				if(slipangle>maxSlip )
-					maxSlip=slipangle;
+				wheelSlip = Mathf.Max(Mathf.Abs(drivetrain.Wheels[i].CurrentSlipRatio/drivetrain.Wheels[i].MaxSlipRatio),Mathf.Abs(drivetrain.Wheels[i].CurrentSlipAngle/drivetrain.Wheels[i].MaxSlipAngle));
+				if(wheelSlip>maxSlip )
+					maxSlip=wheelSlip;
 			}
 			float exceeding = maxSlip * (1 - tclSlip);
 			if (exceeding > 1) {			
@@ -594,10 +594,10 @@ public class IRDSCarControllInput : MonoBehaviour {
 				}
 				clampFactor = Mathf.Clamp (clampFactor, -1, 1);
 				Vector3 velocity = bodyVelocity;	
-				angularVelocity= Mathf.Atan2(velocity.x,velocity.z)*57.29578f;
+				driftAngle= Mathf.Atan2(velocity.x,velocity.z)*Mathf.Rad2Deg;
 				steer += clampFactor;
-				if (Mathf.Abs (angularVelocity) > 1f && carSpeed>3 && velocity.z > 0) {
-					steer += Mathf.Clamp ((angularVelocity) / (maxSteerAngle * 2), -1, 1) * (1f-steerHelpFactor);
+				if (Mathf.Abs (driftAngle) > 1f && carSpeed>3 && velocity.z > 0) {
+					steer += Mathf.Clamp ((driftAngle) / (maxSteerAngle * 2), -1, 1) * (1f-steerHelpFactor);
 				}
 			}
 		}

@@ -24,97 +24,81 @@ public class IRDSPlayerControls : MonoBehaviour
 
 		private float nitro;
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Brake()
 		{
 			return brake;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Brake(float value)
 		{
 			brake = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Throttle()
 		{
 			return throttle;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Throttle(float value)
 		{
 			throttle = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float ThrottleAxis()
 		{
 			return throttleAxis;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void ThrottleAxis(float value)
 		{
 			throttleAxis = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float BrakeAxis()
 		{
 			return brakeAxis;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void BrakeAxis(float value)
 		{
 			brakeAxis = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Clutch()
 		{
 			return clutch;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Clutch(float value)
 		{
 			clutch = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Steer()
 		{
 			return steer;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Steer(float value)
 		{
 			steer = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Handbrake()
 		{
 			return handbrake;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Handbrake(float value)
 		{
 			handbrake = value;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public float Nitro()
 		{
 			return nitro;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void Nitro(float value)
 		{
 			nitro = value;
@@ -378,7 +362,7 @@ public class IRDSPlayerControls : MonoBehaviour
 
 	public ControlType controlType;
 
-	public IRDSPlayerControls.CarInputState InputState;
+	public CarInputState InputState;
 
 	public float VeloSteerReleaseTime;
 
@@ -485,13 +469,13 @@ public class IRDSPlayerControls : MonoBehaviour
 
 	private bool throttle;
 
-	private bool upB;
+	private bool shiftUpTouched;
 
-	private bool lastUpB;
+	private bool wasShiftUpTouched;
 
-	private bool downB;
+	private bool shiftDownTouched;
 
-	private bool lastDownB;
+	private bool wasShiftDownTouched;
 
 	private bool handBrake;
 
@@ -624,11 +608,11 @@ public class IRDSPlayerControls : MonoBehaviour
 	private void Start()
 	{
 		body = GetComponent<Rigidbody>();
-		IRDSCarControllerAI iRDSCarControllerAI = GetComponent(typeof(IRDSCarControllerAI)) as IRDSCarControllerAI;
-		isAISystemActive = iRDSCarControllerAI != null && iRDSCarControllerAI.enabled;
-		carInput = base.gameObject.GetComponent<IRDSCarControllInput>();
+		IRDSCarControllerAI aiController = GetComponent(typeof(IRDSCarControllerAI)) as IRDSCarControllerAI;
+		isAISystemActive = aiController != null && aiController.enabled;
+		carInput = gameObject.GetComponent<IRDSCarControllInput>();
 		drivetrain = GetComponent(typeof(IRDSDrivetrain)) as IRDSDrivetrain;
-		InputState = default(IRDSPlayerControls.CarInputState);
+		InputState = default(CarInputState);
 		carTransform = transform;
 		InitializeInputs();
 		if (handbrakeTime == 0f)
@@ -1049,11 +1033,11 @@ public class IRDSPlayerControls : MonoBehaviour
 	{
 		if (!steerRawInput.analogRawInputs)
 		{
-			Vector3 forward = base.transform.forward;
+			Vector3 forward = transform.forward;
 			float magnitude = body.velocity.magnitude;
 			Vector3 normalized = body.velocity * 1f / magnitude;
 			float slipAngle = 0f - Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
-			float slipSteer = slipAngle / (carInput.maxSteerAngle * ((float)Math.PI / 180f));
+			float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 			if (magnitude < 1f)
 			{
 				slipSteer = 0f;
@@ -1272,10 +1256,10 @@ public class IRDSPlayerControls : MonoBehaviour
 			carInput.inputTorque = InputState.Throttle();
 		}
 		carInput.handBrakeInput = InputState.Handbrake();
-		float value = 0f;
+		float clutchAxisInput = 0f;
 		if (!clutchRawInput.analogRawInputs)
 		{
-			value = Mathf.Clamp((Input.GetAxis(clutchAxis) + 1f) / 2f, -1f, 1f);
+			clutchAxisInput = Mathf.Clamp((Input.GetAxis(clutchAxis) + 1f) / 2f, -1f, 1f);
 		}
 		else
 		{
@@ -1284,10 +1268,10 @@ public class IRDSPlayerControls : MonoBehaviour
 			if (rawClutch > clutchRawInput.deadZone || rawClutch < 0f - clutchRawInput.deadZone)
 			{
 				rawClutch = Mathf.Sign(rawClutch) * (Mathf.Abs(rawClutch) - clutchRawInput.deadZone) / (1f - clutchRawInput.deadZone);
-				value = rawClutch * clutchRawInput.sensitivity;
+				clutchAxisInput = rawClutch * clutchRawInput.sensitivity;
 			}
 		}
-		carInput.inputClutch = Mathf.Clamp01(value * clutchInput);
+		carInput.inputClutch = Mathf.Clamp01(clutchAxisInput * clutchInput);
 		if (Input.GetButtonDown(activateSirenButton))
 		{
 			if (carInput.activatePoliceSiren)
@@ -1307,7 +1291,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		float magnitude = body.velocity.magnitude;
 		Vector3 normalized = body.velocity * 1f / magnitude;
 		float slipAngle = 0f - Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
-		float slipSteer = slipAngle / (carInput.maxSteerAngle * ((float)Math.PI / 180f));
+		float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 		if (magnitude < 1f)
 		{
 			slipSteer = 0f;
@@ -1354,8 +1338,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		bool clutchPressed = Input.GetKey(clutchKey);
 		if (!overrideNitroInput)
 		{
-			bool nitroPressed = Input.GetKey(nitroKey);
-			if (nitroPressed)
+			if (Input.GetKey(nitroKey))
 			{
 				carInput.activateNitro = true;
 			}
@@ -1457,8 +1440,8 @@ public class IRDSPlayerControls : MonoBehaviour
 		float steerValue = 0f;
 		brake = false;
 		throttle = false;
-		upB = false;
-		downB = false;
+		shiftUpTouched = false;
+		shiftDownTouched = false;
 		handBrake = false;
 		rSteer = false;
 		lSteer = false;
@@ -1519,14 +1502,14 @@ public class IRDSPlayerControls : MonoBehaviour
 					}
 					if (mobileControls[mobileControlSelected].gt_shiftUp != null && mobileControls[mobileControlSelected].gt_shiftUp.HitTest(position))
 					{
-						upB = true;
+						shiftUpTouched = true;
 						Color color = mobileControls[mobileControlSelected].gt_shiftUp.color;
 						color.a = mobileControls[mobileControlSelected].shiftUpAlphaDown;
 						mobileControls[mobileControlSelected].gt_shiftUp.color = color;
 					}
 					if (mobileControls[mobileControlSelected].gt_shiftDwn != null && mobileControls[mobileControlSelected].gt_shiftDwn.HitTest(position))
 					{
-						downB = true;
+						shiftDownTouched = true;
 						Color color = mobileControls[mobileControlSelected].gt_shiftDwn.color;
 						color.a = mobileControls[mobileControlSelected].shiftDownAlphaDown;
 						mobileControls[mobileControlSelected].gt_shiftDwn.color = color;
@@ -1594,13 +1577,13 @@ public class IRDSPlayerControls : MonoBehaviour
 					}
 				}
 			}
-			if (!upB)
+			if (!shiftUpTouched)
 			{
-				lastUpB = false;
+				wasShiftUpTouched = false;
 			}
-			if (!downB)
+			if (!shiftDownTouched)
 			{
-				lastDownB = false;
+				wasShiftDownTouched = false;
 			}
 			if (!touchSteerActive && mobileControls[mobileControlSelected].mobileType == MobileType.TouchSteering)
 			{
@@ -1616,16 +1599,16 @@ public class IRDSPlayerControls : MonoBehaviour
 			InputState.Brake(0f);
 			InputState.Throttle(0f);
 			InputState.Handbrake(0f);
-			lastDownB = false;
-			lastUpB = false;
+			wasShiftDownTouched = false;
+			wasShiftUpTouched = false;
 		}
-		if (mobileControls[mobileControlSelected].gt_shiftUp != null && !upB)
+		if (mobileControls[mobileControlSelected].gt_shiftUp != null && !shiftUpTouched)
 		{
 			Color color = mobileControls[mobileControlSelected].gt_shiftUp.color;
 			color.a = mobileControls[mobileControlSelected].shiftUpAlpha;
 			mobileControls[mobileControlSelected].gt_shiftUp.color = color;
 		}
-		if (mobileControls[mobileControlSelected].gt_shiftDwn != null && !downB)
+		if (mobileControls[mobileControlSelected].gt_shiftDwn != null && !shiftDownTouched)
 		{
 			Color color = mobileControls[mobileControlSelected].gt_shiftDwn.color;
 			color.a = mobileControls[mobileControlSelected].shiftDownAlpha;
@@ -1684,9 +1667,7 @@ public class IRDSPlayerControls : MonoBehaviour
 				carInput.activateNitro = false;
 			}
 		}
-		bool throttlePressed = throttle;
-		bool brakePressed = brake;
-		if (throttlePressed)
+		if (throttle)
 		{
 			InputState.Throttle(InputState.Throttle() + Time.deltaTime / ThrottleTime);
 			if (InputState.ThrottleAxis() < 0f)
@@ -1700,7 +1681,7 @@ public class IRDSPlayerControls : MonoBehaviour
 			InputState.Throttle(InputState.Throttle() - Time.deltaTime / ThrottleReleaseTime);
 		}
 		InputState.Throttle(Mathf.Clamp01(InputState.Throttle()));
-		if (brakePressed)
+		if (brake)
 		{
 			if (drivetrain != null && drivetrain.wheelTorqueSum < 0.2f)
 			{
@@ -1730,15 +1711,15 @@ public class IRDSPlayerControls : MonoBehaviour
 			clutchInput += Time.deltaTime / clutchReleaseTime;
 		}
 		clutchInput = Mathf.Clamp01(clutchInput);
-		if (upB && !lastUpB)
+		if (shiftUpTouched && !wasShiftUpTouched)
 		{
 			carInput.shiftUp();
-			lastUpB = true;
+			wasShiftUpTouched = true;
 		}
-		if (downB && !lastDownB)
+		if (shiftDownTouched && !wasShiftDownTouched)
 		{
 			carInput.shiftDown();
-			lastDownB = true;
+			wasShiftDownTouched = true;
 		}
 		switch (mobileControls[mobileControlSelected].mobileType)
 		{
@@ -1804,7 +1785,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		float magnitude = body.velocity.magnitude;
 		Vector3 normalized = body.velocity * 1f / magnitude;
 		float slipAngle = 0f - Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
-		float slipSteer = slipAngle / (carInput.maxSteerAngle * ((float)Math.PI / 180f));
+		float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 		if (magnitude < 1f)
 		{
 			slipSteer = 0f;
