@@ -666,8 +666,8 @@ public class IRDSPlaceCars : MonoBehaviour
                     }
 
                     GameObject tempObj = null;//temp car
-                    IRDSCarControllerAI tempAI2 = null;
-                    IRDSCarControllInput tempInputs2 = null;
+                    IRDSCarControllerAI tempAI = null;
+                    IRDSCarControllInput tempInputs = null;
 
                     if (manager.copModeActive && copIndex < myLevelLoadVariables.numberOfCops)//if the cops are activated
                     {
@@ -731,14 +731,14 @@ public class IRDSPlaceCars : MonoBehaviour
 
                         tempObj.SetActive(true);
 
-                        tempAI2 = tempObj.GetComponent<IRDSCarControllerAI>();
-                        tempInputs2 = tempObj.GetComponent<IRDSCarControllInput>();
+                        tempAI = tempObj.GetComponent<IRDSCarControllerAI>();
+                        tempInputs = tempObj.GetComponent<IRDSCarControllInput>();
 
-                        tempAI2.copMode = true;//this car is a cop
-                        tempAI2.copAgressivenessMultiplier = myLevelLoadVariables.agresivenessMultiplier;//the base agresiveness
-                        tempAI2.copBrakeRange = myLevelLoadVariables.copBrakeRange;
-                        tempAI2.copPatrolSpeed = myLevelLoadVariables.copPatrolSpeed;
-                        tempAI2.copLockOnDistance = myLevelLoadVariables.copLockOnDistance;
+                        tempAI.copMode = true;//this car is a cop
+                        tempAI.copAgressivenessMultiplier = myLevelLoadVariables.agresivenessMultiplier;//the base agresiveness
+                        tempAI.copBrakeRange = myLevelLoadVariables.copBrakeRange;
+                        tempAI.copPatrolSpeed = myLevelLoadVariables.copPatrolSpeed;
+                        tempAI.copLockOnDistance = myLevelLoadVariables.copLockOnDistance;
                     }
                     else//these are regular cars
                     {
@@ -786,11 +786,11 @@ public class IRDSPlaceCars : MonoBehaviour
 
                         tempObj.SetActive(true);
 
-                        tempAI2 = tempObj.GetComponent<IRDSCarControllerAI>();
-                        tempInputs2 = tempObj.GetComponent<IRDSCarControllInput>();
+                        tempAI = tempObj.GetComponent<IRDSCarControllerAI>();
+                        tempInputs = tempObj.GetComponent<IRDSCarControllInput>();
 
                         //copMode is a bool exclusive for cars on the race
-                        tempAI2.copMode = false;
+                        tempAI.copMode = false;
                     }
 
                     AddDriverNameLabel(tempObj);//add the driver name on top of the car
@@ -803,29 +803,29 @@ public class IRDSPlaceCars : MonoBehaviour
                     tempNavigate.SetManager(raceManager);
                     tempNavigate.lapCounterWidth = myLevelLoadVariables.lapCounterWidth;
 
-                    tempInputs2.carPilot = false;//this car cannot be controlled manually
-                    if (!tempAI2.isExternalCarPhysics)
+                    tempInputs.carPilot = false;//this car cannot be controlled manually
+                    if (!tempAI.isExternalCarPhysics)
                     {
                         if (!(myLevelLoadVariables.activateNitro && myLevelLoadVariables.activateNitroForAI))//if nitro is activated for AI
                         {
-                            tempInputs2.GetDrivetrain().nitroFuel = 0;//no nitro for AI
+                            tempInputs.GetDrivetrain().nitroFuel = 0;//no nitro for AI
                         }
                     }
 
-                    tempAI2.overrideNitroInput = myLevelLoadVariables.overrideNitroInputAI;
-                    tempAI2.respawnHeight = myLevelLoadVariables.respawnHeight;
+                    tempAI.overrideNitroInput = myLevelLoadVariables.overrideNitroInputAI;
+                    tempAI.respawnHeight = myLevelLoadVariables.respawnHeight;
 
-                    tempAI2.enabled = true;//enable the IA and the damage stats
-                    tempAI2.myPitNumber = pitNumber;//according to the class, set the pit number on all the other cars
-                    tempAI2.myGridPosition = randomGridList[(playerCounts + myIndexNumber + 1 < 0) ? 0 : playerCounts + myIndexNumber + 1];//the next grid position
-                    tempAI2.threeWideStyle = myLevelLoadVariables.threeWideStyle;
-                    tempAI2.captureTheFlagHitStrength = myLevelLoadVariables.captureTheFlagHitStrength;
+                    tempAI.enabled = true;//enable the IA and the damage stats
+                    tempAI.myPitNumber = pitNumber;//according to the class, set the pit number on all the other cars
+                    tempAI.myGridPosition = randomGridList[(playerCounts + myIndexNumber + 1 < 0) ? 0 : playerCounts + myIndexNumber + 1];//the next grid position
+                    tempAI.threeWideStyle = myLevelLoadVariables.threeWideStyle;
+                    tempAI.captureTheFlagHitStrength = myLevelLoadVariables.captureTheFlagHitStrength;
 
-                    tempAI2.pitsAutopilot = false;
-                    tempInputs2.digitalControl = false;
-                    if (!tempAI2.isExternalCarPhysics)
+                    tempAI.pitsAutopilot = false;
+                    tempInputs.digitalControl = false;
+                    if (!tempAI.isExternalCarPhysics)
                     {
-                        tempInputs2.GetDrivetrain().fuelConsumptionMultiplier = myLevelLoadVariables.fuelComsumptionMultiplier;
+                        tempInputs.GetDrivetrain().fuelConsumptionMultiplier = myLevelLoadVariables.fuelComsumptionMultiplier;
 
                         //variables for the drivetrain of the car or engine parts
                         tempObj.GetComponent<IRDSCarDamage>().disableDamage = myLevelLoadVariables.disableDamage;
@@ -833,29 +833,29 @@ public class IRDSPlaceCars : MonoBehaviour
 
 
                     //get the respawn time
-                    tempAI2.SetRespawnTimer(myLevelLoadVariables.respawnTime);
-                    tempAI2.SetUnstuckTime(myLevelLoadVariables.unstuckTime);
-                    tempAI2.alwaysRespawn = myLevelLoadVariables.alwaysRespawnAI;
-                    tempAI2.respawnSpeed = myLevelLoadVariables.respawnSpeed;
+                    tempAI.SetRespawnTimer(myLevelLoadVariables.respawnTime);
+                    tempAI.SetUnstuckTime(myLevelLoadVariables.unstuckTime);
+                    tempAI.alwaysRespawn = myLevelLoadVariables.alwaysRespawnAI;
+                    tempAI.respawnSpeed = myLevelLoadVariables.respawnSpeed;
 
 
-                    raceManager.OpponentsVar.Add(tempAI2);//add the car to the list for the race manager
+                    raceManager.OpponentsVar.Add(tempAI);//add the car to the list for the race manager
 
                     if (myLevelLoadVariables.respawnAtWP)//respawn car on waypoint
                     {
-                        tempAI2.respawnAtWP = true;
+                        tempAI.respawnAtWP = true;
                     }
                     else
                     {
-                        tempAI2.respawnAtWP = false;
+                        tempAI.respawnAtWP = false;
                     }
                     if (myLevelLoadVariables.respwanActive)//is the car can be respawned
                     {
-                        tempAI2.respawn = true;
+                        tempAI.respawn = true;
                     }
                     else
                     {
-                        tempAI2.respawn = false;
+                        tempAI.respawn = false;
                     }
 
 
@@ -863,16 +863,16 @@ public class IRDSPlaceCars : MonoBehaviour
                     {
                         if (myLevelLoadVariables.carsDrivers[myIndexNumber].useOwnSettings)
                         {
-                            loadAI(ref tempAI2, myLevelLoadVariables.carsDrivers[myIndexNumber].driverName, myLevelLoadVariables.carsDrivers[myIndexNumber].driverSettings);
+                            loadAI(ref tempAI, myLevelLoadVariables.carsDrivers[myIndexNumber].driverName, myLevelLoadVariables.carsDrivers[myIndexNumber].driverSettings);
                         }
                         else
                         {
-                            loadAI(ref tempAI2, myLevelLoadVariables.carsDrivers[myIndexNumber].driverName, myLevelLoadVariables.driverSettings);
+                            loadAI(ref tempAI, myLevelLoadVariables.carsDrivers[myIndexNumber].driverName, myLevelLoadVariables.driverSettings);
                         }
                     }
                     else
                     {
-                        loadAI(ref tempAI2, driversNamesList[myIndexNumber], myLevelLoadVariables.driverSettings);
+                        loadAI(ref tempAI, driversNamesList[myIndexNumber], myLevelLoadVariables.driverSettings);
                     }
 
                     createDepthPointForCamera(tempObj.transform);
