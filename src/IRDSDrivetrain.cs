@@ -417,7 +417,7 @@ public class IRDSDrivetrain : MonoBehaviour
             }
 
         }
-		carBody = base.GetComponent<Rigidbody>();
+		carBody = GetComponent<Rigidbody>();
 		OriginalPower = MaxPower;
 		originalTorque = MaxTorque;
 		originalMinRpm = MinRpm;
@@ -840,7 +840,7 @@ public class IRDSDrivetrain : MonoBehaviour
 		string result = "Not Asigned!";
 		int rearCount = 0;
 		int frontCount = 0;
-		IRDSCarControllInput carInput = base.GetComponent<IRDSCarControllInput>();
+		IRDSCarControllInput carInput = GetComponent<IRDSCarControllInput>();
 		if (!carInput)
 		{
 			return result;
@@ -880,7 +880,7 @@ public class IRDSDrivetrain : MonoBehaviour
             switch (pos)
             {
                 case 0:
-                    if (!(ws.WheelPosition == "FR") && !(ws.WheelPosition == "FL"))
+                    if (ws.WheelPosition != "FR" && ws.WheelPosition != "FL")
                     {
                         continue;
                     }
@@ -888,7 +888,7 @@ public class IRDSDrivetrain : MonoBehaviour
                     index++;
                     continue;
                 case 1:
-                    if (!(ws.WheelPosition == "RR") && !(ws.WheelPosition == "RL"))
+                    if (ws.WheelPosition != "RR" && ws.WheelPosition != "RL")
                     {
                         continue;
                     }

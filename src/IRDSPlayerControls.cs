@@ -729,7 +729,7 @@ public class IRDSPlayerControls : MonoBehaviour
 				{
 					for (int i = 0; i < mobileControls[mobileControlSelected].customButtons.Count; i++)
 					{
-						if (!(mobileControls[mobileControlSelected].customButtons[i].texture != null))
+						if (mobileControls[mobileControlSelected].customButtons[i].texture == null)
 						{
 							continue;
 						}
@@ -1036,7 +1036,7 @@ public class IRDSPlayerControls : MonoBehaviour
 			Vector3 forward = transform.forward;
 			float magnitude = body.velocity.magnitude;
 			Vector3 normalized = body.velocity * 1f / magnitude;
-			float slipAngle = 0f - Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
+			float slipAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
 			float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 			if (magnitude < 1f)
 			{
@@ -1085,7 +1085,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		{
 			steerRawInput.LowPassFilterFactor = steerRawInput.updateInterval / steerRawInput.LowPassKernelWidthInSeconds;
 			float rawSteer = LowPassFilterAccelerometer(Input.GetAxis(steeringAxis), ref steerRawInput.lowPassValue, steerRawInput.LowPassFilterFactor);
-			if (rawSteer > steerRawInput.deadZone || rawSteer < 0f - steerRawInput.deadZone)
+			if (rawSteer > steerRawInput.deadZone || rawSteer < -steerRawInput.deadZone)
 			{
 				rawSteer = Mathf.Sign(rawSteer) * (Mathf.Abs(rawSteer) - steerRawInput.deadZone) / (1f - steerRawInput.deadZone);
 				InputState.Steer(rawSteer * steerRawInput.sensitivity);
@@ -1146,7 +1146,7 @@ public class IRDSPlayerControls : MonoBehaviour
 			{
 				throttleRawInput.LowPassFilterFactor = throttleRawInput.updateInterval / throttleRawInput.LowPassKernelWidthInSeconds;
 				float rawThrottle = LowPassFilterAccelerometer(InputState.ThrottleAxis(), ref throttleRawInput.lowPassValue, throttleRawInput.LowPassFilterFactor);
-				if (rawThrottle > throttleRawInput.deadZone || rawThrottle < 0f - throttleRawInput.deadZone)
+				if (rawThrottle > throttleRawInput.deadZone || rawThrottle < -throttleRawInput.deadZone)
 				{
 					rawThrottle = Mathf.Sign(rawThrottle) * (Mathf.Abs(rawThrottle) - throttleRawInput.deadZone) / (1f - throttleRawInput.deadZone);
 					throttleAxisInput = rawThrottle * throttleRawInput.sensitivity;
@@ -1170,7 +1170,7 @@ public class IRDSPlayerControls : MonoBehaviour
 			{
 				brakeRawInput.LowPassFilterFactor = brakeRawInput.updateInterval / brakeRawInput.LowPassKernelWidthInSeconds;
 				float rawBrake = LowPassFilterAccelerometer(InputState.BrakeAxis(), ref brakeRawInput.lowPassValue, brakeRawInput.LowPassFilterFactor);
-				if (rawBrake > brakeRawInput.deadZone || rawBrake < 0f - brakeRawInput.deadZone)
+				if (rawBrake > brakeRawInput.deadZone || rawBrake < -brakeRawInput.deadZone)
 				{
 					rawBrake = Mathf.Sign(rawBrake) * (Mathf.Abs(rawBrake) - brakeRawInput.deadZone) / (1f - brakeRawInput.deadZone);
 					brakeAxisInput = rawBrake * brakeRawInput.sensitivity;
@@ -1184,7 +1184,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		InputState.Brake(brakeAxisInput + brakeButtonInput);
 		InputState.Brake(Mathf.Clamp01(InputState.Brake()));
 		bool handbrakePressed = Input.GetKey(handbrakeKey) || Input.GetButton(handbrakeButton);
-		InputState.Handbrake(Mathf.Clamp01(InputState.Handbrake() + ((!handbrakePressed) ? ((0f - Time.deltaTime) / handbrakeReleaseTime) : (Time.deltaTime / handbrakeTime))));
+		InputState.Handbrake(Mathf.Clamp01(InputState.Handbrake() + ((!handbrakePressed) ? (-Time.deltaTime / handbrakeReleaseTime) : (Time.deltaTime / handbrakeTime))));
 		if (clutchPressed)
 		{
 			clutchInput -= Time.deltaTime / clutchTime;
@@ -1265,7 +1265,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		{
 			clutchRawInput.LowPassFilterFactor = clutchRawInput.updateInterval / clutchRawInput.LowPassKernelWidthInSeconds;
 			float rawClutch = LowPassFilterAccelerometer(Mathf.Clamp((Input.GetAxis(clutchAxis) + 1f) / 2f, -1f, 1f), ref clutchRawInput.lowPassValue, clutchRawInput.LowPassFilterFactor);
-			if (rawClutch > clutchRawInput.deadZone || rawClutch < 0f - clutchRawInput.deadZone)
+			if (rawClutch > clutchRawInput.deadZone || rawClutch < -clutchRawInput.deadZone)
 			{
 				rawClutch = Mathf.Sign(rawClutch) * (Mathf.Abs(rawClutch) - clutchRawInput.deadZone) / (1f - clutchRawInput.deadZone);
 				clutchAxisInput = rawClutch * clutchRawInput.sensitivity;
@@ -1290,7 +1290,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		Vector3 forward = carTransform.forward;
 		float magnitude = body.velocity.magnitude;
 		Vector3 normalized = body.velocity * 1f / magnitude;
-		float slipAngle = 0f - Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
+		float slipAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
 		float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 		if (magnitude < 1f)
 		{
@@ -1386,7 +1386,7 @@ public class IRDSPlayerControls : MonoBehaviour
 			InputState.Brake(InputState.Brake() - Time.deltaTime / ThrottleReleaseTimeTraction);
 		}
 		InputState.Brake(Mathf.Clamp01(InputState.Brake()));
-		InputState.Handbrake(Mathf.Clamp01(InputState.Handbrake() + ((!Input.GetKey(handbrakeKey)) ? ((0f - Time.deltaTime) / handbrakeReleaseTime) : (Time.deltaTime / handbrakeTime))));
+		InputState.Handbrake(Mathf.Clamp01(InputState.Handbrake() + ((!Input.GetKey(handbrakeKey)) ? (-Time.deltaTime / handbrakeReleaseTime) : (Time.deltaTime / handbrakeTime))));
 		if (clutchPressed)
 		{
 			clutchInput -= Time.deltaTime / clutchTime;
@@ -1451,7 +1451,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		{
 			for (int i = 0; i < mobileControls[mobileControlSelected].customButtons.Count; i++)
 			{
-				if (!(mobileControls[mobileControlSelected].customButtons[i].gt_button != null))
+				if (mobileControls[mobileControlSelected].customButtons[i].gt_button == null)
 				{
 					continue;
 				}
@@ -1476,7 +1476,7 @@ public class IRDSPlayerControls : MonoBehaviour
 					{
 						for (int k = 0; k < mobileControls[mobileControlSelected].customButtons.Count; k++)
 						{
-							if (!(mobileControls[mobileControlSelected].customButtons[k].gt_button != null))
+							if (mobileControls[mobileControlSelected].customButtons[k].gt_button == null)
 							{
 								continue;
 							}
@@ -1701,7 +1701,7 @@ public class IRDSPlayerControls : MonoBehaviour
 			InputState.Brake(InputState.Brake() - Time.deltaTime / ThrottleReleaseTimeTraction);
 		}
 		InputState.Brake(Mathf.Clamp01(InputState.Brake()));
-		InputState.Handbrake(Mathf.Clamp01(InputState.Handbrake() + ((!handBrake) ? ((0f - Time.deltaTime) / handbrakeReleaseTime) : (Time.deltaTime / handbrakeTime))));
+		InputState.Handbrake(Mathf.Clamp01(InputState.Handbrake() + ((!handBrake) ? (-Time.deltaTime / handbrakeReleaseTime) : (Time.deltaTime / handbrakeTime))));
 		if (clutchs)
 		{
 			clutchInput -= Time.deltaTime / clutchTime;
@@ -1733,7 +1733,7 @@ public class IRDSPlayerControls : MonoBehaviour
 			{
 				steerValue = LowPassFilterAccelerometer(Input.acceleration.y, ref mobileControls[mobileControlSelected].lowPassValue, mobileControls[mobileControlSelected].LowPassFilterFactor);
 			}
-			if (steerValue > mobileControls[mobileControlSelected].accelerometerDeadZone || steerValue < 0f - mobileControls[mobileControlSelected].accelerometerDeadZone)
+			if (steerValue > mobileControls[mobileControlSelected].accelerometerDeadZone || steerValue < -mobileControls[mobileControlSelected].accelerometerDeadZone)
 			{
 				steerValue = Mathf.Sign(steerValue) * (Mathf.Abs(steerValue) - mobileControls[mobileControlSelected].accelerometerDeadZone) / (1f - mobileControls[mobileControlSelected].accelerometerDeadZone);
 				InputState.Steer(steerValue * mobileControls[mobileControlSelected].steerSensitivity);
@@ -1747,7 +1747,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		case MobileType.ButtonsSteering:
 			if (mobileControls[mobileControlSelected].accelerometerSettings)
 			{
-				if (steerValue > mobileControls[mobileControlSelected].accelerometerDeadZone || steerValue < 0f - mobileControls[mobileControlSelected].accelerometerDeadZone)
+				if (steerValue > mobileControls[mobileControlSelected].accelerometerDeadZone || steerValue < -mobileControls[mobileControlSelected].accelerometerDeadZone)
 				{
 					steerValue = Mathf.Sign(steerValue) * (Mathf.Abs(steerValue) - mobileControls[mobileControlSelected].accelerometerDeadZone) / (1f - mobileControls[mobileControlSelected].accelerometerDeadZone);
 					InputState.Steer(steerValue * mobileControls[mobileControlSelected].steerSensitivity);
@@ -1784,7 +1784,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		Vector3 forward = carTransform.forward;
 		float magnitude = body.velocity.magnitude;
 		Vector3 normalized = body.velocity * 1f / magnitude;
-		float slipAngle = 0f - Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
+		float slipAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
 		float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 		if (magnitude < 1f)
 		{
