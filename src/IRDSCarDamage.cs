@@ -464,7 +464,7 @@ public class IRDSCarDamage : MonoBehaviour {
 	
 	void CrashSound(Collision collInfo)
 	{	  
-		if (base.enabled)
+		if (enabled)
 		{
 			if (collInfo.contacts.Length > 0)
 			{

@@ -115,7 +115,7 @@ public class IRDSCarVisuals : MonoBehaviour
         {
             this.propertyName = "_Intensity";
         }
-        IRDSBackFireFinder[] components = base.transform.GetComponentsInChildren<IRDSBackFireFinder>();
+        IRDSBackFireFinder[] components = transform.GetComponentsInChildren<IRDSBackFireFinder>();
         this.backFireParticleSystems = new List<ParticleSystem[]>();
         this.backFireParticleSystems.Add(new ParticleSystem[components.Length]);
         if (!this.useBackFireForNitro)
@@ -154,7 +154,7 @@ public class IRDSCarVisuals : MonoBehaviour
                     this.backFireLights[index].enabled = false;
                 }
                 this.backFireParticleSystems[0][index] = obj.GetComponent<ParticleSystem>();
-                this.backFireParticleSystems[0][index].transform.parent = base.transform;
+                this.backFireParticleSystems[0][index].transform.parent = transform;
                 index++;
             }
             if (!this.useBackFireForNitro)
@@ -187,15 +187,15 @@ public class IRDSCarVisuals : MonoBehaviour
                     }
 
                     this.backFireParticleSystems[1][index] = nobj.GetComponent<ParticleSystem>();
-                    this.backFireParticleSystems[1][index].transform.parent = base.transform;
+                    this.backFireParticleSystems[1][index].transform.parent = transform;
                     index++;
                 }
             }
         }
-        this.carInput = (IRDSCarControllInput)base.GetComponent(typeof(IRDSCarControllInput));
+        this.carInput = (IRDSCarControllInput)GetComponent(typeof(IRDSCarControllInput));
         this.wheelOffsets = new float[this.carInput.Wheels.Length];
-        this.soundController = (IRDSSoundController)base.GetComponent(typeof(IRDSSoundController));
-        this.drivetrain = (IRDSDrivetrain)base.GetComponent(typeof(IRDSDrivetrain));
+        this.soundController = (IRDSSoundController)GetComponent(typeof(IRDSSoundController));
+        this.drivetrain = (IRDSDrivetrain)GetComponent(typeof(IRDSDrivetrain));
         this.lastSkidMarkIndex = new int[this.carInput.Wheels.Length];
         this.lastSmokePosition = new Vector3[this.carInput.Wheels.Length];
         this.lastGrassPosition = new Vector3[this.carInput.Wheels.Length];
@@ -243,12 +243,12 @@ public class IRDSCarVisuals : MonoBehaviour
             }
             foreach (IRDSWheel wheel in this.carInput.GetIRDSWheels())
             {
-                this.wheelOffsets[index] = (!wheel.isLeft && wheel.isFront) ? (this.FrontWheelOffset * base.transform.lossyScale.x) : ((wheel.isLeft && wheel.isFront) ? (this.FrontWheelOffset * -1f * base.transform.lossyScale.x) : ((wheel.isLeft && !wheel.isFront) ? (this.RearWheelOffset * -1f * base.transform.lossyScale.x) : (this.RearWheelOffset * base.transform.lossyScale.x)));
+                this.wheelOffsets[index] = (!wheel.isLeft && wheel.isFront) ? (this.FrontWheelOffset * transform.lossyScale.x) : ((wheel.isLeft && wheel.isFront) ? (this.FrontWheelOffset * -1f * transform.lossyScale.x) : ((wheel.isLeft && !wheel.isFront) ? (this.RearWheelOffset * -1f * transform.lossyScale.x) : (this.RearWheelOffset * transform.lossyScale.x)));
                 if (this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire != null && !this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].useLegacy)
                 {
                     this.tireSmoke[index] = Instantiate(this.skidmarks.trackPhysicMaterial.newParticlesEmitters[0].shurikenTire);
                     this.tireSmoke[index].transform.parent = wheel.TireModel.transform.parent;
-                    float tireWidth = (wheel.isFront) ? (this.FrontTireWidth * base.transform.lossyScale.x) : (this.RearTireWidth * base.transform.lossyScale.x);
+                    float tireWidth = (wheel.isFront) ? (this.FrontTireWidth * transform.lossyScale.x) : (this.RearTireWidth * transform.lossyScale.x);
                     if (wheel.isLeft)
                     {
                         this.tireSmoke[index].transform.localEulerAngles = new Vector3(0f, -90f, 0f);
@@ -264,7 +264,7 @@ public class IRDSCarVisuals : MonoBehaviour
                 index++;
             }
         }
-        this.wheels = base.GetComponent<IRDSCarControllInput>().GetIRDSWheels();
+        this.wheels = GetComponent<IRDSCarControllInput>().GetIRDSWheels();
     }
 
     void Update()
@@ -408,7 +408,7 @@ public class IRDSCarVisuals : MonoBehaviour
 
                 if (collider)
                 {
-                    float tireWidth = (this.wheels[i].isFront) ? (this.FrontTireWidth * base.transform.lossyScale.x) : (this.RearTireWidth * base.transform.lossyScale.x);
+                    float tireWidth = (this.wheels[i].isFront) ? (this.FrontTireWidth * transform.lossyScale.x) : (this.RearTireWidth * transform.lossyScale.x);
                     if(collider.sharedMaterial == null && this.skidmarks.defaulNoPhysicMaterial.useTrackParticles ||
                         collider.sharedMaterial != null && collider.sharedMaterial.dynamicFriction == 1f)
                     {

@@ -99,10 +99,10 @@ public class IRDSSkidmarks : MonoBehaviour
 			this.sections[i] = new MarkSection();
 		}
 		this.numMarks = 0;
-		MeshFilter meshFilter = base.GetComponent<MeshFilter>();
+		MeshFilter meshFilter = GetComponent<MeshFilter>();
 		if (meshFilter == null)
 		{
-			meshFilter = base.gameObject.AddComponent<MeshFilter>();
+			meshFilter = gameObject.AddComponent<MeshFilter>();
 		}
 		if (meshFilter.sharedMesh == null)
 		{
@@ -110,9 +110,9 @@ public class IRDSSkidmarks : MonoBehaviour
 		}
 		//the filter's own instance, the one it draws
 		this.mesh = meshFilter.mesh;
-		if (base.GetComponent<MeshRenderer>() == null)
+		if (GetComponent<MeshRenderer>() == null)
 		{
-			base.gameObject.AddComponent<MeshRenderer>();
+			gameObject.AddComponent<MeshRenderer>();
 		}
 		this.updated = true;
 	}
@@ -209,10 +209,10 @@ public class IRDSSkidmarks : MonoBehaviour
 				continue;
 			}
 			MarkSection last = this.sections[current.lastIndex];
-			vertices[quad * 4] = base.transform.InverseTransformPoint(last.posl);
-			vertices[quad * 4 + 1] = base.transform.InverseTransformPoint(last.posr);
-			vertices[quad * 4 + 2] = base.transform.InverseTransformPoint(current.posl);
-			vertices[quad * 4 + 3] = base.transform.InverseTransformPoint(current.posr);
+			vertices[quad * 4] = transform.InverseTransformPoint(last.posl);
+			vertices[quad * 4 + 1] = transform.InverseTransformPoint(last.posr);
+			vertices[quad * 4 + 2] = transform.InverseTransformPoint(current.posl);
+			vertices[quad * 4 + 3] = transform.InverseTransformPoint(current.posr);
 			//as opaque as each section's intensity
 			colors[quad * 4] = colors[quad * 4 + 1] = new Color(1f, 1f, 1f, last.intensity);
 			colors[quad * 4 + 2] = colors[quad * 4 + 3] = new Color(1f, 1f, 1f, current.intensity);

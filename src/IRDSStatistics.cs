@@ -1213,7 +1213,7 @@ public class IRDSStatistics : MonoBehaviour
             this.driverObjects[i].GetComponent<GUIText>().fontSize = Mathf.FloorToInt(StatsFontSize * screenScale);
             this.driverObjects[i].GetComponent<GUIText>().font = this.StatsFont;
             this.driverObjects[i].name = "Driver#" + i;
-            this.driverObjects[i].transform.parent = base.transform;
+            this.driverObjects[i].transform.parent = transform;
         }
     }
 
@@ -1228,7 +1228,7 @@ public class IRDSStatistics : MonoBehaviour
         this.driverObjects[i].GetComponent<GUIText>().font = this.StatsFont;
         this.driverObjects[i].GetComponent<GUIText>().fontSize = Mathf.FloorToInt(StatsFontSize * screenScale);
         this.driverObjects[i].name = "Driver#" + i;
-        this.driverObjects[i].transform.parent = base.transform;
+        this.driverObjects[i].transform.parent = transform;
     }
 
     private void RemoveOpponentVars()
@@ -1263,7 +1263,7 @@ public class IRDSStatistics : MonoBehaviour
     private AudioSource CreateAudioSource(AudioClip clip, bool loop, float volume, bool play)
     {
         GameObject audioObject = new GameObject("audio");
-        audioObject.transform.parent = base.transform;
+        audioObject.transform.parent = transform;
         audioObject.transform.localPosition = Vector3.zero;
         audioObject.transform.localRotation = Quaternion.identity;
         audioObject.AddComponent(typeof(AudioSource));
