@@ -405,19 +405,19 @@ public class IRDSWPManager : MonoBehaviour {
             Gizmos.color = Color.red;
 
             Transform[] allWaypoints = redWaypointRoot.GetComponentsInChildren<Transform>();
-            Transform[] allWaypointsSpeed = blueWaypointRoot.GetComponentsInChildren<Transform>();
-            Transform[] allWaypointsSpeed_v2 = greenWaypointRoot.GetComponentsInChildren<Transform>();
-            Transform[] allWaypointsHorizontal = centerLineRoot.GetComponentsInChildren<Transform>();
-            Transform[] allWaypointsVertical = outerLineRoot.GetComponentsInChildren<Transform>();
+            Transform[] blueWaypoints = blueWaypointRoot.GetComponentsInChildren<Transform>();
+            Transform[] greenWaypoints = greenWaypointRoot.GetComponentsInChildren<Transform>();
+            Transform[] centerLinePoints = centerLineRoot.GetComponentsInChildren<Transform>();
+            Transform[] outerLinePoints = outerLineRoot.GetComponentsInChildren<Transform>();
 
             if (radiusHill1 == null || radiusHill1.Length != waypointsSerialized.Count)
                 radiusHill1 = new float[waypointsSerialized.Count];
             if (radius1 == null || radius1.Length != waypointsSerialized.Count)
                 radius1 = new float[waypointsSerialized.Count];
 
-            int longest = waypointsSerialized.Count >= allWaypointsHorizontal.Length - 1 ? waypointsSerialized.Count : allWaypointsHorizontal.Length - 1;
+            int longest = waypointsSerialized.Count >= centerLinePoints.Length - 1 ? waypointsSerialized.Count : centerLinePoints.Length - 1;
 
-            bool isWaypointsNullorEmpty = waypointsSerialized != null && waypointsSerialized.Count > 1 && waypointsSerialized[0] != null ? false : true;
+            bool racingLineEmpty = waypointsSerialized != null && waypointsSerialized.Count > 1 && waypointsSerialized[0] != null ? false : true;
             Transform[] waypointsPits = new Transform[0];
             bool isPit = GameObject.Find("PitLine_Track") ? true : false;
 
@@ -439,10 +439,10 @@ public class IRDSWPManager : MonoBehaviour {
                     Vector3 pos2 = Vector3.zero,
                     pos1 = Vector3.zero;
 
-                    if (i < allWaypointsHorizontal.Length)
-                        pos1 = allWaypointsHorizontal[i < allWaypointsHorizontal.Length ? i : 1].position;
-                    if (i < allWaypointsVertical.Length)
-                        pos2 = allWaypointsVertical[i < allWaypointsVertical.Length ? i : 1].position;
+                    if (i < centerLinePoints.Length)
+                        pos1 = centerLinePoints[i < centerLinePoints.Length ? i : 1].position;
+                    if (i < outerLinePoints.Length)
+                        pos2 = outerLinePoints[i < outerLinePoints.Length ? i : 1].position;
 
                     Vector3 pos3 = Vector3.zero;
                     if (hasPitLane)
@@ -451,9 +451,9 @@ public class IRDSWPManager : MonoBehaviour {
                             pos3 = waypointsPits[i < waypointsPits.Length ? i : 0].position;
                     }
 
-                    if (!isWaypointsNullorEmpty && i > 1 && i < longest)
+                    if (!racingLineEmpty && i > 1 && i < longest)
                     {
-                        Vector3 pos4 = isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[i < waypointsSerialized.Count ? i : 0].position;
+                        Vector3 pos4 = racingLineEmpty ? Vector3.zero : waypointsSerialized[i < waypointsSerialized.Count ? i : 0].position;
                         int waypIndex = i - 1 < waypointsSerialized.Count ? i - 1 : 0;
                         IRDSSpeedLimits spl = waypointsSerialized[waypIndex].GetComponent<IRDSSpeedLimits>();
                         radiusHill1[waypIndex] = spl.HillRadius;
@@ -469,15 +469,15 @@ public class IRDSWPManager : MonoBehaviour {
 
                         Gizmos.color = Color.yellow;
 
-                        if (i < allWaypointsHorizontal.Length)
+                        if (i < centerLinePoints.Length)
                         {
-                            prevPos2 = allWaypointsHorizontal[i - 1 < allWaypointsHorizontal.Length ? i - 1 : 1].position;
+                            prevPos2 = centerLinePoints[i - 1 < centerLinePoints.Length ? i - 1 : 1].position;
                             Gizmos.DrawLine(prevPos2, pos1);
                         }
 
-                        if (i < allWaypointsVertical.Length)
+                        if (i < outerLinePoints.Length)
                         {
-                            prevPos1 = allWaypointsVertical[i - 1 < allWaypointsVertical.Length ? i - 1 : 1].position;
+                            prevPos1 = outerLinePoints[i - 1 < outerLinePoints.Length ? i - 1 : 1].position;
                             Gizmos.DrawLine(prevPos1, pos2);
                         }
 
@@ -503,18 +503,18 @@ public class IRDSWPManager : MonoBehaviour {
                     if (waypointsSerialized.Count > 1)
                     {
                         Gizmos.color = Color.red;
-                        Gizmos.DrawLine(isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[waypointsSerialized.Count - 1].position, isWaypointsNullorEmpty ? Vector3.zero : waypointsSerialized[0].position);
+                        Gizmos.DrawLine(racingLineEmpty ? Vector3.zero : waypointsSerialized[waypointsSerialized.Count - 1].position, racingLineEmpty ? Vector3.zero : waypointsSerialized[0].position);
                     }
 
-                    if (allWaypointsHorizontal.Length > 1)
+                    if (centerLinePoints.Length > 1)
                     {
                         Gizmos.color = Color.yellow;
-                        Gizmos.DrawLine(allWaypointsHorizontal[allWaypointsHorizontal.Length - 1].position, allWaypointsHorizontal[1].position);
+                        Gizmos.DrawLine(centerLinePoints[centerLinePoints.Length - 1].position, centerLinePoints[1].position);
                     }
 
-                    if (allWaypointsVertical.Length > 1)
+                    if (outerLinePoints.Length > 1)
                     {
-                        Gizmos.DrawLine(allWaypointsVertical[allWaypointsVertical.Length - 1].position, allWaypointsVertical[1].position);
+                        Gizmos.DrawLine(outerLinePoints[outerLinePoints.Length - 1].position, outerLinePoints[1].position);
                     }
                 }
             }
@@ -522,9 +522,9 @@ public class IRDSWPManager : MonoBehaviour {
             Gizmos.color = Color.red;
             activateMeshWaypoints(allWaypoints, editModeActive, true);
             Gizmos.color = Color.green;
-            activateMeshWaypoints(allWaypointsSpeed_v2, editModeActive, true);
+            activateMeshWaypoints(greenWaypoints, editModeActive, true);
             Gizmos.color = Color.blue;
-            activateMeshWaypoints(allWaypointsSpeed, editModeActive, true);
+            activateMeshWaypoints(blueWaypoints, editModeActive, true);
             Gizmos.color = Color.yellow;
             activateMeshWaypoints(extraWaypointRoot.GetComponentsInChildren<Transform>(), editModeActive, true);
             Gizmos.color = Color.magenta;
