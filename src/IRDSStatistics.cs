@@ -1038,12 +1038,12 @@ public class IRDSStatistics : MonoBehaviour
         }
     }
 
-    private void activateStatsText(ref StringBuilder displayedText,IRDSCarControllerAI enemy, bool showDriverName,bool showCarName ,bool showDriverLaps
+    private void activateStatsText(ref StringBuilder displayedText,IRDSCarControllerAI driver, bool showDriverName,bool showCarName ,bool showDriverLaps
         ,bool showDriverLapTime,bool showDriverSpeed,bool showSpeedInKMH, bool finalStandings)
     {
         if (showDriverName)
         {
-            displayedText.Append(enemy.driverName);
+            displayedText.Append(driver.driverName);
 
         }
 
@@ -1052,11 +1052,11 @@ public class IRDSStatistics : MonoBehaviour
             if (displayedText.Length != 0)
             {
                 displayedText.Append(" - ");
-                displayedText.Append(enemy.transform.name).Replace("(Clone)", "");
+                displayedText.Append(driver.transform.name).Replace("(Clone)", "");
             }
             else
             {
-                displayedText.Append(enemy.transform.name).Replace("(Clone)", "");
+                displayedText.Append(driver.transform.name).Replace("(Clone)", "");
             }
         }
 
@@ -1065,14 +1065,14 @@ public class IRDSStatistics : MonoBehaviour
             if (displayedText.Length != 0)
             {
                 displayedText.Append("  Lap ");
-                displayedText.Append(enemy.GetLap());
+                displayedText.Append(driver.GetLap());
                 displayedText.Append("/");
                 displayedText.Append(IRDSStatistics.TotalLaps);
             }
             else
             {
                 displayedText.Append("Lap ");
-                displayedText.Append(enemy.GetLap());
+                displayedText.Append(driver.GetLap());
                 displayedText.Append("/");
                 displayedText.Append(IRDSStatistics.TotalLaps);
             }
@@ -1082,21 +1082,21 @@ public class IRDSStatistics : MonoBehaviour
         {
             if (finalStandings)
             {
-                this.timeFormat(enemy.GetTotalTime(), out this.formattedTime);
+                this.timeFormat(driver.GetTotalTime(), out this.formattedTime);
                 if (displayedText.Length != 0)
                 {
                     displayedText.Append("  ");
-                    displayedText.Append((enemy.GetEndRace() ? this.formattedTime : "..."));
+                    displayedText.Append((driver.GetEndRace() ? this.formattedTime : "..."));
                 }
                 else
                 {
-                    displayedText.Append((enemy.GetEndRace() ? this.formattedTime : "..."));
+                    displayedText.Append((driver.GetEndRace() ? this.formattedTime : "..."));
                 }
 
             }
             else
             {
-                this.timeFormat(enemy.GetEllapsedTime(), out this.formattedTime);
+                this.timeFormat(driver.GetEllapsedTime(), out this.formattedTime);
                 if (displayedText.Length != 0)
                 {
                     displayedText.Append("  ");
@@ -1105,7 +1105,7 @@ public class IRDSStatistics : MonoBehaviour
                 }
                 else
                 {
-                    this.timeFormat(enemy.GetEllapsedTime(), out this.formattedTime);
+                    this.timeFormat(driver.GetEllapsedTime(), out this.formattedTime);
                     displayedText.Append(this.formattedTime);
 
                 }
@@ -1114,7 +1114,7 @@ public class IRDSStatistics : MonoBehaviour
 
         if (showDriverSpeed && this.manager.raceModes == IRDSManager.RaceModes.SpeedTrap)
         {
-            float speed = enemy.speedTrapPoints;
+            float speed = driver.speedTrapPoints;
             if (showSpeedInKMH)
             {
                 speed = speed * 3.6f;
@@ -1129,7 +1129,7 @@ public class IRDSStatistics : MonoBehaviour
                 {
                     displayedText.Append("  ");
                     displayedText.Append("Speed: ");
-                    if (enemy.GetEndRace())
+                    if (driver.GetEndRace())
                     {
                         displayedText.Append(speed);
                     }
@@ -1142,7 +1142,7 @@ public class IRDSStatistics : MonoBehaviour
                 else
                 {
                     displayedText.Append("Speed: ");
-                    if (enemy.GetEndRace())
+                    if (driver.GetEndRace())
                     {
                         displayedText.Append(speed);
                     }
