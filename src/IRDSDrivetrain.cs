@@ -618,7 +618,7 @@ public class IRDSDrivetrain : MonoBehaviour
 
 
             float powerTorqueRatio = -1 * Mathf.Clamp01(engineTorque / MaxTorque) + 2;
-            engineShakeAmount = idleRPMRoughness * (((Mathf.Clamp(-Rpm * powerTorqueRatio + UnityEngine.Random.Range(-engineMaxShake / 1, engineMaxShake / 1) , float.MinValue, float.MaxValue)) / (MaxRpm) + (UnityEngine.Random.Range(-baseShake, baseShake) + throttleInput * baseShake) / (MaxRpm)) * 10);
+            engineShakeAmount = idleRPMRoughness * (((Mathf.Clamp(-Rpm * powerTorqueRatio + UnityEngine.Random.Range(-engineMaxShake, engineMaxShake) , float.MinValue, float.MaxValue)) / (MaxRpm) + (UnityEngine.Random.Range(-baseShake, baseShake) + throttleInput * baseShake) / (MaxRpm)) * 10);
             Vector3 torque = -EngineOrientation * engineShakeAmount * MaxTorque * Mathf.Sign(peakRpm - Rpm);
             if (!float.IsNaN(torque.sqrMagnitude))
             {

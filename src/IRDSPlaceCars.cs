@@ -1999,7 +1999,7 @@ public class IRDSPlaceCars : MonoBehaviour
             if ((manager.hasPitLane) ? pitNumber <= manager.mainTrackEndWaypointCount : true)//carefull car and pit numbers behaviour
             {
                 //intantiate a new car object
-                GameObject tempObj = Instantiate(car, gridPositions[lastGridPosition + 1].position + new Vector3(0f, 0f, 0f), gridPositions[lastGridPosition + 1].rotation) as GameObject;
+                GameObject tempObj = Instantiate(car, gridPositions[lastGridPosition + 1].position, gridPositions[lastGridPosition + 1].rotation) as GameObject;
                 tempObj.SetActive(true);
 
                 IRDSCarControllerAI tempAI = tempObj.GetComponent<IRDSCarControllerAI>();

@@ -1035,7 +1035,7 @@ public class IRDSPlayerControls : MonoBehaviour
 		{
 			Vector3 forward = transform.forward;
 			float magnitude = body.velocity.magnitude;
-			Vector3 normalized = body.velocity * 1f / magnitude;
+			Vector3 normalized = body.velocity / magnitude;
 			float slipAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
 			float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 			if (magnitude < 1f)
@@ -1289,7 +1289,7 @@ public class IRDSPlayerControls : MonoBehaviour
 	{
 		Vector3 forward = carTransform.forward;
 		float magnitude = body.velocity.magnitude;
-		Vector3 normalized = body.velocity * 1f / magnitude;
+		Vector3 normalized = body.velocity / magnitude;
 		float slipAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
 		float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 		if (magnitude < 1f)
@@ -1783,7 +1783,7 @@ public class IRDSPlayerControls : MonoBehaviour
 	{
 		Vector3 forward = carTransform.forward;
 		float magnitude = body.velocity.magnitude;
-		Vector3 normalized = body.velocity * 1f / magnitude;
+		Vector3 normalized = body.velocity / magnitude;
 		float slipAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalized, forward).y, -1f, 1f));
 		float slipSteer = slipAngle / (carInput.maxSteerAngle * Mathf.Deg2Rad);
 		if (magnitude < 1f)
