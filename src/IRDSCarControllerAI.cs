@@ -228,7 +228,6 @@ public class IRDSCarControllerAI : MonoBehaviour
 		if (hitObject || isNetworkCar || carInputs == null || navigateTWaypoints == null || navigateTWaypoints.waypoints == null)
 			return;
 		float speed = carInputs.GetCarSpeed();
-		absSteps = carInputs.absTriggered ? absSteps + 1 : 0;
 		lookAheadDistance = LookAheadConst + speed * lookAheadFactor;
 		//a player's car: the AI drives only what the assists hand it, and all of it in the pits with the autopilot
 		bool drivesAll = !carInputs.carPilot || (pitsAutopilot && navigateTWaypoints.onPits);
@@ -256,9 +255,6 @@ public class IRDSCarControllerAI : MonoBehaviour
 		{
 			throttle = 0;
 			brake = Mathf.Clamp01((speed - allowedSpeed) / Mathf.Max(fullAccelMargin, 0.5f));
-			//while the ABS holds on, a driven wheel it has let go of does not spin back up (IRDSWheel): off the pedal for a step
-			if (absSteps > 1)
-				brake = 0;
 		}
 		else if (speed > allowedSpeed - fullAccelMargin)
 			throttle = Mathf.Clamp01((allowedSpeed - speed) / Mathf.Max(fullAccelMargin, 0.01f));
@@ -294,7 +290,6 @@ public class IRDSCarControllerAI : MonoBehaviour
 			ShiftGears();
 	}
 
-	private int absSteps;//steps in a row the ABS has let go of a wheel
 	float Slip(Vector3 velocity)
 	{
 		Vector3 localVelocity = transform.InverseTransformDirection(velocity);

@@ -71,4 +71,42 @@ public class PitTests
         Assert.True(nav.NextWaypoint > rejoin + 2);
         Assert.Equal(lapAtEntry + 1, car.GetLap());
     }
+
+    [Fact]
+    public void ACarWithAWornTyreStopsAtItsBoxAndLeavesWithTheTyresGripBack()
+    {
+        RaceScene.Build(new RaceScene.Options { aiCars = 1 });
+        Random.InitState(1);
+        Host.Play();
+        Host.Frame();
+        IRDSCarControllerAI car = RaceScene.Manager.OpponentsVar.Find(ai => ai.driverName == RaceScene.DriverNames[0]);
+        IRDSNavigateTWaypoints nav = car.GetNavigateTWaypoints();
+        IRDSWheel wheel = car.GetCarInputs().GetIRDSWheels()[2];
+        float grip = wheel.TireBCoefficients[2];
+        wheel.WearEnabled = true;//worn past its warm-up, and below the driver's setting
+        wheel.AccumulatedWear = wheel.InitialBStiffness;
+        wheel.TireBCoefficients[2] = wheel.InitialBStiffness * car.tyreChangePercentage * 0.5f;
+        Transform box = IRDSWPManager.pitWaypoints[car.GetMyPit()];
+
+        float stopFromBox = float.NaN, stopTime = 0, gripOnLeaving = 0;
+        bool served = false;
+        for (int frame = 0; frame < 90 * 50 && !(served && !nav.onPits); frame++)
+        {
+            bool wasServed = car.alreadyPit;
+            Host.Frame();
+            if (nav.onPits && car.GetCarInputs().GetCarSpeed() < 1)//held at its box: the service time runs from under 1 m/s
+            {
+                stopFromBox = box.InverseTransformPoint(car.GetCenter().position).z;
+                stopTime += Time.fixedDeltaTime;
+            }
+            if (!wasServed && car.alreadyPit)
+            {
+                served = true;
+                gripOnLeaving = wheel.TireBCoefficients[2];
+            }
+        }
+        Assert.True(served && !nav.onPits, "served and out of the lane");
+        Assert.True(Mathf.Abs(stopFromBox) < 1.5f && stopTime >= 3, "stopped " + stopFromBox + " m from the box for " + stopTime + " s");
+        Assert.Equal(grip, gripOnLeaving);
+    }
 }
